@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace MelteVan
+{
+    public class SpawnSettingsBase : MonoBehaviour
+    {
+        [SerializeField] protected ObjectSpawnSettings spawnSettings;
+
+        public ObjectSpawnSettings SpawnSettings => spawnSettings;
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace MelteVan
+{
+    public class GameManager_Ads : MonoBehaviour
+    {
+        private const string rewardedPlacementId = "rewardedVideo";
+        private const string interstitialVideoTag = "video-interstitial";
+
+        private void Start()
+        {
+            if (Tapdaq.AdManager.IsInterstitialReady(interstitialVideoTag))
+            {
+                Tapdaq.AdManager.ShowInterstitial(interstitialVideoTag);
+            }
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using DG.Tweening;
+using UnityEngine;
+
+namespace MelteVan
+{
+    public class BubbleAnimation : MonoBehaviour
+    {
+        public Vector3 originScale;
+        public Ease animationEase = Ease.OutBack;
+        private readonly float animationDuration = .3f;
+        private Tweener tweenwer;
+
+        private void OnEnable()
+        {
+            StartAnimation();
+        }
+
+        private void OnDisable()
+        {
+            tweenwer.Kill();
+
+            if (originScale == Vector3.zero) 
+            {
+                originScale = transform.localScale;
+            }
+            transform.localScale = Vector3.zero;
+        }
+
+        private void StartAnimation()
+        {
+            tweenwer = transform.DOScale(originScale, animationDuration).SetEase(animationEase);
+        }
+
+    }
+}

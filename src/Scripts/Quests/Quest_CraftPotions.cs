@@ -1,0 +1,26 @@
+using UnityEngine;
+
+namespace MelteVan {
+	[RequireComponent(typeof(Quest_Master))]
+	public class Quest_CraftPotions : MonoBehaviour {
+		Quest_Master questMaster;
+		int potionUsed;
+
+		void OnEnable() {
+			SetInitialReferences();
+			MasterSingleton<Alchemy_Master>.Instance.EventPotionCrafted += PotionCrafted;
+		}
+
+		private void OnDisable() {
+			MasterSingleton<Alchemy_Master>.Instance.EventPotionCrafted -= PotionCrafted;
+		}
+
+		void PotionCrafted() {
+			questMaster.CallEventIncrementValue();
+		}
+
+		void SetInitialReferences() {
+			questMaster = GetComponent<Quest_Master>();
+		}
+	}
+}

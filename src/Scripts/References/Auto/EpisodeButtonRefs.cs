@@ -1,0 +1,20 @@
+using TMPro;
+using UnityEngine;
+
+namespace MelteVan {
+    public class EpisodeButtonRefs : AutoReferencer<EpisodeButtonRefs>
+    {
+        public TextMeshProUGUI StartsCountText;
+        public TextMeshProUGUI HighscoreText;
+
+        void OnEnable()
+        {
+            CheckAsserts();
+        }
+
+        void CheckAsserts()
+        {
+        }
+
+    }
+}

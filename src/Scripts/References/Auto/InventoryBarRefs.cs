@@ -1,0 +1,10 @@
+using TMPro;
+
+namespace MelteVan
+{
+    public class InventoryBarRefs : AutoReferencer<InventoryBarRefs>
+    {
+        public TextMeshProUGUI healthText;
+        public TextMeshProUGUI damageText;
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace MelteVan {
+    public class LevelElementsRefs : AutoReferencer<LevelElementsRefs>
+    {
+        public GameObject tempParent;
+
+        void OnEnable()
+        {
+            CheckAsserts();
+        }
+
+        void CheckAsserts()
+        {
+        }
+
+    }
+}

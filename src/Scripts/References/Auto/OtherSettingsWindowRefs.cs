@@ -1,0 +1,19 @@
+using DoozyUI;
+using UnityEngine;
+
+namespace MelteVan {
+    public class OtherSettingsWindowRefs : AutoReferencer<OtherSettingsWindowRefs>
+    {
+        public UIButton restorePurchasesButton;
+
+        void OnEnable()
+        {
+            CheckAsserts();
+        }
+
+        void CheckAsserts()
+        {
+        }
+
+    }
+}

@@ -1,0 +1,20 @@
+using TMPro;
+
+namespace MelteVan {
+    public class ResultsScrollRefs : AutoReferencer<ResultsScrollRefs>
+    {
+        public TextMeshProUGUI episodeText;
+        public TextMeshProUGUI levelMilesText;
+        public TextMeshProUGUI highMilesText;
+
+        void OnEnable()
+        {
+            CheckAsserts();
+        }
+
+        void CheckAsserts()
+        {
+        }
+
+    }
+}

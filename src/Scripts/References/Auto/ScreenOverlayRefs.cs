@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace MelteVan {
+    public class ScreenOverlayRefs : AutoReferencer<ScreenOverlayRefs> {
+        public Image screenOverlay;
+
+        void OnEnable() {
+            CheckAsserts();
+        }
+
+        void CheckAsserts() {
+        }
+    }
+}

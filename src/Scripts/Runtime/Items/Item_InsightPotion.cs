@@ -1,0 +1,38 @@
+using UnityEngine;
+
+namespace MelteVan
+{
+    [RequireComponent(typeof(Item_Master))]
+    [RequireComponent(typeof(Item_Data))]
+    public class Item_InsightPotion : MonoBehaviour
+    {
+        private Item_Data itemData = null;
+        private Item_Master itemMaster = null;
+
+        private void Awake()
+        {
+            SetInitialReferences();
+        }
+
+        private void OnEnable()
+        {
+            itemMaster.EventUseItem += UseItem;
+        }
+
+        private void OnDisable()
+        {
+            itemMaster.EventUseItem -= UseItem;
+        }
+
+        private void SetInitialReferences()
+        {
+            itemMaster = GetComponent<Item_Master>();
+            itemData = GetComponent<Item_Data>();
+        }
+
+        private void UseItem()
+        {
+            MasterSingleton<Player_Master>.Instance.CallEventAddPlayerBuff(new PlayerBuff(BuffTypes.Insight, itemData));
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace MelteVan
+{
+    public class SceneReferences : MonoBehaviour
+    {
+        public AutoReferencerBase[] _references;
+        private static List<AutoReferencerBase> references;
+
+        private void OnEnable()
+        {
+            CheckAsserts();
+        }
+
+        private void Awake()
+        {
+            references = _references.ToList();
+        }
+
+        void CheckAsserts()
+        {
+        }
+
+        public static T GetReference<T>()
+        {
+            if (references == null)
+            {
+                return default(T);
+            }
+            foreach (var reference in references)
+            {
+                if (reference.GetType() == typeof(T))
+                {
+                    return (T)(object)reference;
+                }
+            }
+            return default(T);
+        }
+        public static T[] GetReferences<T>()
+        {
+            List<T> r = new List<T>();
+            if (references == null)
+            {
+                return r.ToArray();
+            }
+            foreach (var reference in references)
+            {
+                if (reference.GetType() == typeof(T))
+                {
+                    r.Add((T)(object)reference);
+                }
+            }
+            return r.ToArray();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace MelteVan
+{
+  public class TerrainBlockObstaclePlace : MonoBehaviour
+  {
+    void OnEnable()
+    {
+    }
+
+    void OnDisable()
+    {
+    }
+  }
+}
