@@ -65,7 +65,7 @@ namespace MelteVan {
             else
             {
                 DescriptionButton descriptionButton;
-                if (CanSellItem()) descriptionButton = DescriptionButton.SellButton;
+                if (CanSellItem()) descriptionButton = DescriptionButton.Sell;
                 else descriptionButton = DescriptionButton.DissmissButton;
 
                 Inventory_Master.Instance.CallEventShowItemDescription(itemData.itemStack.item, SellItem, descriptionButton);

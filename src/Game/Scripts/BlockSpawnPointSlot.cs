@@ -37,7 +37,7 @@ namespace MelteVan
                 return;
 
             chance =
-                Mathf.FloorToInt(chances.Average());
+                Mathf.FloorToInt((float)chances.Average());
             gain =
                 gains.Average();
             minMile = minMiles.Max();

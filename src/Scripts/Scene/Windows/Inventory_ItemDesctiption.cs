@@ -63,7 +63,7 @@ namespace MelteVan
                 itemDescrWindowRefs.button1Text.text = ScriptLocalization.Buttons.Sell;
                 itemDescrWindowRefs.button1.onClick.AddListener(buttonEvent);
                 itemDescrWindowRefs.uiButton1.onClickSound =
-                    item.currency == Currency.Gold ? "BuyGold" : "CrystalsSound";
+                    item.currency == Currencies.Gold ? "BuyGold" : "CrystalsSound";
             }
 
             itemDescrWindowRefs.button1.gameObject.SetActive(descriptionButton == DescriptionButton.Sell && item.price > 0);

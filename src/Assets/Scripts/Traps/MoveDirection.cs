@@ -1,0 +1,14 @@
+namespace MelteVan
+{
+    /// <summary>
+    /// Direction of a moving trap (see GetReverted).
+    /// </summary>
+    public enum MoveDirection
+    {
+        None,
+        Up,
+        Down,
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelteVan
+{
+    /// <summary>
+    /// Build indexes of scenes loaded by index.
+    /// </summary>
+    public enum SceneIndex
+    {
+        Menu = 3
+    }
+}

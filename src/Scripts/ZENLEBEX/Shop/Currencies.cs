@@ -1,0 +1,11 @@
+/// <summary>
+/// Currencies of prices (global namespace).
+/// </summary>
+public enum Currencies
+{
+    Gold,
+    Crystal,
+    RealMoney,
+    RewardedVideo,
+    OfferWall
+}

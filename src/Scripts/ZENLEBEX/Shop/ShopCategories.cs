@@ -1,0 +1,12 @@
+namespace MelteVan
+{
+    /// <summary>
+    /// Categories of the shop.
+    /// </summary>
+    public enum ShopCategories
+    {
+        Items,
+        Gold,
+        Consumables
+    }
+}

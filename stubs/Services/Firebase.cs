@@ -1,0 +1,97 @@
+// Stand-in for Firebase (Firebase, Firebase.Messaging, Firebase.Analytics), a plain stand-in: no
+// Google service is reached. Dependencies are available at once; messaging records the topics
+// subscribed to; analytics records the events it is given (FirebaseAnalytics.Events).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace Firebase
+{
+    public enum DependencyStatus { Available, UnavailableDisabled, UnavailableInvalid, UnavilableMissing, UnavailablePermission, UnavailableUpdaterequired, UnavailableUpdating, UnavailableOther }
+
+    public class FirebaseApp
+    {
+        static FirebaseApp defaultInstance;
+        public static FirebaseApp DefaultInstance => defaultInstance ??= new FirebaseApp("[DEFAULT]");
+        public string Name { get; }
+        FirebaseApp(string name) { Name = name; }
+
+        public static Task<DependencyStatus> CheckAndFixDependenciesAsync() => Task.FromResult(DependencyStatus.Available);
+    }
+}
+
+namespace Firebase.Messaging
+{
+    public class FirebaseMessage
+    {
+        public string From { get; set; } = "";
+        public IDictionary<string, string> Data { get; set; } = new Dictionary<string, string>();
+    }
+
+    public class TokenReceivedEventArgs : EventArgs
+    {
+        public string Token { get; }
+        public TokenReceivedEventArgs(string token) { Token = token; }
+    }
+
+    public class MessageReceivedEventArgs : EventArgs
+    {
+        public FirebaseMessage Message { get; }
+        public MessageReceivedEventArgs(FirebaseMessage message) { Message = message; }
+    }
+
+    public static class FirebaseMessaging
+    {
+        /// <summary>Topics currently subscribed to.</summary>
+        public static readonly HashSet<string> Topics = new HashSet<string>();
+
+        public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
+        public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
+
+        public static Task SubscribeAsync(string topic)
+        {
+            lock (Topics) Topics.Add(topic);
+            Debug.Log("FirebaseMessaging: subscribed to " + topic);
+            return Task.CompletedTask;
+        }
+
+        public static Task UnsubscribeAsync(string topic)
+        {
+            lock (Topics) Topics.Remove(topic);
+            return Task.CompletedTask;
+        }
+    }
+}
+
+namespace Firebase.Analytics
+{
+    public class Parameter
+    {
+        public string Name { get; }
+        public object Value { get; }
+        public Parameter(string name, string value) { Name = name; Value = value; }
+        public Parameter(string name, long value) { Name = name; Value = value; }
+        public Parameter(string name, double value) { Name = name; Value = value; }
+    }
+
+    public static class FirebaseAnalytics
+    {
+        /// <summary>Recorded events: (name, parameters).</summary>
+        public static readonly List<(string name, Dictionary<string, object> parameters)> Events = new List<(string, Dictionary<string, object>)>();
+
+        public static void LogEvent(string name) => LogEvent(name, new Parameter[0]);
+        public static void LogEvent(string name, string parameterName, string parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
+        public static void LogEvent(string name, string parameterName, long parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
+        public static void LogEvent(string name, string parameterName, int parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
+        public static void LogEvent(string name, string parameterName, double parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
+
+        public static void LogEvent(string name, params Parameter[] parameters)
+        {
+            var values = parameters.ToDictionary(p => p.Name, p => p.Value);
+            Events.Add((name, values));
+            Debug.Log("FirebaseAnalytics: " + name + string.Concat(values.Select(v => $" {v.Key}={v.Value}")));
+        }
+    }
+}

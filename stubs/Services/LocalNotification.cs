@@ -1,0 +1,57 @@
+// Stand-in for the Android local notification plugin (global class LocalNotification), a plain
+// stand-in: nothing is scheduled on a device; notifications sent are recorded in LocalNotification.Sent.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class LocalNotification
+{
+    /// <summary>A button shown on a notification.</summary>
+    public class Action
+    {
+        public string Identifier;
+        public string Title;
+        public string Icon;
+        public bool Foreground = true;
+        public MonoBehaviour Handler;
+        public Action(string identifier, string title, MonoBehaviour handler)
+        {
+            Identifier = identifier;
+            Title = title;
+            Handler = handler;
+        }
+    }
+
+    public class Record
+    {
+        public int id;
+        public long delayMs, timeoutMs;
+        public bool repeating;
+        public string title, message, channel;
+        public Action[] actions;
+    }
+
+    /// <summary>Recorded notifications (ClearNotifications clears the shown ones, not this record).</summary>
+    public static readonly List<Record> Sent = new List<Record>();
+    public static int ClearCount { get; private set; }
+
+    public static void ClearNotifications() => ClearCount++;
+
+    public static int SendNotification(int id, long delayMs, string title, string message, Color32 bgColor, bool sound = true,
+        bool vibrate = true, bool lights = true, string bigIcon = "", string soundName = null, string channel = "default",
+        params Action[] actions) => Add(id, delayMs, 0, false, title, message, channel, actions);
+
+    public static int SendRepeatingNotification(int id, long delayMs, long timeoutMs, string title, string message, Color32 bgColor,
+        bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "", string soundName = null,
+        string channel = "default", params Action[] actions) => Add(id, delayMs, timeoutMs, true, title, message, channel, actions);
+
+    static int Add(int id, long delayMs, long timeoutMs, bool repeating, string title, string message, string channel, Action[] actions)
+    {
+        Sent.Add(new Record
+        {
+            id = id, delayMs = delayMs, timeoutMs = timeoutMs, repeating = repeating, title = title, message = message,
+            channel = channel, actions = actions,
+        });
+        Debug.Log($"LocalNotification {id}: '{title}' in {delayMs} ms" + (repeating ? $", every {timeoutMs} ms" : ""));
+        return id;
+    }
+}

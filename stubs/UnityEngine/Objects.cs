@@ -1,0 +1,351 @@
+// Stand-in for UnityEngine's object model: Object (fake null, Instantiate, Destroy, Find*), GameObject,
+// Component, Behaviour, MonoBehaviour, ScriptableObject and the inspector attributes.
+// The lifecycle, frame loop and cloning live in Runtime.cs (Engine).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+
+    public class Object
+    {
+        static int nextId;
+        internal bool m_Destroyed;
+        readonly int id = ++nextId;
+        string m_Name = "";
+
+        public virtual string name { get => m_Name; set => m_Name = value ?? ""; }
+        public HideFlags hideFlags { get; set; }
+        public int GetInstanceID() => id;
+        public override int GetHashCode() => id;
+        public override bool Equals(object other) => other is Object o ? this == o : other == null && !this;
+        public override string ToString() => $"{name} ({GetType().FullName})";
+
+        static bool Dead(Object o) => o is null || o.m_Destroyed;
+        public static bool operator ==(Object a, Object b)
+        {
+            bool an = Dead(a), bn = Dead(b);
+            if (an || bn) return an && bn;
+            return ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public static implicit operator bool(Object o) => !Dead(o);
+
+        // ---- Instantiate ----
+        public static Object Instantiate(Object original) => Engine.Clone(original, null, true, null, null);
+        public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, false, null, null);
+        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Engine.Clone(original, parent, instantiateInWorldSpace, null, null);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, null, true, position, rotation);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Engine.Clone(original, parent, true, position, rotation);
+        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
+
+        // ---- Destroy ----
+        public static void Destroy(Object obj) => Destroy(obj, 0f);
+        public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
+        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
+        public static void DontDestroyOnLoad(Object target) => SceneManager.MoveToDontDestroy(target);
+
+        // ---- Find ----
+        public static T FindObjectOfType<T>() where T : Object => FindObjectOfType<T>(false);
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)Engine.FindObjects(typeof(T), includeInactive).FirstOrDefault();
+        public static Object FindObjectOfType(Type type) => Engine.FindObjects(type, false).FirstOrDefault();
+        public static Object FindObjectOfType(Type type, bool includeInactive) => Engine.FindObjects(type, includeInactive).FirstOrDefault();
+        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Engine.FindObjects(typeof(T), includeInactive).Cast<T>().ToArray();
+        public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type, false).ToArray();
+    }
+
+    public class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool activeSelfFlag = true;
+        internal bool isAsset;          // a prefab made by the host: no lifecycle, not found by Find*
+        internal int sceneHandle;
+        internal readonly int order;    // creation order
+        static int nextOrder;
+        string m_Tag = "Untagged";
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, Type.EmptyTypes) { }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            order = ++nextOrder;
+            sceneHandle = SceneManager.HandleForNewObject();
+            bool rect = components != null && components.Any(t => typeof(RectTransform).IsAssignableFrom(t));
+            var tr = rect ? new RectTransform() : new Transform();
+            tr.go = this;
+            this.components.Add(tr);
+            Engine.Register(this);
+            if (components != null)
+                foreach (var t in components)
+                    if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
+        }
+
+        public Transform transform => (Transform)components[0];
+        public GameObject gameObject => this;
+        public bool activeSelf => activeSelfFlag;
+        /// <summary>Active itself and all its parents (whether or not the object is a prefab asset).</summary>
+        internal bool ActiveChain
+        {
+            get
+            {
+                for (var t = transform; t != null; t = t.parentTr)
+                    if (!t.go.activeSelfFlag) return false;
+                return true;
+            }
+        }
+        internal GameObject Root => transform.root.gameObject;
+        internal bool IsAsset => Root.isAsset;
+        public bool activeInHierarchy => !m_Destroyed && ActiveChain && !IsAsset;
+        [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
+        public bool isStatic { get; set; }
+        public int layer { get; set; }
+        public string tag { get => m_Tag; set => m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
+        public bool CompareTag(string t) => m_Tag == t;
+        public Scene scene => SceneManager.SceneFromHandle(sceneHandle);
+
+        public void SetActive(bool value)
+        {
+            if (activeSelfFlag == value || m_Destroyed) return;
+            activeSelfFlag = value;
+            Engine.RefreshTree(this);
+        }
+
+        // ---- components ----
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        public Component AddComponent(Type type) => Engine.AddComponent(this, type);
+
+        internal IEnumerable<Component> Live => components.Where(c => !c.m_Destroyed);
+
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public Component GetComponent(Type type) => Live.FirstOrDefault(type.IsInstanceOfType);
+        public Component GetComponent(string type) => Live.FirstOrDefault(c => c.GetType().Name == type);
+        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null && (component as Object); }
+        public T[] GetComponents<T>() => Live.OfType<T>().ToArray();
+        public Component[] GetComponents(Type type) => Live.Where(type.IsInstanceOfType).ToArray();
+        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(Live.OfType<T>()); }
+
+        internal IEnumerable<GameObject> Subtree(bool includeInactive)
+        {
+            if (!includeInactive && !ActiveChain) yield break;
+            yield return this;
+            foreach (var c in transform.children.ToArray())
+                foreach (var g in c.go.Subtree(includeInactive)) yield return g;
+        }
+        internal IEnumerable<GameObject> Parents()
+        {
+            for (var t = transform; t != null; t = t.parentTr) yield return t.go;
+        }
+
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        public Component GetComponentInChildren(Type type, bool includeInactive = false) =>
+            Subtree(includeInactive).SelectMany(g => g.Live).FirstOrDefault(type.IsInstanceOfType);
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => Subtree(includeInactive).SelectMany(g => g.Live.OfType<T>()).ToArray();
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
+        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
+        public T GetComponentInParent<T>(bool includeInactive) => GetComponentsInParent<T>(includeInactive).FirstOrDefault();
+        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
+        public T[] GetComponentsInParent<T>(bool includeInactive) =>
+            Parents().Where(g => includeInactive || g.ActiveChain).SelectMany(g => g.Live.OfType<T>()).ToArray();
+
+        // ---- messages ----
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool any = false;
+            foreach (var c in Live.OfType<MonoBehaviour>().ToArray())
+                any |= Engine.Send(c, methodName, value, value != null);
+            if (!any && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError($"SendMessage {methodName} has no receiver!");
+        }
+        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            foreach (var g in Subtree(false).ToArray()) g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+        }
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            foreach (var g in Parents().ToArray()) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+        }
+
+        // ---- find ----
+        public static GameObject Find(string name)
+        {
+            if (name != null && name.Contains('/'))
+            {
+                var parts = name.Trim('/').Split('/', 2);
+                foreach (var r in Engine.LiveObjects().Where(g => g.transform.parent == null && g.name == parts[0] && g.activeInHierarchy))
+                {
+                    var t = r.transform.Find(parts[1]);
+                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                }
+                return null;
+            }
+            return Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        }
+        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+        public static GameObject FindGameObjectWithTag(string tag) => Engine.LiveObjects().FirstOrDefault(g => g.CompareTag(tag) && g.activeInHierarchy);
+        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.LiveObjects().Where(g => g.CompareTag(tag) && g.activeInHierarchy).ToArray();
+    }
+
+    public class Component : Object
+    {
+        internal GameObject go;
+        internal bool awoken, enabledState, m_Started;
+
+        public GameObject gameObject => go;
+        public Transform transform => go?.transform;
+        public override string name { get => go != null ? go.name : base.name; set { if (go != null) go.name = value; else base.name = value; } }
+        public string tag { get => go?.tag; set => go.tag = value; }
+        public bool CompareTag(string t) => go != null && go.CompareTag(t);
+
+        /// <summary>The component's own enabled flag (Behaviour.enabled, Renderer.enabled); true for the rest.</summary>
+        internal virtual bool EnabledFlag => true;
+        // Hooks for the engine's own components (audio, particles, animator...).
+        internal virtual void EngineAwake() { }
+        internal virtual void EngineEnable() { }
+        internal virtual void EngineDisable() { }
+        internal virtual void EngineTick() { }
+
+        public T GetComponent<T>() => go.GetComponent<T>();
+        public Component GetComponent(Type type) => go.GetComponent(type);
+        public Component GetComponent(string type) => go.GetComponent(type);
+        public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
+        public T[] GetComponents<T>() => go.GetComponents<T>();
+        public Component[] GetComponents(Type type) => go.GetComponents(type);
+        public void GetComponents<T>(List<T> results) => go.GetComponents(results);
+        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
+        public Component GetComponentInChildren(Type type, bool includeInactive = false) => go.GetComponentInChildren(type, includeInactive);
+        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => go.GetComponentsInChildren(includeInactive, results);
+        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
+        public T GetComponentInParent<T>(bool includeInactive) => go.GetComponentInParent<T>(includeInactive);
+        public T[] GetComponentsInParent<T>() => go.GetComponentsInParent<T>();
+        public T[] GetComponentsInParent<T>(bool includeInactive) => go.GetComponentsInParent<T>(includeInactive);
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
+        public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, null, options);
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, parameter, options);
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessageUpwards(methodName, value, options);
+    }
+
+    public class Behaviour : Component
+    {
+        bool m_Enabled = true;
+        internal override bool EnabledFlag => m_Enabled;
+        public bool enabled
+        {
+            get => m_Enabled;
+            set { if (m_Enabled == value) return; m_Enabled = value; if (go != null) Engine.UpdateState(this); }
+        }
+        public bool isActiveAndEnabled => enabledState;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public bool useGUILayout { get; set; } = true;
+        public static void print(object message) => Debug.Log(message);
+
+        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
+        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            var m = Engine.FindMethod(GetType(), methodName);
+            if (m == null) { Debug.LogError($"Coroutine '{methodName}' couldn't be started!"); return null; }
+            var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
+            return Engine.StartCoroutine(this, e, methodName);
+        }
+        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.root == routine);
+        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
+        public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.methodName == methodName);
+        public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
+
+        public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
+        public void CancelInvoke() => Engine.CancelInvoke(this, null);
+        public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
+        public bool IsInvoking() => Engine.IsInvoking(this, null);
+        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Engine.InitSerializedFields(so);
+            so.name = "";
+            Engine.Send(so, "Awake", null, false);
+            Engine.Send(so, "OnEnable", null, false);
+            return so;
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        public TextAsset() { }
+        public TextAsset(string text) { this.text = text; }
+        public string text { get; } = "";
+        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
+    }
+
+    // ---- inspector and scripting attributes (no behaviour beyond marking fields for serialization) ----
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeReference : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    public class PropertyAttribute : Attribute { }
+    public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+    public sealed class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+    public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+    public sealed class MinAttribute : PropertyAttribute { public readonly float min; public MinAttribute(float min) { this.min = min; } }
+    public sealed class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() { height = 8; } public SpaceAttribute(float height) { this.height = height; } }
+    public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+    public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+    public sealed class ContextMenuItemAttribute : PropertyAttribute { public ContextMenuItemAttribute(string name, string function) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0, m_Type1, m_Type2;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
+    }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class SelectionBase : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class DefaultExecutionOrder : Attribute { public int order; public DefaultExecutionOrder(int order) { this.order = order; } }
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } public ContextMenu(string itemName, bool isValidateFunction) { } }
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { public RuntimeInitializeOnLoadMethodAttribute() { } public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { } }
+    public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
+}
+
+namespace UnityEngine.Serialization
+{
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class FormerlySerializedAsAttribute : Attribute
+    {
+        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
+        public string oldName { get; }
+    }
+}
