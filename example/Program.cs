@@ -1,5 +1,6 @@
-// The host's part: what the Unity editor and the scenes would give the game.
+// The host's part: starts the game at scene 0 and reads typed commands from stdin (see README).
 using System;
+using System.Globalization;
 
 namespace Example
 {
@@ -7,7 +8,51 @@ namespace Example
     {
         public static int Main(string[] args)
         {
-            Console.WriteLine("The game has no scenes yet.");
+            string dataPath = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+            Host.Start(dataPath);
+            string line;
+            while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0)
+                {
+                    continue;
+                }
+                string arg = words.Length > 1 ? words[1].Trim() : "";
+                switch (words[0])
+                {
+                    case "wait":
+                        Host.Wait(arg.Length > 0 ? float.Parse(arg, CultureInfo.InvariantCulture) : 1f);
+                        break;
+                    case "press":
+                        Host.Press(arg);
+                        break;
+                    case "release":
+                        Host.Release(arg);
+                        break;
+                    case "tap":
+                        Host.Press(arg);
+                        Host.Wait(0.1f);
+                        Host.Release(arg);
+                        break;
+                    case "click":
+                        if (!Host.Click(arg))
+                        {
+                            Console.WriteLine($"> no button '{arg}' on the screen");
+                        }
+                        break;
+                    case "show":
+                        Console.WriteLine(Host.Show());
+                        break;
+                    case "quit":
+                        Host.Quit();
+                        return 0;
+                    default:
+                        Console.WriteLine("> commands: wait SECONDS | press KEY | release KEY | tap KEY | click NAME | show | quit");
+                        break;
+                }
+            }
+            Host.Quit();
             return 0;
         }
     }

@@ -205,8 +205,12 @@ namespace UnityEngine
         public float aspect => (float)pixelWidth / pixelHeight;
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 
-        public static Camera main => Engine.FindObjects(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabledState && c.CompareTag("MainCamera"));
-        public static Camera[] allCameras => Engine.FindObjects(typeof(Camera), false).Cast<Camera>().Where(c => c.enabledState).ToArray();
+        internal static readonly List<Camera> cameras = new List<Camera>();
+        internal override void EngineEnable() { if (!cameras.Contains(this)) cameras.Add(this); }
+        internal override void EngineDisable() => cameras.Remove(this);
+        /// <summary>The first enabled camera tagged "MainCamera".</summary>
+        public static Camera main => cameras.FirstOrDefault(c => c.enabledState && !c.m_Destroyed && c.CompareTag("MainCamera"));
+        public static Camera[] allCameras => cameras.Where(c => c.enabledState && !c.m_Destroyed).ToArray();
         public static int allCamerasCount => allCameras.Length;
 
         float HalfH => orthographicSize;

@@ -21,7 +21,7 @@ namespace UnityEngine
         public static event Action QuitRequestedEvent;
         public static readonly List<string> OpenedUrls = new List<string>();
 
-        /// <summary>Runs one frame of dt seconds (unscaled).</summary>
+        /// <summary>Runs one frame of dt seconds (unscaled; Time.deltaTime = dt * timeScale, not clamped).</summary>
         public static void Step(float dt) => Engine.Step(dt);
         /// <summary>Runs frames of frameDt until the given unscaled time has passed.</summary>
         public static void Run(float seconds, float frameDt = 1f / 60f)
@@ -159,12 +159,17 @@ namespace UnityEngine
 
         internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
         {
-            foreach (var g in LiveObjects().ToArray())
+            bool wantGo = type.IsAssignableFrom(typeof(GameObject));
+            for (int i = 0; i < objects.Count; i++)
             {
-                if (!includeInactive && !g.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(g)) yield return g;
-                foreach (var c in g.components)
+                var g = objects[i];
+                if (g.m_Destroyed || (includeInactive ? g.IsAsset : !g.activeInHierarchy)) continue;
+                if (wantGo) yield return g;
+                for (int k = 0; k < g.components.Count; k++)
+                {
+                    var c = g.components[k];
                     if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
+                }
             }
         }
 
@@ -314,7 +319,7 @@ namespace UnityEngine
             if (dt < 0) dt = 0;
             Time.udt = dt;
             Time.ut += dt;
-            Time.dt = Math.Min(dt, Time.maximumDeltaTime) * Time.timeScale;
+            Time.dt = dt * Time.timeScale;
             Time.t += Time.dt;
             Time.frameCount++;
             Input.BeginFrame();
@@ -544,6 +549,9 @@ namespace UnityEngine
             SceneManager.Reset();
             PlayerPrefs.Unload();
             Physics2D.Reset();
+            Camera.cameras.Clear();
+            Camera.renderers.Clear();
+            EngineHost.OpenedUrls.Clear();
             EngineHost.QuitRequested = false;
         }
 
