@@ -89,7 +89,8 @@ namespace Firebase.Analytics
 
         public static void LogEvent(string name, params Parameter[] parameters)
         {
-            var values = parameters.ToDictionary(p => p.Name, p => p.Value);
+            var values = new Dictionary<string, object>();
+            foreach (var p in parameters) values[p.Name] = p.Value;
             Events.Add((name, values));
             Debug.Log("FirebaseAnalytics: " + name + string.Concat(values.Select(v => $" {v.Key}={v.Value}")));
         }

@@ -172,12 +172,9 @@ namespace UnityEngine.SceneManagement
         /// <summary>Called at the start of each frame: runs queued loads, moves async loads on.</summary>
         internal static void ProcessLoads()
         {
-            while (syncLoads.Count > 0)
-            {
-                var r = syncLoads[0];
-                syncLoads.RemoveAt(0);
-                DoLoad(r.index, r.mode);
-            }
+            var queued = syncLoads.ToArray();
+            syncLoads.Clear();
+            foreach (var r in queued) DoLoad(r.index, r.mode);
             if (asyncLoads.Count == 0) return;
             var a = asyncLoads[0];
             a.op.progress = Math.Min(0.9f, a.op.progress + 0.3f);

@@ -163,7 +163,7 @@ namespace MelteVan {
 
         public void OnPurchaseFailed (Product product, PurchaseFailureReason failureReason)
         {
-            string productID = product.definition.storeSpecificId;
+            string productID = product.definition.id;
 
             if (callbacks.ContainsKey(productID))
                 callbacks.Remove(productID);

@@ -20,6 +20,7 @@ namespace MelteVan
         private Item_Master itemMaster;
         private float cooldownLeft;
         private float cooldownDuration;
+        private int shownAmount = -1;
 
         #region MonoBehaviour
 
@@ -31,6 +32,17 @@ namespace MelteVan
             if (slotButton != null)
             {
                 slotButton.onClick.AddListener(OnSlotClicked);
+            }
+        }
+
+        /// <summary>
+        /// The prepare window changes amount directly (remove button): keep the count shown.
+        /// </summary>
+        private void LateUpdate()
+        {
+            if (shownAmount != amount)
+            {
+                UpdateSlotState();
             }
         }
 
@@ -79,6 +91,7 @@ namespace MelteVan
 
         public void UpdateSlotState()
         {
+            shownAmount = amount;
             if (slotRefs.countText != null)
             {
                 slotRefs.countText.text = item != null ? amount.ToString() : string.Empty;
