@@ -281,7 +281,7 @@ namespace UnityEngine
                     return existing;
                 case JsonValueKind.Object:
                     if (typeof(Object).IsAssignableFrom(t) || t == typeof(string) || t.IsPrimitive) return existing;
-                    var inst = existing ?? Activator.CreateInstance(t, true);
+                    var inst = existing ?? Engine.CreateRaw(t);
                     ReadObject(p, inst);
                     return inst;
             }

@@ -573,7 +573,7 @@ namespace UnityEngine
             return t.IsValueType || t.IsSerializable;
         }
 
-        static object CreateRaw(Type t) =>
+        internal static object CreateRaw(Type t) =>
             t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
 

@@ -76,17 +76,13 @@ namespace MelteVan
         }
 
         /// <summary>
-        /// The localized name of the current episode (I2 term "Episodes/Episode{index}").
+        /// The localized name of the current episode (term "Episodes/Tutorial" or "Episodes/Episode_{index}").
         /// </summary>
         public static string GetEpisodeName()
         {
-            string term = "Episodes/Episode" + currentEpisodeIndex;
+            string term = currentEpisodeIndex == 0 ? "Episodes/Tutorial" : "Episodes/Episode_" + currentEpisodeIndex;
             string name = I2.Loc.LocalizationManager.GetTranslation(term);
-            if (string.IsNullOrEmpty(name) || name == term)
-            {
-                return currentEpisodeIndex == 0 ? "Tutorial" : "Episode " + currentEpisodeIndex;
-            }
-            return name;
+            return string.IsNullOrEmpty(name) ? term : name;
         }
 
         private static int GetLevelValue(System.Collections.Generic.List<int> values, int episodeIndex, int levelIndex)
