@@ -359,7 +359,13 @@ namespace MelteVan {
 
 		private System.Type GetScriptBySlug()
 		{
-            if (slug.Contains("heal"))
+            if (slug.Contains("health_scroll"))
+                return typeof(Item_HealthScroll);
+            else if (slug.Contains("speed_scroll"))
+                return typeof(Item_SpeedScroll);
+            else if (slug.Contains("luck_scroll"))
+                return typeof(Item_LuckScroll);
+            else if (slug.Contains("heal"))
                 return typeof(Item_HealPotion);
             else if (slug.Contains("speed"))
                 return typeof(Item_SpeedPotion);

@@ -54,7 +54,7 @@ namespace MelteVan
                     {
                         itemFeatures.Add(ItemFeatureTypes.AttackStrength, 0f);
                     }
-                    itemFeatures[ItemFeatureTypes.AttackStrength] = item.attack;
+                    itemFeatures[ItemFeatureTypes.AttackStrength] += item.attack;
                 }
                 if(item.health > 0)
                 {
@@ -62,7 +62,7 @@ namespace MelteVan
                     {
                         itemFeatures.Add(ItemFeatureTypes.AdditionalHealth, 0f);
                     }
-                    itemFeatures[ItemFeatureTypes.AdditionalHealth] = item.health;
+                    itemFeatures[ItemFeatureTypes.AdditionalHealth] += item.health;
                 }
                 if(item.featureType != ItemFeatureTypes.None)
                 {
@@ -70,7 +70,7 @@ namespace MelteVan
                     {
                         itemFeatures.Add(item.featureType, 0f);
                     }
-                    itemFeatures[item.featureType] = item.value;
+                    itemFeatures[item.featureType] += item.value;
                 }
                 if(item.featureType2 != ItemFeatureTypes.None)
                 {
@@ -78,7 +78,7 @@ namespace MelteVan
                     {
                         itemFeatures.Add(item.featureType2, 0f);
                     }
-                    itemFeatures[item.featureType2] = item.value2;
+                    itemFeatures[item.featureType2] += item.value2;
                 }
             }
 

@@ -138,7 +138,7 @@ namespace MelteVan
 
         private void TryRemoveSlot(int slotIndex)
         {
-            if (slotIndex <= minSlotCount)
+            if (slotIndex < CharacterSlotCount + minSlotCount)
             {
                 return;
             }

@@ -94,7 +94,7 @@ namespace MelteVan
             var item = PrefabContainer.Instance.GetPrefab(PrefabNames.InteractableProgress).Spawn();
             item.transform.position = Player_Master.Instance.transform.position + progressOffset;
             item.transform.localScale = Vector3.one;
-            transform.parent = transform;
+            item.transform.parent = transform;
             progressCircleRefs = item.GetComponent<ProgressCircleRefs>();
             progressCircleRefs.ProgressCircle.fillAmount = 0;
             progressCircleRefs.ProgressCircle.color = progressCircleRefs.originColor;
