@@ -18,17 +18,38 @@ namespace Example
 
         public static bool QuitRequested => EngineHost.QuitRequested;
 
+        /// <summary>LoadFirstScene.logoDuration (wall clock) when RealTime is set; 0 otherwise, as the loop then outruns the clock.</summary>
+        public static float LogoDuration { get; set; } = 3f;
+
+        /// <summary>When set (the program), Wait keeps the game's time from running ahead of the wall clock.</summary>
+        public static bool RealTime { get; set; }
+
+        static readonly System.Diagnostics.Stopwatch clock = new System.Diagnostics.Stopwatch();
+
         /// <summary>Starts the game at scene 0 with its save data in dataPath (a temp folder when null).</summary>
         public static void Start(string dataPath = null)
         {
             EngineHost.Reset();
             EngineHost.PersistentDataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "melte-van");
             Directory.CreateDirectory(EngineHost.PersistentDataPath);
+            Persistent.ResetSession();
             Scenes.Register();
+            clock.Restart();
             EngineHost.LoadSceneNow(0);
         }
 
-        public static void Wait(float seconds) => EngineHost.Run(seconds, FrameTime);
+        public static void Wait(float seconds)
+        {
+            for (float t = 0; t < seconds - 1e-5f; t += FrameTime)
+            {
+                EngineHost.Step(Math.Min(FrameTime, seconds - t));
+                double ahead = Time.unscaledTime - clock.Elapsed.TotalSeconds;
+                if (RealTime && ahead > 0)
+                {
+                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+                }
+            }
+        }
 
         /// <summary>Steps until the condition holds or the time runs out; says whether it holds.</summary>
         public static bool WaitUntil(Func<bool> condition, float maxSeconds = 30f)

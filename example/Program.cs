@@ -9,6 +9,7 @@ namespace Example
         public static int Main(string[] args)
         {
             string dataPath = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+            Host.RealTime = true;
             Host.Start(dataPath);
             string line;
             while (!Host.QuitRequested && (line = Console.ReadLine()) != null)

@@ -1,5 +1,13 @@
-// The host's part: the Tavern scene's objects and their inspector values.
+// The host's part: the Tavern scene's objects and their inspector values (the menu between runs: resource bar,
+// menu buttons, shop, inventory, alchemy, daily quests, daily reward and wheel, settings, the episode choice).
+using System.Linq;
+using DoozyUI;
+using MelteVan;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
+using static Example.Builder;
+using static Example.Common;
 
 namespace Example
 {
@@ -7,6 +15,267 @@ namespace Example
     {
         static void Tavern()
         {
+            var kit = SceneKit.Begin("Tavern");
+            TavernArt(kit);
+            ResourceBar(kit);
+            var panel = ButtonsPanel(kit);
+
+            var shop = ShopWindow(kit);
+            Opens(panel.shopButton.shopButton, shop.shopWindow, addToHistory: false);
+            ResourceShopWindow(kit);
+            var inventory = InventoryWindow(kit);
+            Opens(panel.inventoryButton.inventoryButton, inventory.inventoryWindow);
+            var alchemy = AlchemyWindow(kit);
+            Opens(panel.alchemyButton.alchemyButton, alchemy.alchemyWindow);
+            var quests = QuestsWindow(kit);
+            panel.questButton.OnClick.AddListener(() => StaticFunctions.AddNavigationHistory(quests.questsWindow));
+            var settings = SettingsWindow(kit);
+            Opens(Button("GoToSettingsMenu", panel.transform, "Settings"), settings.settingsWindow);
+            DailyRewardWindow(kit);
+            FortuneWheelWindow(kit);
+            EpisodesWindow(kit, panel);
+            Dialogs(kit);
+            ScreenOverlay(kit);
+            var tutorialGui = TutorialGui(kit);
+            LoadOverlay(kit);
+
+            // The inspector's SceneLoadedEvents of the tavern: the daily reward (then the wheel) and the rate-us dialog.
+            var gameManager = GameManager(kit,
+                () => MasterSingleton<GameManager_Master>.Instance.CallEventShowDailyReward(),
+                () => MasterSingleton<GameManager_Master>.Instance.CallEventRateUs());
+            var dailyQuests = gameManager.AddComponent<GameManager_DailyQuests>();
+            Inspector.Set(dailyQuests, "questPrefab", QuestPrefab());
+            Inspector.Set(dailyQuests, "questParentTransform", gameManager.transform);
+            gameManager.AddComponent<GameManager_DailyReward>();
+            var wheel = gameManager.AddComponent<GameManager_FortuneWheel>();
+            Inspector.Set(wheel, "wheelSound", Clip("Wheel"));
+            wheel.availableRewards = WheelRewards();
+            wheel.animationCurves.Add(new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+            var warnings = gameManager.AddComponent<GameManager_ButtonWarningIcons>();
+            Inspector.Set(warnings, "shopNotificationsTerms", new[] { "Unsorted/NewItemsInShop" });
+            Inspector.Set(warnings, "alchemyNotificationsTerms", new[] { "Unsorted/CanCraftPotion" });
+            gameManager.AddComponent<GameManager_GameQuit>();
+            gameManager.AddComponent<GameManager_ResetProgress>();
+
+            // Masters after the objects that use them, the shop before the inventory: a scene's objects go in this order.
+            Services(kit);
+            Shop(kit, withShopWindow: true);
+            Inventory(kit);
+            Alchemy(kit);
+            AlchemyTutorial(tutorialGui, panel, alchemy);
+            Prefabs(kit);
+            kit.End();
         }
+
+        #region Tavern screen
+
+        static void TavernArt(SceneKit kit)
+        {
+            var tavern = Obj("Tavern");
+            var animations = tavern.AddComponent<TavernAnimations>();
+            Inspector.Set(animations, "animationInterval", 6f);
+            Inspector.Set(animations, "intervalSpread", 2f);
+            Add<Animator>("Barman", tavern.transform);
+            Add<Animator>("Cat", tavern.transform);
+            var lights = Obj("Lights", tavern.transform, typeof(TavernLight));
+            Add<Light>("Fireplace", lights.transform).intensity = 3f;
+            Add<Light>("Candle", lights.transform).intensity = 2f;
+
+            var title = Text("Title", kit.Canvas, "Melte Van");
+            var caption = Button("Caption", kit.Canvas);
+            Inspector.Set(caption.gameObject.AddComponent<TavernCaption>(), "targetObjects", new[] { title.gameObject });
+        }
+
+        /// <summary>Courage (lives) with its timer, gold and crystals, and the buttons that buy them.</summary>
+        static void ResourceBar(SceneKit kit)
+        {
+            var bar = kit.Refs<ResourceBarRefs>("ResourceBar");
+            Button("BuyCourage", bar.transform, "+");
+
+            var gold = Rect("Gold", bar.transform).gameObject.AddComponent<GoldCell>();
+            Inspector.Set(gold, "amountText", Text("GoldText", gold.transform, "0"));
+            Inspector.Set(gold, "goldParticle", Obj("GoldParticle", gold.transform, typeof(ParticleSystemRenderer), typeof(ParticleSystem)).GetComponent<ParticleSystem>());
+            Button("BuyGold", gold.transform, "+");
+
+            var crystals = Rect("Crystals", bar.transform).gameObject.AddComponent<CrystalsCell>();
+            Inspector.Set(crystals, "amountText", Text("CrystalsText", crystals.transform, "0"));
+            Inspector.Set(crystals, "CrystalsParticle", Obj("CrystalsParticle", crystals.transform, typeof(ParticleSystemRenderer), typeof(ParticleSystem)).GetComponent<ParticleSystem>());
+            Button("BuyCrystals", crystals.transform, "+");
+        }
+
+        /// <summary>The menu buttons; the shop and alchemy buttons carry a warning icon (a Notification object holding its text).</summary>
+        static ButtonsPanelRefs ButtonsPanel(SceneKit kit)
+        {
+            var panel = kit.Register(Add<ButtonsPanelRefs>("ButtonsPanel", kit.Canvas));
+            var shop = Button("GoToShopMenu", panel.transform, "Shop");
+            panel.shopButton = shop.gameObject.AddComponent<ShopButtonRefs>();
+            panel.shopButton.shopButton = shop;
+            panel.shopButton.notificationText = Text("NotificationText", Obj("Notification", shop.transform).transform);
+            var inventory = Button("GoToInventoryMenu", panel.transform, "Inventory");
+            panel.inventoryButton = inventory.gameObject.AddComponent<InventoryButtonRefs>();
+            panel.inventoryButton.inventoryButton = inventory;
+            var alchemy = Button("GoToAlchemyMenu", panel.transform, "Alchemy");
+            panel.alchemyButton = alchemy.gameObject.AddComponent<AlchemyButtonRefs>();
+            panel.alchemyButton.alchemyButton = alchemy;
+            panel.alchemyButton.notificationText = Text("NotificationText", Obj("Notification", alchemy.transform).transform);
+            panel.questButton = Button("GoToQuestsMenu", panel.transform, "Quests");
+            // Until the episode choice (J19) is joined, "Play" is the scene change the scripts already have.
+            Button("GoToLevelSelect", panel.transform, "Play");
+            return panel;
+        }
+
+        #endregion
+
+        #region Windows
+
+        static ShopWindowRefs ShopWindow(SceneKit kit)
+        {
+            var window = kit.Window<ShopWindowRefs>("ShopWindow");
+            window.shopWindow = window.GetComponent<UIElement>();
+            window.shopCategoriesGrid = Rect("Categories", window.transform, typeof(GridLayoutGroup)).GetComponent<GridLayoutGroup>();
+            var scroll = Rect("Category Content", window.transform, typeof(ScrollRect));
+            window.categoryContentScroll = scroll.GetComponent<ScrollRect>();
+            window.shopContentGridTransform = Rect("Content", scroll, typeof(HorizontalLayoutGroup));
+            window.shopContentGrid = window.shopContentGridTransform.GetComponent<HorizontalLayoutGroup>();
+            window.categoryContentScroll.content = window.shopContentGridTransform;
+            window.buttonScrollLeft = Button("ShopScrollLeft", window.transform, "<");
+            window.buttonScrollRight = Button("ShopScrollRight", window.transform, ">");
+            BackButton(window.transform);
+            return window;
+        }
+
+        static AlchemyWindowRefs AlchemyWindow(SceneKit kit)
+        {
+            var window = kit.Window<AlchemyWindowRefs>("AlchemyWindow");
+            window.alchemyWindow = window.GetComponent<UIElement>();
+            window.craftedPotion = AlchemySlot("Potion", window.transform);
+            window.herbSlot1 = AlchemySlot("Herb 1", window.transform);
+            window.herbSlot2 = AlchemySlot("Herb 2", window.transform);
+            window.herbSlot3 = AlchemySlot("Herb 3", window.transform);
+            window.herbSlot4 = AlchemySlot("Herb 4", window.transform);
+            (_, window.craftButton, window.craftButtonTop, window.craftButtonText) = DialogButton("Craft", window.transform);
+            var scroll = Rect("Recipes", window.transform, typeof(ScrollRect));
+            window.recieptsContentScroll = scroll.GetComponent<ScrollRect>();
+            window.allRecieptsContentTransform = Rect("Content", scroll, typeof(HorizontalLayoutGroup));
+            window.allRecieptsContent = window.allRecieptsContentTransform.GetComponent<HorizontalLayoutGroup>();
+            window.recieptsContentScroll.content = window.allRecieptsContentTransform;
+            window.buttonScrollLeft = Button("RecipesScrollLeft", window.transform, "<");
+            window.buttonScrollRight = Button("RecipesScrollRight", window.transform, ">");
+            BackButton(window.transform);
+            return window;
+        }
+
+        /// <summary>An alchemy slot: the item (Item_Master, Item_Data, Item_Input) holds the images; the amount sits in its own panel.</summary>
+        static AlchemySlot AlchemySlot(string name, Transform parent)
+        {
+            var slot = Rect(name, parent).gameObject.AddComponent<AlchemySlot>();
+            var item = Rect("Item", slot.transform, typeof(CanvasGroup), typeof(Item_Master), typeof(Item_Data), typeof(Item_Input));
+            slot.backImage = Rect("Back", item, typeof(Image)).GetComponent<Image>();
+            slot.middleImage = Rect("Middle", item, typeof(Image)).GetComponent<Image>();
+            slot.topImage = Rect("Top", item, typeof(Image)).GetComponent<Image>();
+            slot.amountText = Text("Amount", Rect("Amount Panel", slot.transform));
+            return slot;
+        }
+
+        static QuestsWindowRefs QuestsWindow(SceneKit kit)
+        {
+            var window = kit.Window<QuestsWindowRefs>("QuestsWindow");
+            window.questsWindow = window.GetComponent<UIElement>();
+            window.quests = Enumerable.Range(1, 5).Select(i => Deep(Add<QuestRefs>("Quest " + i, window.transform))).ToArray();
+            BackButton(window.transform);
+            return window;
+        }
+
+        /// <summary>A daily quest (GameManager_DailyQuests spawns five): the quest kinds of the tavern stay disabled until
+        /// Quest_Config enables the one the quest names; the run quests (gold, miles, ...) count in the level scenes.</summary>
+        static Quest_Master QuestPrefab()
+        {
+            var go = Prefab("Quest", typeof(Quest_Master), typeof(Quest_Config), typeof(Quest_UpdateUI), typeof(Quest_CraftPotions));
+            go.GetComponent<Quest_CraftPotions>().enabled = false;
+            var ui = go.GetComponent<Quest_UpdateUI>();
+            ui.checkMarkCompleted = BlankSprite("CheckMarkCompleted");
+            ui.checkMarkFailed = BlankSprite("CheckMarkFailed");
+            return go.GetComponent<Quest_Master>();
+        }
+
+        static void DailyRewardWindow(SceneKit kit)
+        {
+            var window = kit.Window<DailyRewardWindowRefs>("DailyRewardWindow");
+            window.dailyRewardWindow = window.GetComponent<UIElement>();
+            var today = Rect("Today", window.transform);
+            window.todayGoldText = Text("TodayGold", today);
+            window.todayCrystalText = Text("TodayCrystals", today);
+            var tomorrow = Rect("Tomorrow", Rect("Tomorrow Row", Rect("Tomorrow Panel", window.transform)));
+            window.tomorrowGoldText = Text("TomorrowGold", tomorrow);
+            window.tomorrowCrystalText = Text("TomorrowCrystals", tomorrow);
+            window.daysLeftText = Text("DaysLeft", window.transform);
+            window.closeButton = Button("ClaimDailyReward", window.transform, "Claim");
+        }
+
+        /// <summary>The wheel: eight slots, each an image with an item (Item_Master, Item_Data) as its first child.</summary>
+        static void FortuneWheelWindow(SceneKit kit)
+        {
+            var window = kit.Window<FortuneWheelWindowRefs>("FortuneWheelWindow");
+            window.wheelImage = Rect("Wheel", window.transform, typeof(Image)).GetComponent<Image>();
+            window.slotsParent = Rect("Slots", window.wheelImage.transform);
+            for (int i = 0; i < 8; i++)
+            {
+                var slot = Rect("Slot " + i, window.slotsParent, typeof(Image));
+                Rect("Item", slot, typeof(Item_Master), typeof(Item_Data));
+            }
+            window.spinButton = Button("Spin", window.transform, "Spin");
+        }
+
+        static System.Collections.Generic.List<Reward> WheelRewards() => new System.Collections.Generic.List<Reward>
+        {
+            new Reward { rewardType = RewardTypes.Gold, amount = 50 },
+            new Reward { rewardType = RewardTypes.Crystals, amount = 1 },
+            new Reward { rewardType = RewardTypes.Gold, amount = 100 },
+            new Reward { rewardType = RewardTypes.Courage, amount = 1 },
+            new Reward { rewardType = RewardTypes.Gold, amount = 200 },
+            new Reward { rewardType = RewardTypes.Crystals, amount = 2 },
+            new Reward { rewardType = RewardTypes.Items, amount = 1, randomItemType = ItemTypes.Potion, randomItemLevel = 1 },
+            new Reward { rewardType = RewardTypes.Gold, amount = 500 },
+        };
+
+        /// <summary>The episode choice (J19). Its episode buttons (EpisodeButtonRefs) and level buttons go into "Episodes";
+        /// the button that shows the panel goes into the buttons panel.</summary>
+        static EpisodesWindowRefs EpisodesWindow(SceneKit kit, ButtonsPanelRefs panel)
+        {
+            var window = kit.Window<EpisodesWindowRefs>("EpisodesPanel");
+            window.episodesPanel = window.GetComponent<UIElement>();
+            window.episodesPanelCanvasGroup = window.GetComponent<CanvasGroup>();
+            window.titleText = Text("Title", window.transform, "Episodes");
+            Rect("Episodes", window.transform);
+            BackButton(window.transform);
+            return window;
+        }
+
+        #endregion
+
+        #region Tutorial
+
+        static TutorialGUIRefs TutorialGui(SceneKit kit)
+        {
+            var gui = kit.Refs<TutorialGUIRefs>("TutorialsGUI");
+            gui._tutorialGestureImages = Add<Animator>("Gesture", gui.transform);
+            gui._tutorialGestureImages.gameObject.SetActive(false);
+            gui._tutorialTextPanel = Rect("Text Panel", gui.transform);
+            gui._tutorialTextPanel.gameObject.SetActive(false);
+            gui._tutorialText = Text("TutorialText", gui._tutorialTextPanel);
+            return gui;
+        }
+
+        /// <summary>The alchemy tutorial (Tutorial_Name "Alchemy"): points at the alchemy button, then at the craft button.</summary>
+        static void AlchemyTutorial(TutorialGUIRefs gui, ButtonsPanelRefs panel, AlchemyWindowRefs alchemy)
+        {
+            var go = Obj("Alchemy Tutorial", gui.transform, typeof(Tutorial_Name), typeof(Tutorial_Master));
+            go.GetComponent<Tutorial_Name>().tutorialName = "Alchemy";
+            var master = go.GetComponent<Tutorial_Master>();
+            master.steps.Add(new Tutorial_Master.TutorialStep { target = panel.alchemyButton.transform, textTerm = "Tutorial/AlchemyButton" });
+            master.steps.Add(new Tutorial_Master.TutorialStep { target = alchemy.craftButton.transform, textTerm = "Tutorial/Craft" });
+        }
+
+        #endregion
     }
 }

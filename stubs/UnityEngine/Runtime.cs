@@ -151,6 +151,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static int deferDepth;
         static float fixedAccumulator;
+        static readonly HashSet<(GameObject, Type)> adding = new HashSet<(GameObject, Type)>();
 
         class InvokeEntry { public MonoBehaviour mb; public string name; public float time, rate; public bool dead; }
 
@@ -207,9 +208,14 @@ namespace UnityEngine
                 Debug.LogWarning($"Can't add component '{type.Name}' to {g.name} because such a component is already added.");
                 return null;
             }
-            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && !req.IsAbstract && g.GetComponent(req) == null) AddComponent(g, req);
+            adding.Add((g, type)); // components that require each other (A needs B, B needs A) are added once
+            try
+            {
+                foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+                    foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                        if (req != null && !req.IsAbstract && g.GetComponent(req) == null && !adding.Contains((g, req))) AddComponent(g, req);
+            }
+            finally { adding.Remove((g, type)); }
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = g;
             g.components.Add(c);

@@ -58,7 +58,7 @@ namespace MelteVan
             rectTransform.anchorMin = new Vector2(1f, 0f);
             rectTransform.pivot = new Vector2(1f, 0f);
             rectTransform.anchoredPosition = new Vector2(-5f, 5f);
-            cloudImage = cloudGameObject.GetComponentInChildren<Image>();
+            cloudImage = cloudGameObject.GetComponentInChildren<Image>(true);
         }
 
         private void ShowCloudImage()

@@ -20,6 +20,7 @@ namespace MelteVan {
             
             MasterSingleton<GameManager_Master>.Instance.EventRemoveAdsClicked += RemoveAds;
             MasterSingleton<GameManager_Master>.Instance.RestorePurchases += RestorePurchases;
+            MasterSingleton<GameManager_Master>.Instance.EventRemoveAds += KeepAdsRemoved;
         }
 
         private void OnDisable() {
@@ -28,6 +29,7 @@ namespace MelteVan {
             }
             MasterSingleton<GameManager_Master>.Instance.EventRemoveAdsClicked -= RemoveAds;
             MasterSingleton<GameManager_Master>.Instance.RestorePurchases -= RestorePurchases;
+            MasterSingleton<GameManager_Master>.Instance.EventRemoveAds -= KeepAdsRemoved;
         }
 
         private void Start() {
@@ -85,6 +87,11 @@ namespace MelteVan {
            
             MasterSingleton<GameManager_Master>.Instance.CallEventShowConfirmationDialog(dialogSettings);
             DisableButton(settingsWindow.removeAdsButton);
+        }
+
+        private void KeepAdsRemoved() {
+            GameState.saveData.adsRemoved = true;
+            Singleton<SocialManager_Master>.Instance.CallEventSaveData();
         }
 
         private void RestorePurchases() {

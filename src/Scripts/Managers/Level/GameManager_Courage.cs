@@ -60,6 +60,9 @@ namespace MelteVan
             MasterSingleton<GameManager_Master>.Instance.EventIncreaseCourage += IncreaseCourage;
             MasterSingleton<GameManager_Master>.Instance.EventDecreaseCourage += DecreaseCourage;
             MasterSingleton<GameManager_Master>.Instance.EventBuyCouragePotion += BuyCouragePotion;
+            MasterSingleton<GameManager_Master>.Instance.EventShowEpisodes += ShowEpisodes;
+            MasterSingleton<GameManager_Master>.Instance.EventSelectEpisode += GameState.SetCurrentEpisode;
+            MasterSingleton<GameManager_Master>.Instance.EventPlayGame += PlayGame;
 
             if (MasterSingleton<LevelManager_Master>.Instance != null)
             {
@@ -81,6 +84,9 @@ namespace MelteVan
             MasterSingleton<GameManager_Master>.Instance.EventIncreaseCourage -= IncreaseCourage;
             MasterSingleton<GameManager_Master>.Instance.EventDecreaseCourage -= DecreaseCourage;
             MasterSingleton<GameManager_Master>.Instance.EventBuyCouragePotion -= BuyCouragePotion;
+            MasterSingleton<GameManager_Master>.Instance.EventShowEpisodes -= ShowEpisodes;
+            MasterSingleton<GameManager_Master>.Instance.EventSelectEpisode -= GameState.SetCurrentEpisode;
+            MasterSingleton<GameManager_Master>.Instance.EventPlayGame -= PlayGame;
         }
 
         private void SetInitialReferences()
@@ -187,6 +193,7 @@ namespace MelteVan
 
             PlayerPrefsHelper.Save(GamePrefs.CourageCount, (object) courageCount);
             UpdateCourageUI(false);
+            SendLocalNotification();
         }
 
         private void BuyCouragePotion()
@@ -210,6 +217,21 @@ namespace MelteVan
             };
 
             MasterSingleton<GameManager_Master>.Instance.CallEventShowConfirmationDialog(dialogSettings);
+        }
+
+        private void ShowEpisodes()
+        {
+            var episodesPanel = SceneReferences.GetReference<EpisodesWindowRefs>().episodesPanel;
+            StaticFunctions.AddNavigationHistory(episodesPanel);
+            DoozyUI.UIManager.ShowUiElement(episodesPanel.elementName, episodesPanel.elementCategory);
+        }
+
+        private void PlayGame()
+        {
+            if (courageCount > 0)
+                MasterSingleton<GameManager_Master>.Instance.CallEventLoadScene(StaticFunctions.GetSceneIndexByName("Episode" + GameState.currentEpisodeIndex));
+            else
+                BuyCouragePotion();
         }
 
         private void ShowCourageInfo()

@@ -108,6 +108,7 @@ namespace MelteVan
         private void ClearPlayerPrefs()
         {
             PlayerPrefsHelper.Save(questPref, 0);
+            LoadQuestState();
         }
 
         /// <summary>
@@ -131,6 +132,8 @@ namespace MelteVan
             questCompleted = true;
             Debug.Log("QuestCompleted");
             MasterSingleton<Inventory_Master>.Instance.CallEventIncreaseCrystals(reward);
+            GameState.saveData.dailyQuests.FindAll(q => q.questIndex == questID).ForEach(q => q.isCompleted = true);
+            questMaster.CallEventQuestCompleted();
         }
     }
 }

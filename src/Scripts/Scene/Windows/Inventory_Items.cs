@@ -35,11 +35,18 @@ namespace MelteVan
             Singleton<SocialManager_Master>.Instance.EventDataLoaded += InitializeInventory;
 
             SceneManager.sceneLoaded += InitializeInventoryAfterLoadScene;
+
+            MasterSingleton<GameManager_Master>.Instance.EventShowWelcomeReward += ShowWelcomeReward;
         }
 
         private void OnDisable()
         {
             SceneManager.sceneLoaded -= InitializeInventoryAfterLoadScene;
+
+            if (MasterSingleton<GameManager_Master>.Instance != null)
+            {
+                MasterSingleton<GameManager_Master>.Instance.EventShowWelcomeReward -= ShowWelcomeReward;
+            }
 
             if (Singleton<SocialManager_Master>.Instance != null)
             {
@@ -80,6 +87,12 @@ namespace MelteVan
             MasterSingleton<Inventory_Master>.Instance.CallEventInventoryInitialized();
             MasterSingleton<Inventory_Master>.Instance.CallEventInventoryItemChanged();
 
+            AddStartItemsToInventory();
+        }
+
+        private void ShowWelcomeReward()
+        {
+            ClearInventory();
             AddStartItemsToInventory();
         }
 

@@ -49,7 +49,7 @@ namespace MelteVan {
 
         public static IStoreController m_StoreController;
         private static IExtensionProvider m_StoreExtensionProvider;
-        private Dictionary<string, Action> callbacks;
+        private static Dictionary<string, Action> callbacks;
 
         void Start ()
         {
