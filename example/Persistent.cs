@@ -41,6 +41,9 @@ namespace Example
             Obj("Image", cloud.transform, typeof(RectTransform), typeof(Image));
             EngineHost.MakePrefab(cloud);
             Inspector.Set(social.GetComponent<SocialManager_StorageUI>(), "cloudImagePrefab", cloud);
+
+            // the cross-promo plugin's prefab (it keeps itself across scenes)
+            CrossPromo.Create();
         }
 
         /// <summary>What a new process starts with: the project's statics back to their initial values.</summary>

@@ -29,7 +29,7 @@ namespace Example
 
             var kit = SceneKit.Begin(episode == 0 ? "TL1" : "Episode" + episode);
             var prefabs = LevelPrefabs(kit);
-            var gm = LevelGameManager(kit);
+            var gm = LevelGameManager(kit, prefabs);
             LevelManager(kit, prefabs);
             LevelUI(kit);
 
@@ -189,7 +189,7 @@ namespace Example
 
         // ---------------------------------------------------------------- managers
 
-        static GameObject LevelGameManager(SceneKit kit)
+        static GameObject LevelGameManager(SceneKit kit, LevelPrefabSet prefabs)
         {
             var gm = Common.GameManager(kit);
             foreach (var type in new[]
@@ -201,6 +201,7 @@ namespace Example
             {
                 gm.AddComponent(type);
             }
+            Inspector.Set(gm.GetComponent<GameManager_Potions>(), "PotionBarSlotPrefab", prefabs.potionBarSlot);
             Common.Services(kit);
             Common.Inventory(kit);
             return gm;
@@ -268,8 +269,12 @@ namespace Example
             torch.torch = Obj("Torch", knight.transform).AddComponent<ParticleSystem>();
             Inspector.Set(knight.GetComponent<Player_Die>(), "dieParticle", Obj("DieParticle", knight.transform).AddComponent<ParticleSystem>());
             Inspector.Set(knight.GetComponent<Player_Resurrect>(), "ressurectionEffectPrefab", Obj("ResurrectionEffect", knight.transform));
-            Inspector.Set(knight.GetComponent<Player_Sounds>(), "stepSounds", new[] { new AudioClip() });
-            Inspector.Set(knight.GetComponent<Player_Sounds>(), "landingSounds", new[] { new AudioClip() });
+            Inspector.Set(knight.GetComponent<Player_Sounds>(), "stepSounds", new[] { Common.Clip("Step1"), Common.Clip("Step2") });
+            Inspector.Set(knight.GetComponent<Player_Sounds>(), "landingSounds", new[] { Common.Clip("Landing") });
+            Inspector.Set(knight.GetComponent<Player_Jump>(), "sounds", new[] { Common.Clip("Jump") });
+            Inspector.Set(knight.GetComponent<Player_Die>(), "sounds", new[] { Common.Clip("Die") });
+            Inspector.Set(knight.GetComponent<Player_TakeDamage>(), "sounds", new[] { Common.Clip("Hurt") });
+            Inspector.Set(knight.GetComponent<Player_Attack>(), "sounds", new[] { Common.Clip("Attack") });
 
             var shadow = Obj("Shadow", knight.transform, typeof(SpriteRenderer)).AddComponent<PlayerShadow>();
             shadow.collisionMask = 1 << GroundLayer;
@@ -328,8 +333,8 @@ namespace Example
             }
             dragon.GetComponent<Dragon_Sleep>().sleeping = true;
             dragon.GetComponent<Dragon_FollowPath>().runawayCollisionMask = 1 << GroundLayer;
-            Inspector.Set(dragon.GetComponent<Dragon_Sounds>(), "stepSounds", new[] { new AudioClip() });
-            Inspector.Set(dragon.GetComponent<Dragon_Sounds>(), "dragonSounds", new[] { new AudioClip(), new AudioClip() });
+            Inspector.Set(dragon.GetComponent<Dragon_Sounds>(), "stepSounds", new[] { Common.Clip("DragonStep") });
+            Inspector.Set(dragon.GetComponent<Dragon_Sounds>(), "dragonSounds", new[] { Common.Clip("Roar"), Common.Clip("Fire") });
             EngineHost.SetAnimatorClips(animator, new AnimatorClipTable()
                 .AddState("Idle", 1f, true, null)
                 .AddState("Run", 0.8f, true, null, (0.4f, "CallEventPlayStepSound"))
@@ -401,8 +406,9 @@ namespace Example
             info.milesText = Common.Text("Miles", info.transform, "0 m");
             kit.Register(Common.Deep(info));
 
-            var potionBar = Common.Rect("PotionBar", canvas, typeof(CanvasGroup)).gameObject.AddComponent<PotionBarRefs>();
-            potionBar.potionBar = Common.Rect("Bar", potionBar.transform, typeof(GridLayoutGroup));
+            // GameManager_Potions lays the slots out with the GridLayoutGroup on the refs' own object
+            var potionBar = Common.Rect("PotionBar", canvas, typeof(CanvasGroup), typeof(GridLayoutGroup)).gameObject.AddComponent<PotionBarRefs>();
+            potionBar.potionBar = (RectTransform)potionBar.transform;
             potionBar.potionBarCanvasGroup = potionBar.GetComponent<CanvasGroup>();
             kit.Register(potionBar);
 

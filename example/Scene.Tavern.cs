@@ -7,7 +7,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static Example.Builder;
-using static Example.Common;
 
 namespace Example
 {
@@ -21,26 +20,26 @@ namespace Example
             var panel = ButtonsPanel(kit);
 
             var shop = ShopWindow(kit);
-            Opens(panel.shopButton.shopButton, shop.shopWindow, addToHistory: false);
-            ResourceShopWindow(kit);
-            var inventory = InventoryWindow(kit);
-            Opens(panel.inventoryButton.inventoryButton, inventory.inventoryWindow);
+            Common.Opens(panel.shopButton.shopButton, shop.shopWindow, addToHistory: false);
+            Common.ResourceShopWindow(kit);
+            var inventory = Common.InventoryWindow(kit);
+            Common.Opens(panel.inventoryButton.inventoryButton, inventory.inventoryWindow);
             var alchemy = AlchemyWindow(kit);
-            Opens(panel.alchemyButton.alchemyButton, alchemy.alchemyWindow);
+            Common.Opens(panel.alchemyButton.alchemyButton, alchemy.alchemyWindow);
             var quests = QuestsWindow(kit);
             panel.questButton.OnClick.AddListener(() => StaticFunctions.AddNavigationHistory(quests.questsWindow));
-            var settings = SettingsWindow(kit);
-            Opens(Button("GoToSettingsMenu", panel.transform, "Settings"), settings.settingsWindow);
+            var settings = Common.SettingsWindow(kit);
+            Common.Opens(Common.Button("GoToSettingsMenu", panel.transform, "Settings"), settings.settingsWindow);
             DailyRewardWindow(kit);
             FortuneWheelWindow(kit);
             EpisodesWindow(kit, panel);
-            Dialogs(kit);
-            ScreenOverlay(kit);
+            Common.Dialogs(kit);
+            Common.ScreenOverlay(kit);
             var tutorialGui = TutorialGui(kit);
-            LoadOverlay(kit);
+            Common.LoadOverlay(kit);
 
             // The inspector's SceneLoadedEvents of the tavern: the daily reward (then the wheel) and the rate-us dialog.
-            var gameManager = GameManager(kit,
+            var gameManager = Common.GameManager(kit,
                 () => MasterSingleton<GameManager_Master>.Instance.CallEventShowDailyReward(),
                 () => MasterSingleton<GameManager_Master>.Instance.CallEventRateUs());
             var dailyQuests = gameManager.AddComponent<GameManager_DailyQuests>();
@@ -48,7 +47,7 @@ namespace Example
             Inspector.Set(dailyQuests, "questParentTransform", gameManager.transform);
             gameManager.AddComponent<GameManager_DailyReward>();
             var wheel = gameManager.AddComponent<GameManager_FortuneWheel>();
-            Inspector.Set(wheel, "wheelSound", Clip("Wheel"));
+            Inspector.Set(wheel, "wheelSound", Common.Clip("Wheel"));
             wheel.availableRewards = WheelRewards();
             wheel.animationCurves.Add(new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
             var warnings = gameManager.AddComponent<GameManager_ButtonWarningIcons>();
@@ -58,12 +57,12 @@ namespace Example
             gameManager.AddComponent<GameManager_ResetProgress>();
 
             // Masters after the objects that use them, the shop before the inventory: a scene's objects go in this order.
-            Services(kit);
-            Shop(kit, withShopWindow: true);
-            Inventory(kit);
-            Alchemy(kit);
+            Common.Services(kit);
+            Common.Shop(kit, withShopWindow: true);
+            Common.Inventory(kit);
+            Common.Alchemy(kit);
             AlchemyTutorial(tutorialGui, panel, alchemy);
-            Prefabs(kit);
+            Common.Prefabs(kit);
             kit.End();
         }
 
@@ -81,8 +80,8 @@ namespace Example
             Add<Light>("Fireplace", lights.transform).intensity = 3f;
             Add<Light>("Candle", lights.transform).intensity = 2f;
 
-            var title = Text("Title", kit.Canvas, "Melte Van");
-            var caption = Button("Caption", kit.Canvas);
+            var title = Common.Text("Title", kit.Canvas, "Melte Van");
+            var caption = Common.Button("Caption", kit.Canvas);
             Inspector.Set(caption.gameObject.AddComponent<TavernCaption>(), "targetObjects", new[] { title.gameObject });
         }
 
@@ -90,37 +89,37 @@ namespace Example
         static void ResourceBar(SceneKit kit)
         {
             var bar = kit.Refs<ResourceBarRefs>("ResourceBar");
-            Button("BuyCourage", bar.transform, "+");
+            Common.Button("BuyCourage", bar.transform, "+");
 
-            var gold = Rect("Gold", bar.transform).gameObject.AddComponent<GoldCell>();
-            Inspector.Set(gold, "amountText", Text("GoldText", gold.transform, "0"));
+            var gold = Common.Rect("Gold", bar.transform).gameObject.AddComponent<GoldCell>();
+            Inspector.Set(gold, "amountText", Common.Text("GoldText", gold.transform, "0"));
             Inspector.Set(gold, "goldParticle", Obj("GoldParticle", gold.transform, typeof(ParticleSystemRenderer), typeof(ParticleSystem)).GetComponent<ParticleSystem>());
-            Button("BuyGold", gold.transform, "+");
+            Common.Button("BuyGold", gold.transform, "+");
 
-            var crystals = Rect("Crystals", bar.transform).gameObject.AddComponent<CrystalsCell>();
-            Inspector.Set(crystals, "amountText", Text("CrystalsText", crystals.transform, "0"));
+            var crystals = Common.Rect("Crystals", bar.transform).gameObject.AddComponent<CrystalsCell>();
+            Inspector.Set(crystals, "amountText", Common.Text("CrystalsText", crystals.transform, "0"));
             Inspector.Set(crystals, "CrystalsParticle", Obj("CrystalsParticle", crystals.transform, typeof(ParticleSystemRenderer), typeof(ParticleSystem)).GetComponent<ParticleSystem>());
-            Button("BuyCrystals", crystals.transform, "+");
+            Common.Button("BuyCrystals", crystals.transform, "+");
         }
 
         /// <summary>The menu buttons; the shop and alchemy buttons carry a warning icon (a Notification object holding its text).</summary>
         static ButtonsPanelRefs ButtonsPanel(SceneKit kit)
         {
             var panel = kit.Register(Add<ButtonsPanelRefs>("ButtonsPanel", kit.Canvas));
-            var shop = Button("GoToShopMenu", panel.transform, "Shop");
+            var shop = Common.Button("GoToShopMenu", panel.transform, "Shop");
             panel.shopButton = shop.gameObject.AddComponent<ShopButtonRefs>();
             panel.shopButton.shopButton = shop;
-            panel.shopButton.notificationText = Text("NotificationText", Obj("Notification", shop.transform).transform);
-            var inventory = Button("GoToInventoryMenu", panel.transform, "Inventory");
+            panel.shopButton.notificationText = Common.Text("NotificationText", Obj("Notification", shop.transform).transform);
+            var inventory = Common.Button("GoToInventoryMenu", panel.transform, "Inventory");
             panel.inventoryButton = inventory.gameObject.AddComponent<InventoryButtonRefs>();
             panel.inventoryButton.inventoryButton = inventory;
-            var alchemy = Button("GoToAlchemyMenu", panel.transform, "Alchemy");
+            var alchemy = Common.Button("GoToAlchemyMenu", panel.transform, "Alchemy");
             panel.alchemyButton = alchemy.gameObject.AddComponent<AlchemyButtonRefs>();
             panel.alchemyButton.alchemyButton = alchemy;
-            panel.alchemyButton.notificationText = Text("NotificationText", Obj("Notification", alchemy.transform).transform);
-            panel.questButton = Button("GoToQuestsMenu", panel.transform, "Quests");
+            panel.alchemyButton.notificationText = Common.Text("NotificationText", Obj("Notification", alchemy.transform).transform);
+            panel.questButton = Common.Button("GoToQuestsMenu", panel.transform, "Quests");
             // Until the episode choice (J19) is joined, "Play" is the scene change the scripts already have.
-            Button("GoToLevelSelect", panel.transform, "Play");
+            Common.Button("GoToLevelSelect", panel.transform, "Play");
             return panel;
         }
 
@@ -132,15 +131,15 @@ namespace Example
         {
             var window = kit.Window<ShopWindowRefs>("ShopWindow");
             window.shopWindow = window.GetComponent<UIElement>();
-            window.shopCategoriesGrid = Rect("Categories", window.transform, typeof(GridLayoutGroup)).GetComponent<GridLayoutGroup>();
-            var scroll = Rect("Category Content", window.transform, typeof(ScrollRect));
+            window.shopCategoriesGrid = Common.Rect("Categories", window.transform, typeof(GridLayoutGroup)).GetComponent<GridLayoutGroup>();
+            var scroll = Common.Rect("Category Content", window.transform, typeof(ScrollRect));
             window.categoryContentScroll = scroll.GetComponent<ScrollRect>();
-            window.shopContentGridTransform = Rect("Content", scroll, typeof(HorizontalLayoutGroup));
+            window.shopContentGridTransform = Common.Rect("Content", scroll, typeof(HorizontalLayoutGroup));
             window.shopContentGrid = window.shopContentGridTransform.GetComponent<HorizontalLayoutGroup>();
             window.categoryContentScroll.content = window.shopContentGridTransform;
-            window.buttonScrollLeft = Button("ShopScrollLeft", window.transform, "<");
-            window.buttonScrollRight = Button("ShopScrollRight", window.transform, ">");
-            BackButton(window.transform);
+            window.buttonScrollLeft = Common.Button("ShopScrollLeft", window.transform, "<");
+            window.buttonScrollRight = Common.Button("ShopScrollRight", window.transform, ">");
+            Common.BackButton(window.transform);
             return window;
         }
 
@@ -153,27 +152,27 @@ namespace Example
             window.herbSlot2 = AlchemySlot("Herb 2", window.transform);
             window.herbSlot3 = AlchemySlot("Herb 3", window.transform);
             window.herbSlot4 = AlchemySlot("Herb 4", window.transform);
-            (_, window.craftButton, window.craftButtonTop, window.craftButtonText) = DialogButton("Craft", window.transform);
-            var scroll = Rect("Recipes", window.transform, typeof(ScrollRect));
+            (_, window.craftButton, window.craftButtonTop, window.craftButtonText) = Common.DialogButton("Craft", window.transform);
+            var scroll = Common.Rect("Recipes", window.transform, typeof(ScrollRect));
             window.recieptsContentScroll = scroll.GetComponent<ScrollRect>();
-            window.allRecieptsContentTransform = Rect("Content", scroll, typeof(HorizontalLayoutGroup));
+            window.allRecieptsContentTransform = Common.Rect("Content", scroll, typeof(HorizontalLayoutGroup));
             window.allRecieptsContent = window.allRecieptsContentTransform.GetComponent<HorizontalLayoutGroup>();
             window.recieptsContentScroll.content = window.allRecieptsContentTransform;
-            window.buttonScrollLeft = Button("RecipesScrollLeft", window.transform, "<");
-            window.buttonScrollRight = Button("RecipesScrollRight", window.transform, ">");
-            BackButton(window.transform);
+            window.buttonScrollLeft = Common.Button("RecipesScrollLeft", window.transform, "<");
+            window.buttonScrollRight = Common.Button("RecipesScrollRight", window.transform, ">");
+            Common.BackButton(window.transform);
             return window;
         }
 
         /// <summary>An alchemy slot: the item (Item_Master, Item_Data, Item_Input) holds the images; the amount sits in its own panel.</summary>
         static AlchemySlot AlchemySlot(string name, Transform parent)
         {
-            var slot = Rect(name, parent).gameObject.AddComponent<AlchemySlot>();
-            var item = Rect("Item", slot.transform, typeof(CanvasGroup), typeof(Item_Master), typeof(Item_Data), typeof(Item_Input));
-            slot.backImage = Rect("Back", item, typeof(Image)).GetComponent<Image>();
-            slot.middleImage = Rect("Middle", item, typeof(Image)).GetComponent<Image>();
-            slot.topImage = Rect("Top", item, typeof(Image)).GetComponent<Image>();
-            slot.amountText = Text("Amount", Rect("Amount Panel", slot.transform));
+            var slot = Common.Rect(name, parent).gameObject.AddComponent<AlchemySlot>();
+            var item = Common.Rect("Item", slot.transform, typeof(CanvasGroup), typeof(Item_Master), typeof(Item_Data), typeof(Item_Input));
+            slot.backImage = Common.Rect("Back", item, typeof(Image)).GetComponent<Image>();
+            slot.middleImage = Common.Rect("Middle", item, typeof(Image)).GetComponent<Image>();
+            slot.topImage = Common.Rect("Top", item, typeof(Image)).GetComponent<Image>();
+            slot.amountText = Common.Text("Amount", Common.Rect("Amount Panel", slot.transform));
             return slot;
         }
 
@@ -181,8 +180,8 @@ namespace Example
         {
             var window = kit.Window<QuestsWindowRefs>("QuestsWindow");
             window.questsWindow = window.GetComponent<UIElement>();
-            window.quests = Enumerable.Range(1, 5).Select(i => Deep(Add<QuestRefs>("Quest " + i, window.transform))).ToArray();
-            BackButton(window.transform);
+            window.quests = Enumerable.Range(1, 5).Select(i => Common.Deep(Add<QuestRefs>("Quest " + i, window.transform))).ToArray();
+            Common.BackButton(window.transform);
             return window;
         }
 
@@ -190,7 +189,7 @@ namespace Example
         /// Quest_Config enables the one the quest names; the run quests (gold, miles, ...) count in the level scenes.</summary>
         static Quest_Master QuestPrefab()
         {
-            var go = Prefab("Quest", typeof(Quest_Master), typeof(Quest_Config), typeof(Quest_UpdateUI), typeof(Quest_CraftPotions));
+            var go = Common.Prefab("Quest", typeof(Quest_Master), typeof(Quest_Config), typeof(Quest_UpdateUI), typeof(Quest_CraftPotions));
             go.GetComponent<Quest_CraftPotions>().enabled = false;
             var ui = go.GetComponent<Quest_UpdateUI>();
             ui.checkMarkCompleted = BlankSprite("CheckMarkCompleted");
@@ -202,28 +201,28 @@ namespace Example
         {
             var window = kit.Window<DailyRewardWindowRefs>("DailyRewardWindow");
             window.dailyRewardWindow = window.GetComponent<UIElement>();
-            var today = Rect("Today", window.transform);
-            window.todayGoldText = Text("TodayGold", today);
-            window.todayCrystalText = Text("TodayCrystals", today);
-            var tomorrow = Rect("Tomorrow", Rect("Tomorrow Row", Rect("Tomorrow Panel", window.transform)));
-            window.tomorrowGoldText = Text("TomorrowGold", tomorrow);
-            window.tomorrowCrystalText = Text("TomorrowCrystals", tomorrow);
-            window.daysLeftText = Text("DaysLeft", window.transform);
-            window.closeButton = Button("ClaimDailyReward", window.transform, "Claim");
+            var today = Common.Rect("Today", window.transform);
+            window.todayGoldText = Common.Text("TodayGold", today);
+            window.todayCrystalText = Common.Text("TodayCrystals", today);
+            var tomorrow = Common.Rect("Tomorrow", Common.Rect("Tomorrow Row", Common.Rect("Tomorrow Panel", window.transform)));
+            window.tomorrowGoldText = Common.Text("TomorrowGold", tomorrow);
+            window.tomorrowCrystalText = Common.Text("TomorrowCrystals", tomorrow);
+            window.daysLeftText = Common.Text("DaysLeft", window.transform);
+            window.closeButton = Common.Button("ClaimDailyReward", window.transform, "Claim");
         }
 
         /// <summary>The wheel: eight slots, each an image with an item (Item_Master, Item_Data) as its first child.</summary>
         static void FortuneWheelWindow(SceneKit kit)
         {
             var window = kit.Window<FortuneWheelWindowRefs>("FortuneWheelWindow");
-            window.wheelImage = Rect("Wheel", window.transform, typeof(Image)).GetComponent<Image>();
-            window.slotsParent = Rect("Slots", window.wheelImage.transform);
+            window.wheelImage = Common.Rect("Wheel", window.transform, typeof(Image)).GetComponent<Image>();
+            window.slotsParent = Common.Rect("Slots", window.wheelImage.transform);
             for (int i = 0; i < 8; i++)
             {
-                var slot = Rect("Slot " + i, window.slotsParent, typeof(Image));
-                Rect("Item", slot, typeof(Item_Master), typeof(Item_Data));
+                var slot = Common.Rect("Slot " + i, window.slotsParent, typeof(Image));
+                Common.Rect("Item", slot, typeof(Item_Master), typeof(Item_Data));
             }
-            window.spinButton = Button("Spin", window.transform, "Spin");
+            window.spinButton = Common.Button("Spin", window.transform, "Spin");
         }
 
         static System.Collections.Generic.List<Reward> WheelRewards() => new System.Collections.Generic.List<Reward>
@@ -245,9 +244,9 @@ namespace Example
             var window = kit.Window<EpisodesWindowRefs>("EpisodesPanel");
             window.episodesPanel = window.GetComponent<UIElement>();
             window.episodesPanelCanvasGroup = window.GetComponent<CanvasGroup>();
-            window.titleText = Text("Title", window.transform, "Episodes");
-            Rect("Episodes", window.transform);
-            BackButton(window.transform);
+            window.titleText = Common.Text("Title", window.transform, "Episodes");
+            Common.Rect("Episodes", window.transform);
+            Common.BackButton(window.transform);
             return window;
         }
 
@@ -260,9 +259,9 @@ namespace Example
             var gui = kit.Refs<TutorialGUIRefs>("TutorialsGUI");
             gui._tutorialGestureImages = Add<Animator>("Gesture", gui.transform);
             gui._tutorialGestureImages.gameObject.SetActive(false);
-            gui._tutorialTextPanel = Rect("Text Panel", gui.transform);
+            gui._tutorialTextPanel = Common.Rect("Text Panel", gui.transform);
             gui._tutorialTextPanel.gameObject.SetActive(false);
-            gui._tutorialText = Text("TutorialText", gui._tutorialTextPanel);
+            gui._tutorialText = Common.Text("TutorialText", gui._tutorialTextPanel);
             return gui;
         }
 

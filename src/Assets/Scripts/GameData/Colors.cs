@@ -32,12 +32,18 @@ namespace MelteVan
         /// </summary>
         public static void SetAlpha(this Graphic graphic, float alpha)
         {
-            graphic.color = graphic.color.GetChangedAlpha(alpha);
+            if (graphic != null)
+            {
+                graphic.color = graphic.color.GetChangedAlpha(alpha);
+            }
         }
 
         public static void SetAlpha(this SpriteRenderer spriteRenderer, float alpha)
         {
-            spriteRenderer.color = spriteRenderer.color.GetChangedAlpha(alpha);
+            if (spriteRenderer != null)
+            {
+                spriteRenderer.color = spriteRenderer.color.GetChangedAlpha(alpha);
+            }
         }
 
         #endregion

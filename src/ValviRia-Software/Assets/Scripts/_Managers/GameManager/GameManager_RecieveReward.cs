@@ -24,7 +24,7 @@ namespace MelteVan {
                     MasterSingleton<Inventory_Master>.Instance.CallEventIncreaseCrystals(reward.amount);
                     break;
                 case RewardTypes.Items:
-                    MasterSingleton<Inventory_Master>.Instance.AddItemToInventory(reward.randomItemID, reward.amount);
+                    MasterSingleton<Inventory_Master>.Instance.AddItemToInventory(reward.randomItemID);
                     break;
                 case RewardTypes.Courage:
                     MasterSingleton<GameManager_Master>.Instance.CallEventAddExtraCourage(reward.amount);
