@@ -24,6 +24,9 @@ namespace Example
         /// <summary>When set (the program), Wait keeps the game's time from running ahead of the wall clock.</summary>
         public static bool RealTime { get; set; }
 
+        /// <summary>The seed of UnityEngine.Random at the start (the program takes the clock's; tests keep a fixed one).</summary>
+        public static int Seed { get; set; } = 1;
+
         static readonly System.Diagnostics.Stopwatch clock = new System.Diagnostics.Stopwatch();
 
         /// <summary>Starts the game at scene 0 with its save data in dataPath (a temp folder when null).</summary>
@@ -34,6 +37,7 @@ namespace Example
             Directory.CreateDirectory(EngineHost.PersistentDataPath);
             Persistent.ResetSession();
             Scenes.Register();
+            UnityEngine.Random.InitState(Seed);
             clock.Restart();
             EngineHost.LoadSceneNow(0);
         }

@@ -61,6 +61,7 @@ namespace Example
             GameManager_TimeScale.storedTimeScale = 0f;
             IntegrationManager_Master.FirebaseInitialized = false;
             IntegrationManager_Master.FirebaseApp = null;
+            Shop_IAP.m_StoreController = null; // the store is initialised again (no receipts of a former session)
             typeof(SocialManager_Master).GetProperty(nameof(SocialManager_Master.saveLoaded)).SetValue(null, false);
             Settings.gameSettings = null;
             Settings.spriteLibrary = null;

@@ -10,6 +10,7 @@ namespace Example
         {
             string dataPath = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_DATA_PATH");
             Host.RealTime = true;
+            Host.Seed = Environment.TickCount;
             Host.Start(dataPath);
             string line;
             while (!Host.QuitRequested && (line = Console.ReadLine()) != null)

@@ -254,8 +254,8 @@ namespace Example
         {
             var window = kit.Window<SettingsWindowRefs>("SettingsWindow");
             window.settingsWindow = window.GetComponent<UIElement>();
-            window.soundSwitchButton = Switch("MuteSound", window.transform);
-            window.musicSwitchButton = Switch("MuteMusic", window.transform);
+            window.soundSwitchButton = Switch("MuteSound", window.transform, "Sound");
+            window.musicSwitchButton = Switch("MuteMusic", window.transform, "Music");
             window.removeAdsButton = Button("RemoveAds", window.transform, "Remove ads");
             window.languageButton = Button("Language", window.transform, "Language");
             Button("RestorePurchaces", window.transform, "Restore purchases");
@@ -269,9 +269,9 @@ namespace Example
             return window;
         }
 
-        static SwitchButton Switch(string buttonName, Transform parent)
+        static SwitchButton Switch(string buttonName, Transform parent, string caption)
         {
-            var button = Button(buttonName, parent, buttonName);
+            var button = Button(buttonName, parent, caption);
             var switchButton = button.gameObject.AddComponent<SwitchButton>();
             switchButton.onObject = Obj("On", button.transform);
             switchButton.offObject = Obj("Off", button.transform);

@@ -29,14 +29,17 @@ namespace Example
 
             var kit = SceneKit.Begin(episode == 0 ? "TL1" : "Episode" + episode);
             var prefabs = LevelPrefabs(kit);
+            LevelElements(prefabs);
             var gm = LevelGameManager(kit, prefabs);
             LevelManager(kit, prefabs);
             LevelUI(kit);
+            LevelDaily(kit, episode);
 
             var knight = Knight();
             Dragon(knight.transform.position);
             LevelCamera(kit);
             Terrain(knight.transform, prefabs);
+            LevelEnd(kit, prefabs, episode);
             if (episode == 0)
             {
                 // the tutorial's terrain is laid by hand; the generator is in the scene and turns itself off
@@ -204,6 +207,7 @@ namespace Example
             Inspector.Set(gm.GetComponent<GameManager_Potions>(), "PotionBarSlotPrefab", prefabs.potionBarSlot);
             Common.Services(kit);
             Common.Inventory(kit);
+            Common.Shop(kit, withShopWindow: false); // the crystal shop of the prepare window's potion slot (J28)
             return gm;
         }
 

@@ -55,6 +55,7 @@ namespace Example
             Inspector.Set(warnings, "alchemyNotificationsTerms", new[] { "Unsorted/CanCraftPotion" });
             gameManager.AddComponent<GameManager_GameQuit>();
             gameManager.AddComponent<GameManager_ResetProgress>();
+            TavernCreditsAndPromo(kit, settings, gameManager);
 
             // Masters after the objects that use them, the shop before the inventory: a scene's objects go in this order.
             Common.Services(kit);
@@ -265,14 +266,14 @@ namespace Example
             return gui;
         }
 
-        /// <summary>The alchemy tutorial (Tutorial_Name "Alchemy"): points at the alchemy button, then at the craft button.</summary>
+        /// <summary>The alchemy tutorial (Tutorial_Name "Alchemy"): one step, pointing at the alchemy button; Alchemy_Tutorial
+        /// moves past it when the alchemy window has opened, which finishes the tutorial.</summary>
         static void AlchemyTutorial(TutorialGUIRefs gui, ButtonsPanelRefs panel, AlchemyWindowRefs alchemy)
         {
             var go = Obj("Alchemy Tutorial", gui.transform, typeof(Tutorial_Name), typeof(Tutorial_Master));
             go.GetComponent<Tutorial_Name>().tutorialName = "Alchemy";
             var master = go.GetComponent<Tutorial_Master>();
             master.steps.Add(new Tutorial_Master.TutorialStep { target = panel.alchemyButton.transform, textTerm = "Tutorial/AlchemyButton" });
-            master.steps.Add(new Tutorial_Master.TutorialStep { target = alchemy.craftButton.transform, textTerm = "Tutorial/Craft" });
         }
 
         #endregion

@@ -99,7 +99,9 @@ namespace UnityEngine
         }
         int Hash(string n) { int h = StringToHash(n); names[h] = n; return h; }
         T Get<T>(int h) => values.TryGetValue(h, out var v) && v is T t ? t : default;
-        void Set(int h, object v) { values[h] = v; Evaluate(); }
+        bool changed;
+        // Unity takes parameter changes at the animator's update, not at once: a value set and set back within a frame enters nothing.
+        void Set(int h, object v) { values[h] = v; changed = true; }
 
         public void SetFloat(string n, float v) => Set(Hash(n), v);
         public void SetFloat(int id, float v) => Set(id, v);
@@ -209,6 +211,10 @@ namespace UnityEngine
             if (state != null && table?.Get(state) is AnimatorClipTable.State s) Fire(s, -1f, 0f);
             Evaluate();
         }
-        internal override void EngineTick() => Advance((updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed);
+        internal override void EngineTick()
+        {
+            if (changed) { changed = false; Evaluate(); }
+            Advance((updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed);
+        }
     }
 }

@@ -258,7 +258,7 @@ namespace UnityEngine
                     if (t.IsPrimitive || t == typeof(decimal))
                     {
                         if (t == typeof(bool)) return p.GetDouble() != 0;
-                        object n = p.TryGetInt64(out var li) ? li : p.GetDouble();
+                        object n = p.TryGetInt64(out var li) ? (object)li : p.GetDouble();
                         return Convert.ChangeType(n, t, CultureInfo.InvariantCulture);
                     }
                     return existing;

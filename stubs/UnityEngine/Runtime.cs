@@ -544,9 +544,10 @@ namespace UnityEngine
         /// <summary>Destroys every object and resets time, input and scenes.</summary>
         internal static void Clear()
         {
-            foreach (var g in objects.ToArray())
-                if (!g.m_Destroyed && g.transform.parentTr == null)
-                    try { DestroyNow(g); } catch (Exception e) { Debug.LogException(e); }
+            for (int pass = 0; pass < 3; pass++) // objects made while tearing down (a service found missing) go too
+                foreach (var g in objects.ToArray())
+                    if (!g.m_Destroyed && g.transform.parentTr == null)
+                        try { DestroyNow(g); } catch (Exception e) { Debug.LogException(e); }
             objects.Clear(); behaviours.Clear(); tickers.Clear(); coroutines.Clear(); invokes.Clear();
             pendingDestroy.Clear(); delayedDestroy.Clear();
             deferDepth = 0; fixedAccumulator = 0;

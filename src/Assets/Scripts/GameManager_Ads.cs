@@ -9,7 +9,7 @@ namespace MelteVan
 
         private void Start()
         {
-            if (Tapdaq.AdManager.IsInterstitialReady(interstitialVideoTag))
+            if (!GameState.saveData.adsRemoved && Tapdaq.AdManager.IsInterstitialReady(interstitialVideoTag))
             {
                 Tapdaq.AdManager.ShowInterstitial(interstitialVideoTag);
             }

@@ -345,7 +345,7 @@ namespace RCP {
 
         #region Enumerators
         IEnumerator LoadTexture(string path, Action<Texture2D, PromoGameData, GlobalGameData, string> callback, PromoGameData game, GlobalGameData globalGame, string textureId) {
-            var uriBuilder = new UriBuilder(path);
+            var uriBuilder = new UriBuilder(new Uri(path));
             uriBuilder.Scheme = "file";
             UnityWebRequest www = UnityWebRequestTexture.GetTexture(uriBuilder.ToString());
             yield return www.SendWebRequest();
@@ -358,7 +358,7 @@ namespace RCP {
         }
 
         IEnumerator LoadSprite(string path, Action<Sprite, PromoGameData, GlobalGameData, string> callback, PromoGameData game, GlobalGameData globalGame, string spriteId) {
-            var uriBuilder = new UriBuilder(path);
+            var uriBuilder = new UriBuilder(new Uri(path));
             uriBuilder.Scheme = "file";
             UnityWebRequest www = UnityWebRequestTexture.GetTexture(uriBuilder.ToString());
             yield return www.SendWebRequest();

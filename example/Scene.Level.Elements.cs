@@ -1,0 +1,229 @@
+// The host's part: what the knight meets on a level's blocks besides ground, gold and herbs: block prefabs with
+// traps (spikes, mud pool, spike holes), a breakable obstacle, a chest, a life stone and an obelisk that works
+// traps and a moving gate, each on a block spawn point; and the level prefabs they spawn (the interactable
+// progress circle, the prepare window's potion button).
+using System.Linq;
+using DoozyUI;
+using MelteVan;
+using UnityEngine;
+using UnityEngine.UI;
+using static Example.Builder;
+
+namespace Example
+{
+    public static partial class Scenes
+    {
+        /// <summary>The first miles stay free of traps; obstacles, which stop the knight until broken, come later.</summary>
+        const int TrapsFromMile = 40, ObstaclesFromMile = 200;
+
+        /// <summary>Adds the element blocks to the level's blocks and its prefabs (call before Terrain).</summary>
+        static void LevelElements(LevelPrefabSet prefabs)
+        {
+            ReplacePrefab(prefabs.container, PrefabNames.InteractableProgress, ProgressCirclePrefab());
+            ReplacePrefab(prefabs.container, PrefabNames.SlotButton, SlotButtonPrefab());
+
+            var trapBlock = Block("TrapBlock", prefabsGold: false);
+            SpawnPoint(trapBlock, "SpawnPoint_Spikes", SpawnPointType.Trap, 6, Spikes("Spikes"));
+            SpawnPoint(trapBlock, "SpawnPoint_Mud", SpawnPointType.Trap, 15, MudPool());
+
+            var obstacleBlock = Block("ObstacleBlock", prefabsGold: true);
+            SpawnPoint(obstacleBlock, "SpawnPoint_Obstacle", SpawnPointType.Trap, 9, FallenTree());
+
+            var chestBlock = Block("ChestBlock", prefabsGold: false);
+            SpawnPoint(chestBlock, "SpawnPoint_Chest", SpawnPointType.Combined, 6, Chest());
+            SpawnPoint(chestBlock, "SpawnPoint_LifeStoneSpikes", SpawnPointType.Trap, 15, Spikes("Spikes"));
+            SpawnPoint(chestBlock, "SpawnPoint_LifeStone", SpawnPointType.Combined, 18, LifeStone());
+
+            var obeliskBlock = Block("ObeliskBlock", prefabsGold: true);
+            var point = SpawnPoint(obeliskBlock, "SpawnPoint_Obelisk", SpawnPointType.Combined, 0);
+            var offHoles = SpikeHoles("SpikeHolesOff", TrapActivationMethod.LevelStart, point.transform, 2);
+            var onHoles = SpikeHoles("SpikeHolesOn", TrapActivationMethod.RemoteActivator, point.transform, 17);
+            var gate = Obj("Gate", point.transform, typeof(SpriteRenderer), typeof(Interactable_Master), typeof(Interactable_MoveObject));
+            gate.transform.localPosition = new Vector3(11, 3, 0);
+            gate.GetComponent<Interactable_MoveObject>().moveDistance = 2;
+            gate.GetComponent<Interactable_MoveObject>().openDirection = Interactable_MoveObject.DoorDirection.Right;
+            Inspector.Set(gate.GetComponent<Interactable_MoveObject>(), "moveSound", Common.Clip("Gate"));
+            var obelisk = Obelisk(point.transform, 8, onHoles, offHoles, gate.GetComponent<Interactable_Master>());
+            Inspector.Set(point, "spawnPointSlots", new[] { new BlockSpawnPointSlot { objects = new[] { obelisk, offHoles, onHoles, gate } } });
+
+            var blocks = new[] { trapBlock, obstacleBlock, chestBlock, obeliskBlock };
+            foreach (var block in blocks)
+            {
+                EngineHost.MakePrefab(block);
+            }
+            prefabs.blocks = prefabs.blocks.Concat(blocks).ToArray();
+        }
+
+        static void ReplacePrefab(PrefabContainer container, PrefabNames name, GameObject prefab) =>
+            container.prefabs.First(e => e.name == name).prefab = Common.MakePrefab(prefab);
+
+        /// <summary>A spawn point at X on the block; each object given is a slot of its own.</summary>
+        static BlockSpawnPoint SpawnPoint(GameObject block, string name, SpawnPointType type, float x, params GameObject[] slots)
+        {
+            var point = Obj(name, block.transform).AddComponent<BlockSpawnPoint>();
+            point.spawnPointType = type;
+            point.transform.localPosition = new Vector3(x, 0, 0);
+            foreach (var element in slots)
+            {
+                element.transform.SetParent(point.transform, false);
+            }
+            Inspector.Set(point, "spawnPointSlots", slots.Select(o => new BlockSpawnPointSlot { objects = new[] { o } }).ToArray());
+            return point;
+        }
+
+        static GameObject SpawnElement(string name, Transform parent, SpawnPointType type, int minMile, params System.Type[] components)
+        {
+            var go = Obj(name, parent, components);
+            Inspector.Set(go.AddComponent<Element_SpawnSettings>(), "spawnSettings",
+                new ObjectSpawnSettings { spawnPointType = type, chance = 100, minMile = minMile, weight = 10 });
+            return go;
+        }
+
+        static BoxCollider2D Trigger(GameObject go, float width, float height)
+        {
+            var box = go.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(width, height);
+            box.offset = new Vector2(0, height / 2);
+            return box;
+        }
+
+        // ---------------------------------------------------------------- traps
+
+        static GameObject Spikes(string name)
+        {
+            var go = SpawnElement(name, null, SpawnPointType.Trap, TrapsFromMile, typeof(Trap_Master), typeof(Trap_Activator),
+                typeof(Trap_Collision), typeof(Trap_Damage), typeof(Trap_Spikes), typeof(SpriteRenderer));
+            Trigger(go, 1f, 0.6f);
+            Inspector.Set(go.GetComponent<Trap_Damage>(), "originDamageAmount", 10);
+            return go;
+        }
+
+        static GameObject MudPool()
+        {
+            var go = SpawnElement("MudPool", null, SpawnPointType.Trap, TrapsFromMile, typeof(Trap_Master), typeof(Trap_Collision),
+                typeof(Trap_MudPool), typeof(SpriteRenderer));
+            Trigger(go, 4f, 0.8f).offset = new Vector2(2f, 0.4f);
+            return go;
+        }
+
+        /// <summary>Spike holes: their animator's clip events raise the trap's animation event 1 as the spikes go up and down.</summary>
+        static GameObject SpikeHoles(string name, TrapActivationMethod activation, Transform parent, float x)
+        {
+            var go = SpawnElement(name, parent, SpawnPointType.Trap, 0, typeof(Trap_Master), typeof(Trap_Activator),
+                typeof(Trap_Collision), typeof(Trap_Damage), typeof(Trap_SpikeHoles));
+            go.transform.localPosition = new Vector3(x, 0, 0);
+            go.GetComponent<Trap_Activator>().activationMethod = activation;
+            Inspector.Set(go.GetComponent<Trap_Damage>(), "originDamageAmount", 10);
+            Trigger(go, 2f, 0.6f);
+            var spikes = Obj("Spikes", go.transform, typeof(SpriteRenderer), typeof(Trap_AnimationEvent));
+            EngineHost.SetAnimatorClips(spikes.AddComponent<Animator>(), new AnimatorClipTable()
+                .AddState("Hidden", 1f, true, null)
+                .AddState("Up", 0.2f, false, null, (0.1f, "TrapAnimationEvent1Fired"))
+                .AddState("Down", 0.2f, false, "Hidden", (0.1f, "TrapAnimationEvent1Fired"))
+                .WhenInt("State", 1, "Up")
+                .WhenInt("State", 2, "Down"));
+            return go;
+        }
+
+        /// <summary>A fallen tree across the way: its trunk (a Ferr2D terrain on the ground layer) stops the knight
+        /// until its durability is gone.</summary>
+        static GameObject FallenTree()
+        {
+            var go = SpawnElement("FallenTree", null, SpawnPointType.Trap, ObstaclesFromMile, typeof(Trap_Master), typeof(Trap_Durability));
+            var trunk = Obj("Trunk", go.transform, typeof(SpriteRenderer), typeof(Ferr2DT_PathTerrain));
+            trunk.layer = GroundLayer;
+            var box = trunk.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(1f, 2.5f);
+            box.offset = new Vector2(0.5f, 1.25f);
+            Obj("Shatter", go.transform).AddComponent<ParticleSystem>();
+            var durability = go.GetComponent<Trap_Durability>();
+            durability.durability = 20;
+            durability.brokenMaterials = new[] { ScriptableObject.CreateInstance<Ferr2DT_Material>() };
+            durability.movableSpritesParent = Obj("Leaves", go.transform);
+            return go;
+        }
+
+        // ---------------------------------------------------------------- interactables
+
+        static GameObject Interactable(string name, Transform parent, SpawnPointType type, params System.Type[] components)
+        {
+            var go = SpawnElement(name, parent, type, 0, new[] { typeof(SpriteRenderer), typeof(Interactable_Master), typeof(Interactable_Name) }
+                .Concat(components).Concat(new[] { typeof(Interactable_Collision) }).ToArray());
+            go.GetComponent<Interactable_Name>().interactableName = name;
+            Trigger(go, 2f, 2f);
+            return go;
+        }
+
+        static GameObject Chest()
+        {
+            var go = Interactable("Chest", null, SpawnPointType.Chest, typeof(Interactable_Chest), typeof(Interactable_Progress));
+            Obj("Lid", go.transform, typeof(SpriteRenderer));
+            var treasure = Obj("Treasure", go.transform, typeof(SpriteRenderer));
+            treasure.SetActive(false);
+            var found = Obj("ItemFromChest", null, typeof(ItemFromChest));
+            Inspector.Set(found.GetComponent<ItemFromChest>(), "bubbleRenderer", Obj("Bubble", found.transform).AddComponent<SpriteRenderer>());
+            Inspector.Set(found.GetComponent<ItemFromChest>(), "itemRenderer", Obj("Item", found.transform).AddComponent<SpriteRenderer>());
+            var chest = go.GetComponent<Interactable_Chest>();
+            Inspector.Set(chest, "closedChestSprites", new[] { BlankSprite("chestClosedSmall"), BlankSprite("chestClosedBig") });
+            Inspector.Set(chest, "openChestSprites", new[] { BlankSprite("chestOpenSmall"), BlankSprite("chestOpenBig") });
+            Inspector.Set(chest, "minAmountForSprite", new[] { 0, 20 });
+            Inspector.Set(chest, "treasureSpriteRenderer", treasure.GetComponent<SpriteRenderer>());
+            Inspector.Set(chest, "treasureSprites", new[] { BlankSprite("treasure") });
+            Inspector.Set(chest, "itemFromChestPrefab", Common.MakePrefab(found).GetComponent<ItemFromChest>());
+            Inspector.Set(chest, "chestOpenSound", Common.Clip("ChestOpen"));
+            Inspector.Set(chest, "chestSearchSound", Common.Clip("ChestSearch"));
+            go.GetComponent<Interactable_Progress>().progressIcon = BlankSprite("searchIcon");
+            return go;
+        }
+
+        static GameObject LifeStone()
+        {
+            var go = Interactable("LifeStone", null, SpawnPointType.Interactable, typeof(Interactable_LifeStone));
+            var stone = go.GetComponent<Interactable_LifeStone>();
+            stone.glow = Obj("Glow", go.transform).AddComponent<SpriteRenderer>();
+            stone.flyingStones = new[] { Obj("FlyingStone", go.transform, typeof(SpriteRenderer)) };
+            stone.flyingStonesPositions = new[] { new Vector3(0, 2.5f, 0) };
+            Obj("HealParticle", go.transform).AddComponent<ParticleSystem>();
+            Inspector.Set(stone, "healSound", Common.Clip("Heal"));
+            Inspector.Set(stone, "loopSound", Common.Clip("LifeStoneLoop"));
+            return go;
+        }
+
+        static GameObject Obelisk(Transform parent, float x, GameObject joinedTrap, GameObject trapToDeactivate, Interactable_Master joined)
+        {
+            var go = Interactable("Obelisk", parent, SpawnPointType.Interactable, typeof(Animator), typeof(Interactable_Obelisk), typeof(Interactable_Progress));
+            go.transform.localPosition = new Vector3(x, 0, 0);
+            var obelisk = go.GetComponent<Interactable_Obelisk>();
+            obelisk.joinedTraps = new[] { joinedTrap.GetComponent<Trap_Master>() };
+            obelisk.trapsForDeactivate = new[] { trapToDeactivate.GetComponent<Trap_Master>() };
+            obelisk.joinedInteractables = new[] { joined };
+            obelisk.symbolGlow = new[] { Obj("SymbolGlow", go.transform).AddComponent<SpriteRenderer>() };
+            Inspector.Set(obelisk, "sound", Common.Clip("Obelisk"));
+            go.GetComponent<Interactable_Progress>().progressIcon = BlankSprite("obeliskIcon");
+            return go;
+        }
+
+        // ---------------------------------------------------------------- prefabs
+
+        /// <summary>The progress circle over an interactable being searched or used: the circle's image and its icon.</summary>
+        static GameObject ProgressCirclePrefab()
+        {
+            var go = Obj("InteractableProgress", null, typeof(RectTransform), typeof(Image), typeof(ProgressCircleRefs));
+            var refs = go.GetComponent<ProgressCircleRefs>();
+            refs.originColor = Color.white;
+            refs.ProgressCircle = go.GetComponent<Image>();
+            refs.ProgressIcon = Obj("Icon", go.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+            return go;
+        }
+
+        /// <summary>A potion or scroll button of the prepare window: the DoozyUI button it listens to, images and texts.</summary>
+        static GameObject SlotButtonPrefab()
+        {
+            var go = Obj("SlotButton", null, typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIButton));
+            go.GetComponent<UIButton>().buttonName = "";
+            Refs<SlotButton>(go);
+            return go;
+        }
+    }
+}
