@@ -43,6 +43,10 @@ namespace Example
                             Console.WriteLine($"> no button '{arg}' on the screen");
                         }
                         break;
+                    case "touch":
+                        string[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                        ScreenTap.At(new UnityEngine.Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
+                        break;
                     case "show":
                         Console.WriteLine(Host.Show());
                         break;
@@ -50,7 +54,7 @@ namespace Example
                         Host.Quit();
                         return 0;
                     default:
-                        Console.WriteLine("> commands: wait SECONDS | press KEY | release KEY | tap KEY | click NAME | show | quit");
+                        Console.WriteLine("> commands: wait SECONDS | press KEY | release KEY | tap KEY | touch X Y | click NAME | show | quit");
                         break;
                 }
             }

@@ -1,13 +1,15 @@
 // The host's part: what the knight meets on a level's blocks besides ground, gold and herbs: block prefabs with
 // traps (spikes, mud pool, spike holes), a breakable obstacle, a chest, a life stone and an obelisk that works
-// traps and a moving gate, each on a block spawn point; and the level prefabs they spawn (the interactable
-// progress circle, the prepare window's potion button).
+// traps and a moving gate, each on a block spawn point; the recipe block with its note; the scroll scripts of the
+// active scroll; and the level prefabs they spawn (the interactable progress circle, the prepare window's potion button).
+using System;
 using System.Linq;
 using DoozyUI;
 using MelteVan;
 using UnityEngine;
 using UnityEngine.UI;
 using static Example.Builder;
+using Object = UnityEngine.Object;
 
 namespace Example
 {
@@ -16,13 +18,37 @@ namespace Example
         /// <summary>The first miles stay free of traps; obstacles, which stop the knight until broken, come later.</summary>
         const int TrapsFromMile = 40, ObstaclesFromMile = 200;
 
-        /// <summary>Adds the element blocks to the level's blocks and its prefabs (call before Terrain).</summary>
-        static void LevelElements(LevelPrefabSet prefabs)
+        /// <summary>Adds the element blocks to the level's blocks and to the terrain generator's, the recipe block to the
+        /// generator, the scroll scripts to the active scroll, and the prefabs the elements spawn (call after Terrain).</summary>
+        static void LevelElements(SceneKit kit, LevelPrefabSet prefabs)
         {
             ReplacePrefab(prefabs.container, PrefabNames.InteractableProgress, ProgressCirclePrefab());
             ReplacePrefab(prefabs.container, PrefabNames.SlotButton, SlotButtonPrefab());
+            foreach (var pickup in new[] { PrefabNames.Herb, PrefabNames.PotionSmall })
+            {
+                // a picked-up herb or potion goes back to the pool
+                Inspector.Set(prefabs.container.prefabs.First(e => e.name == pickup).prefab.GetComponent<Item_Destroy>(), "recycleItem", true);
+            }
+
+            // the knight's stun stars
+            var stun = Object.FindObjectOfType<Player_Stun>();
+            if (stun.stunParticle == null)
+            {
+                stun.stunParticle = Obj("StunParticle", stun.transform).AddComponent<ParticleSystem>();
+            }
+
+            // the active scroll holds the scroll scripts; each one answers for its own scroll (by slug)
+            var activeScroll = kit.Get<InfoPanelRefs>().activeScroll.gameObject;
+            foreach (var script in new[] { typeof(Item_SpeedScroll), typeof(Item_LuckScroll), typeof(Item_HealthScroll) })
+            {
+                if (activeScroll.GetComponent(script) == null)
+                {
+                    activeScroll.AddComponent(script);
+                }
+            }
 
             var trapBlock = Block("TrapBlock", prefabsGold: false);
+            SpawnPoint(trapBlock, "SpawnPoint_Slick", SpawnPointType.Trap, 0.5f, SlickGround());
             SpawnPoint(trapBlock, "SpawnPoint_Spikes", SpawnPointType.Trap, 6, Spikes("Spikes"));
             SpawnPoint(trapBlock, "SpawnPoint_Mud", SpawnPointType.Trap, 15, MudPool());
 
@@ -35,23 +61,53 @@ namespace Example
             SpawnPoint(chestBlock, "SpawnPoint_LifeStone", SpawnPointType.Combined, 18, LifeStone());
 
             var obeliskBlock = Block("ObeliskBlock", prefabsGold: true);
-            var point = SpawnPoint(obeliskBlock, "SpawnPoint_Obelisk", SpawnPointType.Combined, 0);
-            var offHoles = SpikeHoles("SpikeHolesOff", TrapActivationMethod.LevelStart, point.transform, 2);
+            var point = SpawnPoint(obeliskBlock, "SpawnPoint_Obelisk", SpawnPointType.Interactable, 0);
+            var offHoles = SpikeHoles("SpikeHolesOff", TrapActivationMethod.BlockActivate, point.transform, 2);
             var onHoles = SpikeHoles("SpikeHolesOn", TrapActivationMethod.RemoteActivator, point.transform, 17);
             var gate = Obj("Gate", point.transform, typeof(SpriteRenderer), typeof(Interactable_Master), typeof(Interactable_MoveObject));
             gate.transform.localPosition = new Vector3(11, 3, 0);
             gate.GetComponent<Interactable_MoveObject>().moveDistance = 2;
             gate.GetComponent<Interactable_MoveObject>().openDirection = Interactable_MoveObject.DoorDirection.Right;
             Inspector.Set(gate.GetComponent<Interactable_MoveObject>(), "moveSound", Common.Clip("Gate"));
-            var obelisk = Obelisk(point.transform, 8, onHoles, offHoles, gate.GetComponent<Interactable_Master>());
-            Inspector.Set(point, "spawnPointSlots", new[] { new BlockSpawnPointSlot { objects = new[] { obelisk, offHoles, onHoles, gate } } });
+            var stalactite = Stalactite(point.transform, new Vector3(8, 4.5f, 0));
+            var obelisk = Obelisk(point.transform, 8, offHoles, gate.GetComponent<Interactable_Master>(), onHoles, stalactite.transform.GetChild(0).gameObject);
+            Inspector.Set(point, "spawnPointSlots", new[] { new BlockSpawnPointSlot { objects = new[] { obelisk, offHoles, onHoles, gate, stalactite } } });
 
             var blocks = new[] { trapBlock, obstacleBlock, chestBlock, obeliskBlock };
-            foreach (var block in blocks)
+            var recipeBlock = RecipeBlock();
+            foreach (var block in blocks.Append(recipeBlock))
             {
                 EngineHost.MakePrefab(block);
             }
             prefabs.blocks = prefabs.blocks.Concat(blocks).ToArray();
+
+            var generator = Object.FindObjectOfType<Terrain_Generator>();
+            foreach (var byLevel in (Array)Inspector.Get(generator, "terrainBlocksByLevel"))
+            {
+                var slots = (TerrainBlockSlot[])Inspector.Get(byLevel, "terrainBlocks");
+                Inspector.Set(byLevel, "terrainBlocks", slots.Concat(blocks.Select(b => new TerrainBlockSlot
+                {
+                    terrainBlockMaster = b.GetComponent<TerrainBlock_Master>(), spawnChance = 50, minSpawnDistance = 0
+                })).ToArray());
+            }
+            var recipe = recipeBlock.GetComponent<TerrainBlock_Master>();
+            Inspector.Set(generator, "recipeBlocks", new[] { recipe, recipe, recipe });
+        }
+
+        /// <summary>The block the generator lays at the level's recipe mile: a note that opens the recipe when picked up.</summary>
+        static GameObject RecipeBlock()
+        {
+            var block = Block("RecipeBlock", prefabsGold: true);
+            var anchor = Obj("NotePoint", block.transform);
+            anchor.transform.localPosition = new Vector3(10, 1.5f, 0);
+            var note = Obj("RecipeNote", anchor.transform, typeof(Item_Master), typeof(Item_Recipe), typeof(Item_Note), typeof(Item_Collision), typeof(Item_Destroy));
+            note.layer = ItemLayer;
+            var box = note.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(1, 1);
+            Obj("Sprite", note.transform, typeof(SpriteRenderer));
+            Inspector.Set(note.GetComponent<Item_Note>(), "scrollSound", Common.Clip("Scroll"));
+            return block;
         }
 
         static void ReplacePrefab(PrefabContainer container, PrefabNames name, GameObject prefab) =>
@@ -107,6 +163,14 @@ namespace Example
             return go;
         }
 
+        static GameObject SlickGround()
+        {
+            var go = SpawnElement("SlickGround", null, SpawnPointType.Trap, TrapsFromMile, typeof(Trap_Master), typeof(Trap_Collision),
+                typeof(Trap_SlickGround), typeof(SpriteRenderer));
+            Trigger(go, 4f, 0.4f).offset = new Vector2(2f, 0.2f);
+            return go;
+        }
+
         /// <summary>Spike holes: their animator's clip events raise the trap's animation event 1 as the spikes go up and down.</summary>
         static GameObject SpikeHoles(string name, TrapActivationMethod activation, Transform parent, float x)
         {
@@ -124,6 +188,24 @@ namespace Example
                 .WhenInt("State", 1, "Up")
                 .WhenInt("State", 2, "Down"));
             return go;
+        }
+
+        /// <summary>A stalactite hanging from an anchor (the trap scales the anchor): when activated it shakes and falls;
+        /// hitting the knight it stuns and hurts him.</summary>
+        static GameObject Stalactite(Transform parent, Vector3 position)
+        {
+            var anchor = Obj("StalactiteAnchor", parent);
+            anchor.transform.localPosition = position;
+            var go = Obj("Stalactite", anchor.transform, typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(PolygonCollider2D), typeof(Animator),
+                typeof(Trap_Master), typeof(Trap_Activator), typeof(Trap_Collision), typeof(Trap_Damage), typeof(Trap_Stalactite));
+            go.GetComponent<Trap_Activator>().activationMethod = TrapActivationMethod.RemoteActivator;
+            Inspector.Set(go.GetComponent<Trap_Damage>(), "originDamageAmount", 10);
+            var trap = go.GetComponent<Trap_Stalactite>();
+            Inspector.Set(trap, "activatedColor", Color.red);
+            Inspector.Set(trap, "scaleSpread", 0.1f);
+            Inspector.Set(trap, "destroyParticle", Obj("DestroyParticle", go.transform).AddComponent<ParticleSystem>());
+            Inspector.Set(trap, "dustParticle", Obj("DustParticle", go.transform).AddComponent<ParticleSystem>());
+            return anchor;
         }
 
         /// <summary>A fallen tree across the way: its trunk (a Ferr2D terrain on the ground layer) stops the knight
@@ -190,12 +272,14 @@ namespace Example
             return go;
         }
 
-        static GameObject Obelisk(Transform parent, float x, GameObject joinedTrap, GameObject trapToDeactivate, Interactable_Master joined)
+        static GameObject Obelisk(Transform parent, float x, GameObject trapToDeactivate, Interactable_Master joined, params GameObject[] joinedTraps)
         {
             var go = Interactable("Obelisk", parent, SpawnPointType.Interactable, typeof(Animator), typeof(Interactable_Obelisk), typeof(Interactable_Progress));
+            Inspector.Set(go.GetComponent<Element_SpawnSettings>(), "spawnSettings",
+                new ObjectSpawnSettings { spawnPointType = SpawnPointType.Interactable, chance = 100, minMile = TrapsFromMile, weight = 10 });
             go.transform.localPosition = new Vector3(x, 0, 0);
             var obelisk = go.GetComponent<Interactable_Obelisk>();
-            obelisk.joinedTraps = new[] { joinedTrap.GetComponent<Trap_Master>() };
+            obelisk.joinedTraps = joinedTraps.Select(t => t.GetComponent<Trap_Master>()).ToArray();
             obelisk.trapsForDeactivate = new[] { trapToDeactivate.GetComponent<Trap_Master>() };
             obelisk.joinedInteractables = new[] { joined };
             obelisk.symbolGlow = new[] { Obj("SymbolGlow", go.transform).AddComponent<SpriteRenderer>() };

@@ -26,6 +26,12 @@ namespace Example
             Inspector.Set(generator, "crossingBlocks", new[] { crossing, crossing, crossing });
 
             ResurrectionWindow(kit.Get<ResurrectionWindowRefs>());
+            // the active scroll holds the scroll scripts; each one answers for its own scroll (by slug)
+            var activeScroll = kit.Get<InfoPanelRefs>().activeScroll.gameObject;
+            if (activeScroll.GetComponent<Item_ResurrectionScroll>() == null)
+            {
+                activeScroll.AddComponent<Item_ResurrectionScroll>();
+            }
             var play = kit.Get<PlayWindowRefs>();
             var results = play.resultsScroll;
             results.episodeText = Common.Text("Episode", results.transform);

@@ -29,9 +29,8 @@ namespace Example
 
             var kit = SceneKit.Begin(episode == 0 ? "TL1" : "Episode" + episode);
             var prefabs = LevelPrefabs(kit);
-            LevelElements(prefabs);
             var gm = LevelGameManager(kit, prefabs);
-            LevelManager(kit, prefabs);
+            LevelManager(kit, prefabs, gm);
             LevelUI(kit);
             LevelDaily(kit, episode);
 
@@ -39,6 +38,7 @@ namespace Example
             Dragon(knight.transform.position);
             LevelCamera(kit);
             Terrain(knight.transform, prefabs);
+            LevelElements(kit, prefabs);
             LevelEnd(kit, prefabs, episode);
             if (episode == 0)
             {
@@ -50,6 +50,7 @@ namespace Example
                     block.transform.position = new Vector3(-BlockLength + i * BlockLength, 0, 0);
                 }
             }
+            Common.Shop(kit, withShopWindow: false); // the crystal shop of the prepare window's potion slot (J28)
             kit.End();
         }
 
@@ -207,17 +208,24 @@ namespace Example
             Inspector.Set(gm.GetComponent<GameManager_Potions>(), "PotionBarSlotPrefab", prefabs.potionBarSlot);
             Common.Services(kit);
             Common.Inventory(kit);
-            Common.Shop(kit, withShopWindow: false); // the crystal shop of the prepare window's potion slot (J28)
             return gm;
         }
 
-        static void LevelManager(SceneKit kit, LevelPrefabSet prefabs)
+        /// <summary>The level manager's parts sit on the GameManager object, as the scripts imply (LevelManager_PlayNextLevel
+        /// finds GameManager_Courage on its own object).</summary>
+        static void LevelManager(SceneKit kit, LevelPrefabSet prefabs, GameObject lm)
         {
-            var lm = Obj("LevelManager", null, typeof(LevelManager_Master), typeof(LevelManager_Score), typeof(LevelManager_Mileage),
-                typeof(LevelManager_LevelLoaded), typeof(LevelManager_PrepareLevel), typeof(LevelManager_LevelObjectives),
-                typeof(LevelManager_LevelCharges), typeof(LevelManager_LevelResults), typeof(LevelManager_LevelComplete),
-                typeof(LevelManager_LevelFailed), typeof(LevelManager_RestartGame), typeof(LevelManager_PlayNextLevel),
-                typeof(LevelManager_InitCharacters));
+            foreach (var type in new[]
+                     {
+                         typeof(LevelManager_Master), typeof(LevelManager_Score), typeof(LevelManager_Mileage),
+                         typeof(LevelManager_LevelLoaded), typeof(LevelManager_PrepareLevel), typeof(LevelManager_LevelObjectives),
+                         typeof(LevelManager_LevelCharges), typeof(LevelManager_LevelResults), typeof(LevelManager_LevelComplete),
+                         typeof(LevelManager_LevelFailed), typeof(LevelManager_RestartGame), typeof(LevelManager_PlayNextLevel),
+                         typeof(LevelManager_InitCharacters),
+                     })
+            {
+                lm.AddComponent(type);
+            }
             var charges = lm.GetComponent<LevelManager_LevelCharges>();
             charges.slots = new List<PotionBarSlot>();
             Inspector.Set(charges, "potionBarSlotPrefab", prefabs.potionBarSlot);

@@ -32,7 +32,7 @@ namespace Example
             Common.Opens(Common.Button("GoToSettingsMenu", panel.transform, "Settings"), settings.settingsWindow);
             DailyRewardWindow(kit);
             FortuneWheelWindow(kit);
-            EpisodesWindow(kit, panel);
+            TavernPlay(EpisodesWindow(kit, panel), panel);
             Common.Dialogs(kit);
             Common.ScreenOverlay(kit);
             var tutorialGui = TutorialGui(kit);
@@ -119,8 +119,8 @@ namespace Example
             panel.alchemyButton.alchemyButton = alchemy;
             panel.alchemyButton.notificationText = Common.Text("NotificationText", Obj("Notification", alchemy.transform).transform);
             panel.questButton = Common.Button("GoToQuestsMenu", panel.transform, "Quests");
-            // Until the episode choice (J19) is joined, "Play" is the scene change the scripts already have.
-            Common.Button("GoToLevelSelect", panel.transform, "Play");
+            // "Play" (the episode choice, J19) is added by TavernPlay; this is the scene change the scripts already have.
+            Common.Button("GoToLevelSelect", panel.transform, "Level select");
             return panel;
         }
 

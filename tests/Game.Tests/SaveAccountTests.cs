@@ -29,16 +29,17 @@ namespace Game.Tests
             Social.ShownUI.Clear();
             PlayGamesPlatform.IncrementedAchievements.Clear();
             UnityEngine.Analytics.Analytics.Events.Clear();
-            Application.logMessageReceived += KeepErrors;
+            AndroidJavaObject.LastSharedText = AndroidJavaObject.LastSharedSubject = null;
+            Application.logMessageReceived += KeepLog;
         }
 
         public void Dispose()
         {
-            Application.logMessageReceived -= KeepErrors;
+            Application.logMessageReceived -= KeepLog;
             Host.Quit();
         }
 
-        void KeepErrors(string message, string stack, LogType type)
+        void KeepLog(string message, string stack, LogType type)
         {
             log.Add(message);
             if (type == LogType.Exception)
@@ -121,6 +122,25 @@ namespace Game.Tests
             Launch(device);
         }
 
+        /// <summary>From the tavern into a run of Episode1, as its episode button does (select the episode, play), then Continue.</summary>
+        static void StartRun()
+        {
+            MasterSingleton<GameManager_Master>.Instance.CallEventSelectEpisode(1);
+            MasterSingleton<GameManager_Master>.Instance.CallEventPlayGame();
+            Assert.True(Host.WaitUntil(() => Shows("Continue"), 20f), "the prepare window shows");
+            Assert.True(Host.Click("Continue"));
+            Assert.True(Host.WaitUntil(() => !GameManager_Pause.gamePaused && Time.timeScale >= 1f, 10f), "the run starts");
+        }
+
+        /// <summary>A hit the knight does not survive: the resurrection window comes up.</summary>
+        static void Die()
+        {
+            Host.Wait(1f);
+            MasterSingleton<Player_Master>.Instance.CallEventTakeDamage(1000);
+            Assert.True(Host.WaitUntil(() => Shows("Resurrect"), 20f), "the resurrection window shows");
+            Host.Wait(0.5f);
+        }
+
         static void PressBack()
         {
             Host.Press("Escape");
@@ -135,6 +155,12 @@ namespace Game.Tests
             Host.Wait(0.5f);
         }
 
+        static void CloseSettings()
+        {
+            Assert.True(Host.Click("Back"));
+            Host.Wait(0.5f);
+        }
+
         static bool Shows(string buttonName) => Host.Visible<UIButton>().Any(b => b.buttonName == buttonName);
 
         static bool ShowsText(string text) => Host.Visible<TMP_Text>().Any(t => t.text == text);
@@ -145,35 +171,43 @@ namespace Game.Tests
 
         #region J31 Save and restore
 
+        /// <summary>What the save string keeps of the player's progress.</summary>
+        static string Kept(SaveData d) => string.Join(" | ", d.goldQuantity, d.crystalsQuantity, string.Join(",", d.itemIDs),
+            string.Join(",", d.quantity), string.Join(",", d.openedLevels), string.Join(",", d.openedAlchemyRecipes.Select(r => r.recipeID)),
+            string.Join(",", d.tutorials), d.tutorialFinished, string.Join(",", d.highScores), string.Join(",", d.highMiles),
+            d.rewardedDays, d.lastRewardDayIndex);
+
+        /// <summary>Progress made in the tavern and in a run is saved on the way (level end, scene change) and is back after a restart,
+        /// locally and in the cloud copy.</summary>
         [Fact]
-        public void J31_ProgressSurvivesQuitAndRestart()
+        public void J31_ProgressSurvivesARestart()
         {
             var device = Device(Progress(d =>
             {
                 d.goldQuantity = 100;
                 d.openedLevels.Add(2);
-                d.highMiles.Add(321);
-                d.highScores.Add(4321);
                 d.lastRewardDayIndex = d.lastWheelDayIndex = Today - 1;
             }));
             Launch(device);
             Assert.True(Host.Click("ClaimDailyReward"));
             Host.Wait(1f);
             Assert.Equal(150, GameState.saveData.goldQuantity);
-            PressBack();
-            Assert.True(DialogShown("Quit"));
-            Assert.True(Host.Click("DialogLeft"));
-            Assert.True(Host.QuitRequested);
-            string saved = Json(GameState.saveData);
+            StartRun();
+            Assert.True(Host.WaitUntil(() => GameState.saveData.goldQuantity > 150, 30f), "a coin picked up");
+            Die();
+            Assert.True(Host.Click("Back"));
+            Assert.True(Host.WaitUntil(() => Shows("GoToLevelSelectFromGame"), 20f), "the results show");
+            Assert.True(Host.Click("GoToLevelSelectFromGame"));
+            Assert.True(Host.WaitUntil(() => Scene == 3, 20f), "back in the tavern");
+            Assert.NotEmpty(GameState.saveData.highMiles);
+            string kept = Kept(GameState.saveData);
 
             Restart(device);
 
-            Assert.Equal(saved, Json(GameState.saveData));
-            Assert.Equal(150, GameState.saveData.goldQuantity);
-            Assert.Equal(1, GameState.saveData.crystalsQuantity);
-            Assert.Equal(new[] { 1, 2 }, GameState.saveData.openedLevels);
+            Assert.Equal(kept, Kept(GameState.saveData));
             Assert.False(Shows("ClaimDailyReward"));
-            Assert.EndsWith("%" + saved, CloudCopy(device));
+            string cloud = CloudCopy(device);
+            Assert.Equal(kept, Kept(JsonUtility.FromJson<SaveData>(cloud.Split('%')[2])));
         }
 
         /// <summary>Signed in, the newer of the local and the cloud copy is loaded at launch; a cloud copy on a new device is kept locally.</summary>
@@ -245,30 +279,47 @@ namespace Game.Tests
             Assert.True(Shows("ShowAchievements") && Shows("ShowLeaderboard"));
         }
 
-        /// <summary>Signed out, a save goes to the local copy only, and the cloud-save notice is shown once.</summary>
+        [Fact]
+        public void J32_AchievementsEarnedInARunReachTheAccount()
+        {
+            Launch(Device(Progress()));
+            StartRun();
+            var goldBag = MasterSingleton<Achievements_Master>.Instance.achievements.FirstOrDefault(a => a.name == "Gold bag");
+            string id = goldBag != null ? goldBag.googleResourceID : "Gold bag";
+
+            Assert.True(Host.WaitUntil(() => PlayGamesPlatform.IncrementedAchievements.Any(a => a.id == id), 30f), "a coin picked up");
+            Assert.Equal(GameState.saveData.goldQuantity, PlayGamesPlatform.IncrementedAchievements.Where(a => a.id == id).Sum(a => a.steps));
+        }
+
+        /// <summary>Signed out, a save (closing the settings saves) goes to the local copy only, and the cloud-save notice is shown once.</summary>
         [Fact]
         public void SignedOutSavesLocallyAndShowsTheCloudNoticeOnce()
         {
-            var device = Device(Progress(d => d.goldQuantity = 10));
+            var device = Device(Progress(d =>
+            {
+                d.goldQuantity = 10;
+                d.lastRewardDayIndex = d.lastWheelDayIndex = Today - 1;
+            }));
             Launch(device);
+            Assert.True(Host.Click("ClaimDailyReward"));
             string cloud = CloudCopy(device);
             OpenSettings();
             Assert.True(Host.Click("GooglePlayGames"));
             log.Clear();
 
-            GameState.saveData.goldQuantity = 55;
-            Singleton<SocialManager_Master>.Instance.CallEventSaveData();
-            Singleton<SocialManager_Master>.Instance.CallEventSaveData();
+            CloseSettings();
+            OpenSettings();
+            CloseSettings();
 
             Assert.Single(log, m => m.Contains("CloudSaveError"));
-            Assert.Contains("\"goldQuantity\":55", PlayerPrefsHelper.GetString(GamePrefs.SaveString));
+            Assert.Contains("\"goldQuantity\":60", PlayerPrefsHelper.GetString(GamePrefs.SaveString));
             Social.localUser.Authenticate((success, error) => { });
             Assert.Equal(cloud, CloudCopy(device));
             PlayGamesPlatform.Instance.SignOut();
 
             Restart(device);
             Assert.False(Social.localUser.authenticated);
-            Assert.Equal(55, GameState.saveData.goldQuantity);
+            Assert.Equal(60, GameState.saveData.goldQuantity);
         }
 
         #endregion
@@ -294,6 +345,32 @@ namespace Game.Tests
             Assert.True(Host.QuitRequested);
             Assert.EndsWith("%" + Json(GameState.saveData), PlayerPrefsHelper.GetString(GamePrefs.SaveString));
             Assert.Contains("\"goldQuantity\":50", PlayerPrefsHelper.GetString(GamePrefs.SaveString));
+        }
+
+        [Fact]
+        public void J33_BackKeyPausesARun()
+        {
+            Launch(Device(Progress()));
+            StartRun();
+            PressBack();
+            Assert.True(GameManager_Pause.gamePaused);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(Shows("GoToLevelSelectFromGame"));
+            Assert.False(Host.IsVisible(Dialog.gameObject));
+        }
+
+        [Fact]
+        public void J33_ResultsShareHandsTheRunToTheShareSheet()
+        {
+            Launch(Device(Progress()));
+            StartRun();
+            Die();
+            Assert.True(Host.Click("Back"));
+            Assert.True(Host.WaitUntil(() => Shows("Share"), 20f), "the results show");
+            Assert.True(Host.Click("Share"));
+            Host.Wait(0.1f);
+            Assert.Equal("ShareTitle", AndroidJavaObject.LastSharedSubject);
+            Assert.StartsWith($"I ran {MasterSingleton<LevelManager_Master>.Instance.Miles} miles! ", AndroidJavaObject.LastSharedText);
         }
 
         [Fact]
@@ -401,12 +478,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J35_SingleGamePromoOnTheResurrectionWindow()
+        {
+            var device = Device(Progress());
+            CachePromoList(device, "Orc Run");
+            Launch(device);
+            StartRun();
+            Die();
+            Assert.True(Host.Visible<TMP_Text>().Any(t => t.name == "SingleGame" && t.text == "Orc Run"));
+            Assert.True(Analytics("crosspromo_single_shown"));
+
+            Assert.True(Host.Click("SingleGame"));
+            Assert.Equal(new[] { "market://details?id=com.example.orcrun" }, EngineHost.OpenedUrls);
+            Assert.True(Analytics("crosspromo_single_clicked"));
+            Assert.True(Host.Click("Back"));
+            Host.Wait(0.5f);
+            Assert.False(Host.Visible<TMP_Text>().Any(t => t.name == "SingleGame"));
+            Assert.True(Analytics("crosspromo_single_closed"));
+        }
+
+        /// <summary>With no cached list and the promo server out of reach, the drawer and the single game stay hidden.</summary>
+        [Fact]
         public void NoPromoListAndNoServerShowsNothingAndNothingFails()
         {
             Launch(Device(Progress()));
             Assert.True(Analytics("crosspromo_drawer_requested"));
             Assert.False(Host.Visible<TMP_Text>().Any(t => t.name.StartsWith("DrawerGame")));
-            Host.Wait(1f);
+
+            StartRun();
+            Die();
+            Assert.True(Analytics("crosspromo_single_requested"));
+            Assert.False(Host.Visible<TMP_Text>().Any(t => t.name == "SingleGame"));
             Assert.Empty(errors);
         }
 

@@ -499,7 +499,7 @@ namespace RCP {
         /// Get single random game
         /// </summary>
         PromoGameData GetPromoGame() {
-            for (int i = 0; i < 10; i++) {
+            for (int i = 0; i < 10 && promoGames.Length > 0; i++) {
                 int index = UnityEngine.Random.Range(0, promoGames.Length);
                 if (promoGames[index].clipAvailable) {
                     return promoGames[index].gameData;
