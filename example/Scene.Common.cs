@@ -435,7 +435,7 @@ namespace Example
         {
             var container = Add<PrefabContainer>("PrefabContainer");
             AddPrefab(container, PrefabNames.ShopButton, ShopButtonPrefab());
-            AddPrefab(container, PrefabNames.ShopButtonImage, MakePrefab(Deep(Add<ShopButtonImagesRefs>("ShopButtonImage")).gameObject));
+            AddPrefab(container, PrefabNames.ShopButtonImage, MakePrefab(Deep(Rect("ShopButtonImage", null).gameObject.AddComponent<ShopButtonImagesRefs>()).gameObject));
             AddPrefab(container, PrefabNames.ShopCategoryElement, ShopCategoryPrefab());
             AddPrefab(container, PrefabNames.InventoryItem, MakePrefab(InventoryItem(Rect("InventoryItem", null)).gameObject));
             var slot = Rect("InventorySlot", null, typeof(Image), typeof(Inventory_Slot));

@@ -50,6 +50,14 @@ namespace Example
             var trapBlock = Block("TrapBlock", prefabsGold: false);
             SpawnPoint(trapBlock, "SpawnPoint_Slick", SpawnPointType.Trap, 0.5f, SlickGround());
             SpawnPoint(trapBlock, "SpawnPoint_Spikes", SpawnPointType.Trap, 6, Spikes("Spikes"));
+            var remote = SpawnPoint(trapBlock, "SpawnPoint_RemoteHoles", SpawnPointType.Trap, 8);
+            var remoteHoles = SpikeHoles("SpikeHolesRemote", TrapActivationMethod.RemoteActivator, remote.transform, 3);
+            Inspector.Set(remoteHoles.GetComponent<Element_SpawnSettings>(), "spawnSettings",
+                new ObjectSpawnSettings { spawnPointType = SpawnPointType.Trap, chance = 100, minMile = TrapsFromMile, weight = 10 });
+            var activator = Obj("RemoteTrapActivator", remote.transform, typeof(RemoteTrapActivator));
+            activator.GetComponent<RemoteTrapActivator>().trapMasters = new[] { remoteHoles.GetComponent<Trap_Master>() };
+            Trigger(activator, 0.5f, 3f);
+            Inspector.Set(remote, "spawnPointSlots", new[] { new BlockSpawnPointSlot { objects = new[] { remoteHoles, activator } } });
             SpawnPoint(trapBlock, "SpawnPoint_Mud", SpawnPointType.Trap, 15, MudPool());
 
             var obstacleBlock = Block("ObstacleBlock", prefabsGold: true);

@@ -1,9 +1,7 @@
 // The host's part: what a level scene holds for the end of a run: the dragon's wake and grow points in the terrain
 // blocks (with a trap the dragon's roar sets off), the crossing block the generator lays when the knight has the
 // level's keys, the resurrection window, the results scroll and buttons, and the achievements' ids.
-using DoozyUI;
 using MelteVan;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static Example.Builder;
@@ -13,16 +11,16 @@ namespace Example
     public static partial class Scenes
     {
         /// <summary>Called after the terrain is built and before the tutorial's blocks are laid (they are copies of the block prefabs).</summary>
-        static void LevelEnd(SceneKit kit, LevelPrefabSet prefabs, int episode)
+        static void LevelEnd(SceneKit kit, LevelPrefabSet prefabs)
         {
             foreach (var block in prefabs.blocks)
             {
                 DragonEnablePoint(block.transform);
             }
-            DragonGrowPoint(prefabs.blocks[1].transform);
+            DragonGrowPoint(prefabs.blocks[1].transform); // Block2, a plain block
 
             var crossing = CrossingBlock();
-            var generator = Object.FindObjectOfType<Terrain_Generator>();
+            var generator = Object.FindObjectOfType<Terrain_Generator>(true);
             Inspector.Set(generator, "crossingBlocks", new[] { crossing, crossing, crossing });
 
             ResurrectionWindow(kit.Get<ResurrectionWindowRefs>());
@@ -41,9 +39,9 @@ namespace Example
             play.nextLevelButton.transform.parent.gameObject.SetActive(false);
 
             // the dragon's sounds by the index its scripts play: 1 the roar as it grows, 2 the fire
-            Inspector.Set(Object.FindObjectOfType<Dragon_Sounds>(), "dragonSounds", new[] { Common.Clip("DragonWake"), Common.Clip("Roar"), Common.Clip("Fire") });
+            Inspector.Set(Object.FindObjectOfType<Dragon_Sounds>(true), "dragonSounds", new[] { Common.Clip("DragonWake"), Common.Clip("Roar"), Common.Clip("Fire") });
 
-            var achievements = Object.FindObjectOfType<Achievements_Master>();
+            var achievements = Object.FindObjectOfType<Achievements_Master>(true);
             foreach (var name in new[] { "Invulnerable", "Invulnerable perfectionist", "Gold bag", "Golden fever", "Stone Head", "Diver", "Treasure Hunter" })
             {
                 achievements.achievements.Add(new Achievement { name = name, googleResourceID = "achievement_" + name.ToLowerInvariant().Replace(' ', '_') });

@@ -39,7 +39,7 @@ namespace Example
             LevelCamera(kit);
             Terrain(knight.transform, prefabs);
             LevelElements(kit, prefabs);
-            LevelEnd(kit, prefabs, episode);
+            LevelEnd(kit, prefabs);
             if (episode == 0)
             {
                 // the tutorial's terrain is laid by hand; the generator is in the scene and turns itself off
