@@ -1,7 +1,8 @@
 // The host's part: what the knight meets on a level's blocks besides ground, gold and herbs: block prefabs with
-// traps (spikes, mud pool, spike holes), a breakable obstacle, a chest, a life stone and an obelisk that works
-// traps and a moving gate, each on a block spawn point; the recipe block with its note; the scroll scripts of the
-// active scroll; and the level prefabs they spawn (the interactable progress circle, the prepare window's potion button).
+// traps on block spawn points (slick ground, spikes, spike holes set off by a remote activator, a mud pool, a colour
+// shroom, a breakable fallen tree), a chest, a life stone, an obelisk that works traps (spike holes, a stalactite) and
+// a gate; the recipe block with its note; the camera's ceiling and floor; the knight's stun particle; the scroll
+// scripts of the active scroll; and the level prefabs they spawn (the progress circle, the prepare window's potion button).
 using System;
 using System.Linq;
 using DoozyUI;
@@ -29,6 +30,8 @@ namespace Example
                 // a picked-up herb or potion goes back to the pool
                 Inspector.Set(prefabs.container.prefabs.First(e => e.name == pickup).prefab.GetComponent<Item_Destroy>(), "recycleItem", true);
             }
+
+            CameraBounds();
 
             // the knight's stun stars
             var stun = Object.FindObjectOfType<Player_Stun>();
@@ -61,6 +64,7 @@ namespace Example
             SpawnPoint(trapBlock, "SpawnPoint_Mud", SpawnPointType.Trap, 15, MudPool());
 
             var obstacleBlock = Block("ObstacleBlock", prefabsGold: true);
+            SpawnPoint(obstacleBlock, "SpawnPoint_Shroom", SpawnPointType.Trap, 3, ColorShroom());
             SpawnPoint(obstacleBlock, "SpawnPoint_Obstacle", SpawnPointType.Trap, 9, FallenTree());
 
             var chestBlock = Block("ChestBlock", prefabsGold: false);
@@ -116,6 +120,25 @@ namespace Example
             Obj("Sprite", note.transform, typeof(SpriteRenderer));
             Inspector.Set(note.GetComponent<Item_Note>(), "scrollSound", Common.Clip("Scroll"));
             return block;
+        }
+
+        /// <summary>The ceiling and the floor the following camera (SmoothFollowOrto) frames the knight between, by raycasts
+        /// on their layers: along the whole level, so it follows him over every block.</summary>
+        static void CameraBounds()
+        {
+            const int ceilingLayer = 14, floorLayer = 20;
+            LayerMask.SetLayerName(ceilingLayer, "CameraCeiling");
+            LayerMask.SetLayerName(floorLayer, "CameraFloor");
+            var bounds = Obj("CameraBounds");
+            foreach (var (name, layer, y) in new[] { ("Ceiling", ceilingLayer, 10.5f), ("Floor", floorLayer, -4.5f) })
+            {
+                var edge = Obj(name, bounds.transform);
+                edge.layer = layer;
+                var box = edge.AddComponent<BoxCollider2D>();
+                box.isTrigger = true;
+                box.size = new Vector2(100000f, 1f);
+                box.offset = new Vector2(50000f - 100f, y);
+            }
         }
 
         static void ReplacePrefab(PrefabContainer container, PrefabNames name, GameObject prefab) =>
@@ -176,6 +199,21 @@ namespace Example
             var go = SpawnElement("SlickGround", null, SpawnPointType.Trap, TrapsFromMile, typeof(Trap_Master), typeof(Trap_Collision),
                 typeof(Trap_SlickGround), typeof(SpriteRenderer));
             Trigger(go, 4f, 0.4f).offset = new Vector2(2f, 0.2f);
+            return go;
+        }
+
+        /// <summary>A colour shroom: seen, it changes its colour (and the buff it gives on contact) every two seconds.</summary>
+        static GameObject ColorShroom()
+        {
+            var go = SpawnElement("ColorShroom", null, SpawnPointType.Trap, TrapsFromMile, typeof(SpriteRenderer), typeof(Trap_Master),
+                typeof(Trap_Activator), typeof(Trap_Collision), typeof(Trap_ColorShroom));
+            go.GetComponent<Trap_Activator>().activationMethod = TrapActivationMethod.BecameVisible;
+            go.GetComponent<Trap_ColorShroom>().colorShroomEffects = new[]
+            {
+                new ColorShroomEffect { buffType = BuffTypes.Speed, duration = 5f, value = 30f },
+                new ColorShroomEffect { buffType = BuffTypes.Jump, duration = 5f, value = 30f },
+            };
+            Trigger(go, 1f, 1.5f);
             return go;
         }
 
