@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -16,48 +17,6 @@ namespace Game.Tests
     {
         public void Dispose() => Host.Quit();
 
-        static Player_Master Knight => MasterSingleton<Player_Master>.Instance;
-        static Controller2D Body => Knight.GetComponent<Controller2D>();
-        static float KnightX => Knight.transform.position.x;
-        static int Health => Knight.GetComponent<Player_Health>().currentHealth;
-        static LevelManager_Master Level => MasterSingleton<LevelManager_Master>.Instance;
-        static Inventory_Master Inventory => MasterSingleton<Inventory_Master>.Instance;
-
-        /// <summary>A player who finished the tutorial, with these items in the inventory (id, amount), enters Episode1
-        /// from the tavern: the prepare window shows.</summary>
-        static void StartEpisode1(Action<SaveData> edit = null, params (int id, int amount)[] items)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "melte-van-elements-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            EngineHost.Reset();
-            EngineHost.PersistentDataPath = dir;
-            var save = new SaveData();
-            save.Reset();
-            save.tutorialFinished = true;
-            save.welcomeRewardReceived = true;
-            save.itemIDs = Enumerable.Repeat(-1, 10).ToArray();
-            save.quantity = new int[10];
-            for (int i = 0; i < items.Length; i++)
-            {
-                save.itemIDs[Inventory_Items.CharacterSlotCount + i] = items[i].id;
-                save.quantity[Inventory_Items.CharacterSlotCount + i] = items[i].amount;
-            }
-            edit?.Invoke(save);
-            PlayerPrefs.SetString("SaveString", $"{DateTime.Now.Ticks}%0%{JsonUtility.ToJson(save)}");
-            PlayerPrefs.SetInt("IntroShowed", 1);
-            PlayerPrefs.Save();
-
-            Host.LogoDuration = 0f;
-            Host.Start(dir);
-            Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 20), "the tavern is reached");
-            Host.WaitUntil(() => MasterSingleton<GameManager_Master>.Instance != null, 2);
-            UnityEngine.Random.InitState(Host.Seed); // the tavern's fortune wheel seeds it with the clock: the level's chances repeat
-            GameState.SetCurrentEpisode(1);
-            MasterSingleton<GameManager_Master>.Instance.CallEventLoadScene(5);
-            Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().name == "Episode1"
-                                             && Host.Visible<DoozyUI.UIButton>().Any(b => b.buttonName == "Continue"), 20),
-                "the prepare window shows");
-        }
 
         /// <summary>The knight and the blocks around him, for the message of a wait that fails.</summary>
         static string State()
@@ -65,46 +24,6 @@ namespace Game.Tests
             var c = Knight.GetComponent<Player_Controller>();
             return FormattableString.Invariant($"knight x={KnightX:0.00} y={Knight.transform.position.y:0.00} v={c.velocity} hp={Health} below={Body.collisions.below} right={Body.collisions.right} ahead={Body.collisions.destructableAhead} stopped={c.stopped} stunned={c.stunned} attack={c.attack} dead={c.almostDead} t={Time.time:0.0} scale={Time.timeScale} paused={GameManager_Pause.gamePaused} ")
                 + string.Join(",", UnityEngine.Object.FindObjectsOfType<TerrainBlock_Master>().Where(b => b.gameObject.activeInHierarchy).OrderBy(b => b.LeftHook.x).Select(b => b.name + "@" + b.LeftHook.x));
-        }
-
-        static void StartRun(Action<SaveData> edit = null, params (int id, int amount)[] items)
-        {
-            StartEpisode1(edit, items);
-            ContinueRun();
-        }
-
-        static void ContinueRun()
-        {
-            Assert.True(Host.Click("Continue"));
-            Assert.True(Host.WaitUntil(() => !GameManager_Pause.gamePaused && Time.timeScale >= 1f, 10), "the run starts");
-        }
-
-        static void Tap(string key)
-        {
-            Host.Press(key);
-            Host.Wait(Host.FrameTime);
-            Host.Release(key);
-        }
-
-        /// <summary>Runs on as a player would (breaking the obstacles in the way) until the condition holds.</summary>
-        static bool RunUntil(Func<bool> condition, float maxSeconds = 40f)
-        {
-            for (float t = 0; t < maxSeconds; t += Host.FrameTime)
-            {
-                if (condition())
-                {
-                    return true;
-                }
-                if (Body.collisions.destructableAhead)
-                {
-                    Tap("Space");
-                }
-                else
-                {
-                    Host.Wait(Host.FrameTime);
-                }
-            }
-            return condition();
         }
 
         static void Must(bool ok, string what = "")

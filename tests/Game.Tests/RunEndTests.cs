@@ -9,6 +9,7 @@ using MelteVan;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -22,102 +23,25 @@ namespace Game.Tests
             level = 1;
         }
 
-        static Player_Master Knight => MasterSingleton<Player_Master>.Instance;
         static Dragon_Master Dragon => MasterSingleton<Dragon_Master>.Instance;
-        static LevelManager_Master Level => MasterSingleton<LevelManager_Master>.Instance;
         static GameManager_Master Game => MasterSingleton<GameManager_Master>.Instance;
-        static Inventory_Master Inventory => MasterSingleton<Inventory_Master>.Instance;
-        static Controller2D Body => Knight.GetComponent<Controller2D>();
-        static float KnightX => Knight.transform.position.x;
-        static int Health => Knight.GetComponent<Player_Health>().currentHealth;
         static PlayWindowRefs PlayWindow => SceneReferences.GetReference<PlayWindowRefs>();
         static ResurrectionWindowRefs ResurrectionWindow => SceneReferences.GetReference<ResurrectionWindowRefs>();
 
         const int Key1 = 501;
         const int ResurrectionScroll = 204;
 
-        /// <summary>A player who finished the tutorial, with these items in the inventory (id, amount), enters Episode1 from
-        /// the tavern; the prepare window shows.</summary>
-        static void StartEpisode1(Action<SaveData> edit = null, params (int id, int amount)[] items)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "melte-van-end-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            EngineHost.Reset();
-            EngineHost.PersistentDataPath = dir;
-            var save = new SaveData();
-            save.Reset();
-            save.tutorialFinished = true;
-            save.welcomeRewardReceived = true;
-            save.itemIDs = Enumerable.Repeat(-1, 10).ToArray();
-            save.quantity = new int[10];
-            for (int i = 0; i < items.Length; i++)
-            {
-                save.itemIDs[Inventory_Items.CharacterSlotCount + i] = items[i].id;
-                save.quantity[Inventory_Items.CharacterSlotCount + i] = items[i].amount;
-            }
-            edit?.Invoke(save);
-            PlayerPrefs.SetString("SaveString", $"{DateTime.Now.Ticks}%0%{JsonUtility.ToJson(save)}");
-            PlayerPrefs.SetInt("IntroShowed", 1);
-            PlayerPrefs.Save();
-            Social.ReportedScores.Clear();
-            Social.ReportedProgress.Clear();
-            PlayGamesPlatform.IncrementedAchievements.Clear();
-
-            Host.LogoDuration = 0f;
-            Host.Start(dir);
-            Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 20), "the tavern is reached");
-            Host.WaitUntil(() => Game != null, 2);
-            GameState.SetCurrentEpisode(1);
-            GameState.SetCurrentLevel(level);
-            Game.CallEventLoadScene(5);
-            WaitForPrepareWindow();
-        }
+        /// <summary>Episode1's level the player has come to, with these items in the inventory (id, amount).</summary>
+        static void StartEpisode1(Action<SaveData> edit = null, params (int id, int amount)[] items) =>
+            Play.StartEpisode1(edit, level, items);
 
         /// <summary>The episode's level the player has come to (by NextLevel) in the tavern's play flow.</summary>
         static int level = 1;
-
-        static void WaitForPrepareWindow() =>
-            Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().name == "Episode1" && Level != null
-                                             && Host.Visible<UIButton>().Any(b => b.buttonName == "Continue"), 20), "the prepare window shows");
 
         static void StartRun(Action<SaveData> edit = null, params (int id, int amount)[] items)
         {
             StartEpisode1(edit, items);
             ContinueRun();
-        }
-
-        static void ContinueRun()
-        {
-            Assert.True(Host.Click("Continue"));
-            Assert.True(Host.WaitUntil(() => !GameManager_Pause.gamePaused && Time.timeScale >= 1f, 10), "the run starts");
-        }
-
-        static void Tap(string key)
-        {
-            Host.Press(key);
-            Host.Wait(Host.FrameTime);
-            Host.Release(key);
-        }
-
-        /// <summary>Runs on as a player would (breaking the obstacles in the way) until the condition holds.</summary>
-        static bool RunUntil(Func<bool> condition, float maxSeconds = 40f)
-        {
-            for (float t = 0; t < maxSeconds; t += Host.FrameTime)
-            {
-                if (condition())
-                {
-                    return true;
-                }
-                if (Body.collisions.destructableAhead)
-                {
-                    Tap("Space");
-                }
-                else
-                {
-                    Host.Wait(Host.FrameTime);
-                }
-            }
-            return condition();
         }
 
         static bool Shows(string buttonName) => Host.Visible<UIButton>().Any(b => b.buttonName == buttonName);

@@ -6,6 +6,7 @@ using MelteVan;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Game.Tests.Play;
 using Xunit.Abstractions;
 
 namespace Game.Tests
@@ -19,45 +20,11 @@ namespace Game.Tests
 
         public void Dispose() => Host.Quit();
 
-        static Player_Master Knight => MasterSingleton<Player_Master>.Instance;
         static Player_Controller Controller => Knight.GetComponent<Player_Controller>();
-        static Controller2D Body => Knight.GetComponent<Controller2D>();
         static Vector3 KnightAt => Knight.transform.position;
 
-        /// <summary>A player who finished the tutorial: scene 0 goes to the tavern, whose play flow loads Episode1.</summary>
-        static void StartEpisode1(Action<SaveData> edit = null)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "melte-van-run-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            EngineHost.Reset();
-            EngineHost.PersistentDataPath = dir;
-            var save = new SaveData();
-            save.Reset();
-            save.tutorialFinished = true;
-            save.welcomeRewardReceived = true;
-            edit?.Invoke(save);
-            PlayerPrefs.SetString("SaveString", $"{DateTime.Now.Ticks}%0%{JsonUtility.ToJson(save)}");
-            PlayerPrefs.SetInt("IntroShowed", 1);
-            PlayerPrefs.Save();
-
-            Host.LogoDuration = 0f;
-            Host.Start(dir);
-            Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 20), "the tavern is reached: " + Host.Show());
-            Host.WaitUntil(() => MasterSingleton<GameManager_Master>.Instance != null, 2);
-            GameState.SetCurrentEpisode(1);
-            MasterSingleton<GameManager_Master>.Instance.CallEventLoadScene(5);
-            Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().name == "Episode1"
-                                             && Host.Visible<DoozyUI.UIButton>().Any(b => b.buttonName == "Continue"), 20),
-                "the prepare window shows");
-        }
-
         /// <summary>Episode1 started: Continue clicked and the 3-2-1 countdown over.</summary>
-        static void StartRun()
-        {
-            StartEpisode1();
-            Assert.True(Host.Click("Continue"));
-            Assert.True(Host.WaitUntil(() => !GameManager_Pause.gamePaused && Time.timeScale >= 1f, 10), "the run starts");
-        }
+        static void StartRun() => Play.StartRun();
 
         [Fact]
         public void J4_LevelLoadsPausedAndContinueStartsTheRun()
@@ -148,7 +115,8 @@ namespace Game.Tests
             StartRun();
             var blocks = UnityEngine.Object.FindObjectsOfType<TerrainBlock_Master>();
             Assert.Contains(blocks, b => b.LeftHook.x > KnightAt.x + 60);
-            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Item_Gold>(), g => g.gameObject.activeInHierarchy);
+            Assert.True(Host.WaitUntil(() => UnityEngine.Object.FindObjectsOfType<Item_Gold>().Any(g => g.gameObject.activeInHierarchy), 20),
+                "connected blocks spawn gold");
             var first = blocks.OrderBy(b => b.LeftHook.x).First();
             Assert.True(Host.WaitUntil(() => !first.gameObject.activeSelf, 20), "the first block is turned off behind him");
         }
