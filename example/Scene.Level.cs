@@ -49,6 +49,13 @@ namespace Example
                     var block = UnityEngine.Object.Instantiate(prefabs.blocks[i % prefabs.blocks.Length], start.transform);
                     block.transform.position = new Vector3(-BlockLength + i * BlockLength, 0, 0);
                 }
+                // its end: a rock wall that stops the knight until the dragon catches him
+                var wall = Obj("TutorialEndWall", start.transform);
+                wall.layer = GroundLayer;
+                wall.transform.position = new Vector3(-BlockLength + 12 * BlockLength, 0, 0);
+                var wallBox = wall.AddComponent<BoxCollider2D>();
+                wallBox.size = new Vector2(2f, 40f);
+                wallBox.offset = new Vector2(1f, 0f);
             }
             Common.Shop(kit, withShopWindow: false); // the crystal shop of the prepare window's potion slot (J28)
             kit.End();
