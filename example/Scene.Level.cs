@@ -42,14 +42,21 @@ namespace Example
             LevelEnd(kit, prefabs);
             if (episode == 0)
             {
-                // the tutorial's terrain is laid by hand; the generator is in the scene and turns itself off
+                // the tutorial's terrain is laid by hand (the generator is in the scene and turns itself off):
+                // its blocks, the level's key on the way, the crossing, and a rock wall behind it
                 var start = Obj("TutorialTerrain");
-                for (int i = 0; i < 12; i++)
+                for (int i = 0; i < 11; i++)
                 {
                     var block = UnityEngine.Object.Instantiate(prefabs.blocks[i % prefabs.blocks.Length], start.transform);
                     block.transform.position = new Vector3(-BlockLength + i * BlockLength, 0, 0);
                 }
-                // its end: a rock wall that stops the knight until the dragon catches him
+                var keyPlace = Obj("KeyPlace", start.transform);
+                keyPlace.transform.position = new Vector3(5 * BlockLength, 0.5f, 0);
+                var key = UnityEngine.Object.Instantiate(prefabs.container.GetPrefab(PrefabNames.Herb), keyPlace.transform);
+                key.GetComponent<Item_Data>().itemID = ItemsDatabase.GetKeyItemID(GameState.GetRealLevelIndex(0, 1));
+                var crossingBlocks = (TerrainBlock_Master[])Inspector.Get(UnityEngine.Object.FindObjectOfType<Terrain_Generator>(true), "crossingBlocks");
+                var crossing = UnityEngine.Object.Instantiate(crossingBlocks[0].gameObject, start.transform);
+                crossing.transform.position = new Vector3(-BlockLength + 11 * BlockLength, 0, 0);
                 var wall = Obj("TutorialEndWall", start.transform);
                 wall.layer = GroundLayer;
                 wall.transform.position = new Vector3(-BlockLength + 12 * BlockLength, 0, 0);

@@ -439,7 +439,7 @@ namespace Game.Tests
         /// <summary>TL1 (episode 0) has no crossing (Interactable_Crossing reads the keys of level RealLevelIndex, -1 there):
         /// its run ends when the knight dies, with the tutorial's results, and nothing is kept of its miles.</summary>
         [Fact]
-        public void TL1_RunEndsWithTheTutorialResultsAndKeepsNoBest()
+        public void TL1_EndsAtTheCrossingWithTheKeyOnTheWayAndFinishesTheTutorial()
         {
             string dir = Path.Combine(Path.GetTempPath(), "melte-van-end-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -447,23 +447,26 @@ namespace Game.Tests
             EngineHost.PersistentDataPath = dir;
             PlayerPrefs.SetInt("IntroShowed", 1);
             PlayerPrefs.Save();
-            Social.ReportedScores.Clear();
             Host.LogoDuration = 0f;
             Host.Start(dir);
             Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().name == "TL1" && Level != null, 20), "the first launch goes to TL1");
             Assert.True(Host.WaitUntil(() => !GameManager_Pause.gamePaused && Time.timeScale >= 1f, 10), "the run starts");
-            Assert.True(RunUntil(() => Level.Miles >= 20, 10));
-            Assert.Empty(UnityEngine.Object.FindObjectsOfType<Interactable_Crossing>());
 
-            DieAndWaitForTheResurrectionWindow();
-            GiveUp();
-            Assert.True(Level.levelFailed);
-            Assert.True(Host.IsVisible(PlayWindow.menuButton.gameObject));
-            Assert.False(Host.IsVisible(PlayWindow.playAgainButton.gameObject));
-            Assert.False(Host.IsVisible(PlayWindow.nextLevelButton.gameObject));
-            Assert.Empty(GameState.saveData.highMiles);
-            Assert.Empty(GameState.saveData.highScores);
-            Assert.Empty(Social.ReportedScores);
+            var crossing = UnityEngine.Object.FindObjectOfType<Interactable_Crossing>();
+            Assert.True(RunUntil(() => KnightX > crossing.transform.position.x - 0.5f, 40), $"the knight reaches the crossing (at {KnightX})");
+            Assert.Equal(1, Inventory.GetItemAmount(Key1));
+            HoldStop(1f);
+            Assert.True(Host.WaitUntil(() => WindowShown(PlayWindow), 3), "the results show");
+            Assert.False(Level.levelFailed);
+            Assert.Equal(ScriptLocalization.Unsorted.Level_Complete, PlayWindow.titleText.text);
+            Assert.True(GameState.saveData.tutorialFinished);
+            Host.Wait(1f);
+            Assert.True(Host.Click(PlayWindow.menuButton.name), "the menu button");
+            Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 20), "the menu button goes to the tavern");
+
+            Host.Quit();
+            Host.Start(dir);
+            Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 20), "the next launch goes to the tavern");
         }
     }
 }

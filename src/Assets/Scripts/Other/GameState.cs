@@ -34,7 +34,9 @@ namespace MelteVan
         /// <summary>
         /// The level's index over all episodes (1-based: episode 1 level 1 is 1, episode 2 level 1 is
         /// LevelsPerEpisode + 1), used for the level's key item, unlock keys, opened levels, high scores
-        /// and high miles; -1 in the tutorial (episode 0), whose results are not kept.
+        /// and high miles. A tutorial level (episode 0) counts as its own level index: TL1 ends at a
+        /// crossing with the first level's key (LevelManager_LevelComplete finishes the tutorial there).
+        /// -1 when no level is set.
         /// </summary>
         public static int RealLevelIndex => GetRealLevelIndex(currentEpisodeIndex, currentLevelIndex);
 
@@ -44,9 +46,13 @@ namespace MelteVan
 
         public static int GetRealLevelIndex(int episodeIndex, int levelIndex)
         {
-            if (episodeIndex < 1 || levelIndex < 1)
+            if (levelIndex < 1)
             {
                 return -1;
+            }
+            if (episodeIndex < 1)
+            {
+                return levelIndex;
             }
             return (episodeIndex - 1) * LevelsPerEpisode + levelIndex;
         }
