@@ -1,7 +1,8 @@
 // The host's part: what the knight meets on a level's blocks besides ground, gold and herbs: block prefabs with
 // traps on block spawn points (slick ground, spikes, spike holes set off by a remote activator, a mud pool, a colour
-// shroom, a breakable fallen tree), a chest, a life stone, an obelisk that works traps (spike holes, a stalactite) and
-// a gate; the recipe block with its note; the camera's ceiling and floor; the knight's stun particle; the scroll
+// shroom, a breakable fallen tree), a chest, a life stone, an obelisk that works traps (spike holes, a stalactite),
+// a gate, a trapdoor and fog; a block with a push trap, a water pool and a moving platform; the recipe block with its
+// note; the camera's ceiling and floor; the knight's stun particle; the scroll
 // scripts of the active scroll; and the level prefabs they spawn (the progress circle, the prepare window's potion button).
 using System;
 using System.Linq;
@@ -17,7 +18,7 @@ namespace Example
     public static partial class Scenes
     {
         /// <summary>The first miles stay free of traps; obstacles, which stop the knight until broken, come later.</summary>
-        const int TrapsFromMile = 40, ObstaclesFromMile = 200;
+        const int TrapsFromMile = 40, ObstaclesFromMile = 200, WaterFromMile = 150;
 
         /// <summary>Adds the element blocks to the level's blocks and to the terrain generator's, the recipe block to the
         /// generator, the scroll scripts to the active scroll, and the prefabs the elements spawn (call after Terrain).</summary>
@@ -83,9 +84,17 @@ namespace Example
             Inspector.Set(gate.GetComponent<Interactable_MoveObject>(), "moveSound", Common.Clip("Gate"));
             var stalactite = Stalactite(point.transform, new Vector3(8, 4.5f, 0));
             var obelisk = Obelisk(point.transform, 8, offHoles, gate.GetComponent<Interactable_Master>(), onHoles, stalactite.transform.GetChild(0).gameObject);
-            Inspector.Set(point, "spawnPointSlots", new[] { new BlockSpawnPointSlot { objects = new[] { obelisk, offHoles, onHoles, gate, stalactite } } });
+            var trapdoor = Trapdoor(point.transform, new Vector3(14, 3, 0));
+            var fog = Fog(point.transform, 16);
+            obelisk.GetComponent<Interactable_Obelisk>().joinedInteractables = new[] { gate, trapdoor, fog }.Select(o => o.GetComponent<Interactable_Master>()).ToArray();
+            Inspector.Set(point, "spawnPointSlots", new[] { new BlockSpawnPointSlot { objects = new[] { obelisk, offHoles, onHoles, gate, stalactite, trapdoor, fog } } });
 
-            var blocks = new[] { trapBlock, obstacleBlock, chestBlock, obeliskBlock };
+            var waterBlock = Block("WaterBlock", prefabsGold: true);
+            SpawnPoint(waterBlock, "SpawnPoint_Push", SpawnPointType.Trap, 1, PushTrap());
+            SpawnPoint(waterBlock, "SpawnPoint_Water", SpawnPointType.Trap, 5, Water());
+            MovingPlatform(waterBlock, 10, 7);
+
+            var blocks = new[] { trapBlock, obstacleBlock, chestBlock, obeliskBlock, waterBlock };
             var recipeBlock = RecipeBlock();
             foreach (var block in blocks.Append(recipeBlock))
             {
@@ -217,6 +226,63 @@ namespace Example
             return go;
         }
 
+        static GameObject Water()
+        {
+            var go = SpawnElement("Water", null, SpawnPointType.Trap, WaterFromMile, typeof(Trap_Master), typeof(Trap_Collision),
+                typeof(Trap_Water), typeof(SpriteRenderer));
+            go.GetComponent<Trap_Water>().speedDeduction = 40;
+            go.GetComponent<Trap_Water>().jumpDeduction = 40;
+            Trigger(go, 4f, 1f).offset = new Vector2(2f, 0.5f);
+            return go;
+        }
+
+        /// <summary>A push trap that throws the knight forward and up (its animator's State: 1 pushed, 2 ready).</summary>
+        static GameObject PushTrap()
+        {
+            var go = SpawnElement("PushTrap", null, SpawnPointType.Trap, TrapsFromMile, typeof(SpriteRenderer), typeof(Animator),
+                typeof(Trap_Master), typeof(Trap_Collision), typeof(Trap_PushTrap));
+            var push = go.GetComponent<Trap_PushTrap>();
+            push.pushDirection = Trap_PushTrap.PushDirection.Forward;
+            push.jumpVector = new Vector2(4f, 16f);
+            push.topSprite = Obj("Top", go.transform).AddComponent<SpriteRenderer>();
+            Trigger(go, 1f, 0.5f);
+            return go;
+        }
+
+        /// <summary>A platform filling a gap in the block's ground from X (the ground is cut there): the knight stepping
+        /// on passes its remote activator, and it lifts him and lets him down again (Trap_Move, two moves). It is
+        /// part of the block, not of a spawn point, so the gap is never open. (Not activated on level start: Trap_Activator
+        /// starts a LevelStart trap in Start, which a pooled block runs only on its first use.)</summary>
+        static void MovingPlatform(GameObject block, float x, float width)
+        {
+            var ground = block.transform.Find("Ground").GetComponent<BoxCollider2D>();
+            ground.size = new Vector2(x, 2f);
+            ground.offset = new Vector2(x / 2, -1f);
+            var rest = ground.gameObject.AddComponent<BoxCollider2D>();
+            rest.size = new Vector2(BlockLength - x - width, 2f);
+            rest.offset = new Vector2((BlockLength + x + width) / 2, -1f);
+
+            var go = Obj("MovingPlatform", block.transform, typeof(SpriteRenderer), typeof(Trap_Master), typeof(Trap_Activator),
+                typeof(Trap_Move), typeof(Trap_Platform));
+            go.layer = GroundLayer;
+            go.transform.localPosition = new Vector3(x, 0, 0);
+            var box = go.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(width, 2f);
+            box.offset = new Vector2(width / 2, -1f);
+            go.GetComponent<Trap_Activator>().activationMethod = TrapActivationMethod.RemoteActivator;
+            var move = go.GetComponent<Trap_Move>();
+            Inspector.Set(move, "direction", MoveDirection.Up);
+            Inspector.Set(move, "moveDistance", 1.5f);
+            Inspector.Set(move, "moveSpeed", 5f);
+            Inspector.Set(move, "movesCount", 2);
+            Trigger(Obj("Top", go.transform, typeof(Trap_Collision)), width, 1f).offset = new Vector2(width / 2, 0.5f);
+
+            var activator = Obj("PlatformActivator", block.transform, typeof(RemoteTrapActivator));
+            activator.transform.localPosition = new Vector3(x + 0.5f, 0, 0);
+            activator.GetComponent<RemoteTrapActivator>().trapMasters = new[] { go.GetComponent<Trap_Master>() };
+            Trigger(activator, 0.5f, 3f);
+        }
+
         /// <summary>Spike holes: their animator's clip events raise the trap's animation event 1 as the spikes go up and down.</summary>
         static GameObject SpikeHoles(string name, TrapActivationMethod activation, Transform parent, float x)
         {
@@ -331,6 +397,35 @@ namespace Example
             obelisk.symbolGlow = new[] { Obj("SymbolGlow", go.transform).AddComponent<SpriteRenderer>() };
             Inspector.Set(obelisk, "sound", Common.Clip("Obelisk"));
             go.GetComponent<Interactable_Progress>().progressIcon = BlankSprite("obeliskIcon");
+            return go;
+        }
+
+        /// <summary>A trapdoor whose panel slides aside when the obelisk opens it.</summary>
+        static GameObject Trapdoor(Transform parent, Vector3 position)
+        {
+            var go = Obj("Trapdoor", parent, typeof(Interactable_Master));
+            go.transform.localPosition = position;
+            Trigger(go, 2f, 0.3f);
+            var panel = Obj("DoorPanel", go.transform, typeof(SpriteRenderer));
+            panel.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.3f);
+            var door = go.AddComponent<Interactable_Trapdoor>();
+            door.doorPanel = panel.GetComponent<SpriteRenderer>();
+            door.doorWidth = 2f;
+            door.openDirection = Interactable_Trapdoor.DoorDirection.Right;
+            Inspector.Set(door, "openSound", Common.Clip("Trapdoor"));
+            return go;
+        }
+
+        /// <summary>Fog over the way behind the obelisk: particle systems the obelisk stops.</summary>
+        static GameObject Fog(Transform parent, float x)
+        {
+            var go = Obj("Fog", parent, typeof(Interactable_Master), typeof(Interactable_Fog));
+            go.transform.localPosition = new Vector3(x, 1, 0);
+            go.GetComponent<Interactable_Fog>().fadeDuration = 1f;
+            for (int i = 0; i < 2; i++)
+            {
+                Obj("FogParticle" + i, go.transform).AddComponent<ParticleSystem>();
+            }
             return go;
         }
 

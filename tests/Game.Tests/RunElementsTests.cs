@@ -182,7 +182,7 @@ namespace Game.Tests
         public void J8_RemoteActivatorSetsOffItsTrapWhenTheKnightPasses()
         {
             StartRun();
-            var activator = Ahead<RemoteTrapActivator>();
+            var activator = Ahead<RemoteTrapActivator>(3f, a => a.trapMasters[0].GetComponent<Trap_SpikeHoles>() != null);
             var holes = activator.trapMasters[0].GetComponentInChildren<Animator>();
             Assert.Equal(0, holes.GetInteger("State"));
             Must(RunUntil(() => KnightX > activator.transform.position.x + 0.5f, 25));
@@ -207,6 +207,46 @@ namespace Game.Tests
             Must(RunUntil(() => KnightX > shroom.transform.position.x + 1, 10));
             Assert.Equal(1, buffs);
             Assert.Contains(Knight.Bonuses, b => b.buffType == BuffTypes.Speed || b.buffType == BuffTypes.Jump);
+        }
+
+        [Fact]
+        public void J8_PushTrapThrowsTheKnightAndWaterSlowsHimUntilLeft()
+        {
+            StartRun();
+            var push = Ahead<Trap_PushTrap>();
+            Must(RunUntil(() => KnightX > push.transform.position.x - 0.5f, 25));
+            Must(Host.WaitUntil(() => Knight.transform.position.y > 2f, 1f), "thrown up without a jump");
+            Must(RunUntil(() => Body.collisions.below, 3), "lands");
+            Assert.True(KnightX > push.transform.position.x + 2, "ahead of the trap");
+
+            var water = Ahead<Trap_Water>(1f);
+            float speed = Knight.Speed, jump = Knight.JumpHeight;
+            Must(RunUntil(() => KnightX > water.transform.position.x + 2, 25), "in the water");
+            Assert.True(Knight.Speed < speed * 0.7f && Knight.JumpHeight < jump * 0.7f, "slowed in the water");
+            Must(RunUntil(() => KnightX > water.transform.position.x + 5, 10));
+            Assert.Empty(Knight.Modifiers);
+            Assert.True(Knight.Speed >= speed, "the modifiers go when he leaves");
+        }
+
+        [Fact]
+        public void J8_MovingPlatformCarriesTheKnightUpAndDown()
+        {
+            StartRun();
+            var platform = Ahead<Trap_Platform>();
+            var parent = Knight.transform.parent;
+            float y = platform.transform.position.y, top = y;
+            Must(RunUntil(() => Knight.transform.parent == platform.transform, 25), "on the platform");
+            Must(RunUntil(() =>
+            {
+                top = Math.Max(top, Knight.transform.position.y);
+                return Knight.transform.parent != platform.transform;
+            }, 3), "leaves the platform");
+            Assert.True(top > y + 1f, "lifted with it");
+            Assert.Equal(parent, Knight.transform.parent);
+            float x = KnightX;
+            Host.Wait(1f);
+            Assert.True(KnightX > x + 3, "runs on");
+            Assert.Equal(y, platform.transform.position.y, 2);
         }
 
         // ---------------------------------------------------------------- J9
@@ -298,6 +338,28 @@ namespace Game.Tests
             Assert.Equal(gateX + 2, gate.localPosition.x, 2);
             // stunned for the stalactite's scale in seconds (about one; its shake punches the scale)
             Assert.True(Host.WaitUntil(() => !Knight.GetComponent<Player_Controller>().stunned, 1f), "the stun ends");
+        }
+
+        [Fact]
+        public void J10_ObeliskOpensItsTrapdoorAndClearsTheFog()
+        {
+            StartRun();
+            bool used = false;
+            Level.EventObeliskUsed += () => used = true;
+            var obelisk = Ahead<Interactable_Obelisk>();
+            var door = obelisk.joinedInteractables.Select(i => i.GetComponent<Interactable_Trapdoor>()).Single(d => d != null);
+            var fog = obelisk.joinedInteractables.Single(i => i.GetComponent<Interactable_Fog>() != null).GetComponentsInChildren<ParticleSystem>();
+            Assert.NotEmpty(fog);
+            Assert.All(fog, p => Assert.True(p.isPlaying));
+            float doorX = door.doorPanel.transform.localPosition.x;
+            Must(RunUntil(() => KnightX >= obelisk.transform.position.x), "at the obelisk");
+            Host.Press("S");
+            Assert.True(Host.WaitUntil(() => used, 1.5f), "the obelisk is used");
+            Host.Release("S");
+            Assert.All(fog, p => Assert.False(p.isPlaying));
+            Host.Wait(1.2f);
+            Assert.Equal(doorX + 2, door.doorPanel.transform.localPosition.x, 2);
+            Assert.False(door.doorPanel.GetComponent<Collider2D>().enabled);
         }
 
         [Fact]
@@ -447,6 +509,53 @@ namespace Game.Tests
             ContinueRun();
             Assert.Equal(8, RunSlots().Single(s => s.item != null).amount);
             Assert.Equal(12, Inventory.GetItemAmount(slot.item));
+        }
+
+        /// <summary>Drinks the slot's potion just before the next obelisk, uses the obelisk and waits until its stalactite
+        /// falls on the knight.</summary>
+        static int DrinkAndStandUnderTheStalactite(PotionBarSlot slot)
+        {
+            bool used = false, hit = false;
+            int health = 0;
+            Action onUsed = () => used = true;
+            Action<float> onStun = d => { hit = true; health = Health; };
+            Level.EventObeliskUsed += onUsed;
+            Knight.EventStun += onStun;
+            var obelisk = Ahead<Interactable_Obelisk>();
+            Must(RunUntil(() => KnightX > obelisk.transform.position.x - 3), "before the obelisk");
+            slot.GetComponent<Button>().onClick.Invoke();
+            Must(RunUntil(() => KnightX >= obelisk.transform.position.x), "at the obelisk");
+            Host.Press("S");
+            Assert.True(Host.WaitUntil(() => used, 1.5f), "the obelisk is used");
+            Assert.True(Host.WaitUntil(() => hit, 2f), "the stalactite falls on the knight");
+            Host.Release("S");
+            Level.EventObeliskUsed -= onUsed;
+            Knight.EventStun -= onStun;
+            return health;
+        }
+
+        [Fact]
+        public void J11_FreedomAndInsightPotionsKeepTheStalactiteFromStunning()
+        {
+            StartEpisode1(null, (110, 1), (108, 1));
+            LoadPotion(110, 1);
+            LoadPotion(108, 1);
+            ContinueRun();
+            var slots = RunSlots().Where(s => s.item != null).ToDictionary(s => s.item.id);
+            var controller = Knight.GetComponent<Player_Controller>();
+
+            int health = DrinkAndStandUnderTheStalactite(slots[110]);
+            Assert.Contains(Knight.Bonuses, b => b.buffType == BuffTypes.StunProtection);
+            Assert.False(controller.stunned, "freedom: no stun");
+            Assert.True(Health < health, "the stalactite still hurts");
+
+            var heals = new System.Collections.Generic.List<int>();
+            Knight.EventHealthIncrease += h => heals.Add(h);
+            health = DrinkAndStandUnderTheStalactite(slots[108]);
+            Assert.False(controller.stunned, "insight: no stun");
+            Assert.Contains(20, heals);
+            Assert.Equal(health, Health); // the heal comes with the stun, then no damage
+            Assert.Contains(Knight.Bonuses, b => b.buffType == BuffTypes.DamageProtection);
         }
 
         [Fact]

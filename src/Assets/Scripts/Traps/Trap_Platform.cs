@@ -61,6 +61,7 @@ namespace MelteVan
         private void AttachPlayerToPlatform()
         {
             playerAttached = true;
+            originPlayerParent = MasterSingleton<Player_Master>.Instance.transform.parent;
             MasterSingleton<Player_Master>.Instance.transform.SetParent(transform);
         }
 
