@@ -75,11 +75,6 @@ namespace Example
 
         static void SetKey(string key, bool down)
         {
-            if (key.StartsWith("mouse", StringComparison.OrdinalIgnoreCase))
-            {
-                EngineHost.SetMouseButton(int.Parse(key.Substring(5).Trim('0') == "" ? "0" : key.Substring(5)), down);
-                return;
-            }
             var code = (KeyCode)Enum.Parse(typeof(KeyCode), key, true);
             EngineHost.SetKey(code, down);
             if (code == KeyCode.Escape && down && MasterSingleton<GameManager_Master>.Instance != null)

@@ -56,20 +56,14 @@ namespace MelteVan
         /// </summary>
         public static T[] Shuffle<T>(this T[] array)
         {
-            for (int i = array.Length - 1; i > 0; i--)
-            {
-                int j = Random.Range(0, i + 1);
-                T temp = array[i];
-                array[i] = array[j];
-                array[j] = temp;
-            }
+            Shuffle((IList<T>)array);
             return array;
         }
 
         /// <summary>
         /// Shuffles the list in place (UnityEngine.Random).
         /// </summary>
-        public static void Shuffle<T>(this List<T> list)
+        public static void Shuffle<T>(this IList<T> list)
         {
             for (int i = list.Count - 1; i > 0; i--)
             {
