@@ -35,7 +35,6 @@ namespace Example
             EngineHost.Reset();
             EngineHost.PersistentDataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "melte-van");
             Directory.CreateDirectory(EngineHost.PersistentDataPath);
-            Persistent.ResetSession();
             Scenes.Register();
             UnityEngine.Random.InitState(Seed);
             clock.Restart();

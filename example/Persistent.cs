@@ -1,7 +1,5 @@
 // The host's part: the managers that the Logo scene holds and the game keeps across scenes (Singleton<T>.Instance
-// moves each one's object to DontDestroyOnLoad when it is first used) and a fresh session
-// for each start (the project's statics as a new process has them).
-using DoozyUI;
+// moves each one's object to DontDestroyOnLoad when it is first used).
 using MelteVan;
 using UnityEngine;
 using UnityEngine.UI;
@@ -44,35 +42,6 @@ namespace Example
 
             // the cross-promo plugin's prefab (it keeps itself across scenes)
             CrossPromo.Create();
-        }
-
-        /// <summary>What a new process starts with: the project's statics back to their initial values.</summary>
-        public static void ResetSession()
-        {
-            GameState.saveData = new SaveData();
-            GameState.currentEpisodeIndex = 0;
-            GameState.currentLevelIndex = 1;
-            GameState.goldSpawnChance = GameState.chestSpawnChance = GameState.currentItemSpawnChance = 0f;
-            GameState.showIntroFromTavern = false;
-            GameState.applicationStartTime = default;
-            LoadingScreenManager.sceneToLoad = -1;
-            LoadingScreenManager.waitForSaveLoaded = false;
-            GameManager_Pause.gamePaused = false;
-            GameManager_TimeScale.storedTimeScale = 0f;
-            IntegrationManager_Master.FirebaseInitialized = false;
-            IntegrationManager_Master.FirebaseApp = null;
-            Shop_IAP.m_StoreController = null; // the store is initialised again (no receipts of a former session)
-            typeof(SocialManager_Master).GetProperty(nameof(SocialManager_Master.saveLoaded)).SetValue(null, false);
-            Settings.gameSettings = null;
-            Settings.spriteLibrary = null;
-            Settings.alchemyRecipes = null;
-            Settings.soundLibrary = null;
-            Settings.storeProducts = null;
-            Settings.spawnSettings = null;
-            Settings.difficultySettings = null;
-            Settings.dailyQuests = null;
-            UIManager.EnableBackButton();
-            UINavigation.ClearNavigationHistory();
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Example;
 using GooglePlayGames;
@@ -27,10 +26,8 @@ namespace Game.Tests
         /// <summary>The prepare window of the episode's level shows.</summary>
         public static void StartEpisode1(Action<SaveData> edit, int level, params (int id, int amount)[] items)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "melte-van-run-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
             EngineHost.Reset();
-            EngineHost.PersistentDataPath = dir;
+            string dir = Session.Folder();
             var save = new SaveData();
             save.Reset();
             save.tutorialFinished = true;
@@ -51,7 +48,7 @@ namespace Game.Tests
             PlayGamesPlatform.IncrementedAchievements.Clear();
 
             Host.LogoDuration = 0f;
-            Host.Start(dir);
+            Session.Start(dir);
             Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 20), "the tavern is reached");
             Host.WaitUntil(() => MasterSingleton<GameManager_Master>.Instance != null, 2);
             UnityEngine.Random.InitState(Host.Seed); // the tavern's fortune wheel seeds it with the clock: the level's chances repeat

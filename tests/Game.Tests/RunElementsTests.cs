@@ -15,7 +15,7 @@ namespace Game.Tests
     /// the obelisk and the life stone, buffs and the potion bar; reached as the game reaches them.</summary>
     public class RunElementsTests : IDisposable
     {
-        public void Dispose() => Host.Quit();
+        public void Dispose() => Session.End();
 
 
         /// <summary>The knight and the blocks around him, for the message of a wait that fails.</summary>

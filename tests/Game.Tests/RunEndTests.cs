@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using DoozyUI;
 using Example;
@@ -19,7 +18,7 @@ namespace Game.Tests
     {
         public void Dispose()
         {
-            Host.Quit();
+            Session.End();
             level = 1;
         }
 
@@ -441,14 +440,12 @@ namespace Game.Tests
         [Fact]
         public void TL1_EndsAtTheCrossingWithTheKeyOnTheWayAndFinishesTheTutorial()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "melte-van-end-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
             EngineHost.Reset();
-            EngineHost.PersistentDataPath = dir;
+            string dir = Session.Folder();
             PlayerPrefs.SetInt("IntroShowed", 1);
             PlayerPrefs.Save();
             Host.LogoDuration = 0f;
-            Host.Start(dir);
+            Session.Start(dir);
             Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().name == "TL1" && Level != null, 20), "the first launch goes to TL1");
             Assert.True(Host.WaitUntil(() => !GameManager_Pause.gamePaused && Time.timeScale >= 1f, 10), "the run starts");
 
@@ -465,7 +462,7 @@ namespace Game.Tests
             Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 20), "the menu button goes to the tavern");
 
             Host.Quit();
-            Host.Start(dir);
+            Session.Start(dir);
             Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 20), "the next launch goes to the tavern");
         }
     }

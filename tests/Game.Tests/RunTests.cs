@@ -18,7 +18,7 @@ namespace Game.Tests
 
         public RunTests(ITestOutputHelper output) => this.output = output;
 
-        public void Dispose() => Host.Quit();
+        public void Dispose() => Session.End();
 
         static Player_Controller Controller => Knight.GetComponent<Player_Controller>();
         static Vector3 KnightAt => Knight.transform.position;

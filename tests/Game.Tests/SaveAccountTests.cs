@@ -36,7 +36,7 @@ namespace Game.Tests
         public void Dispose()
         {
             Application.logMessageReceived -= KeepLog;
-            Host.Quit();
+            Session.End();
         }
 
         void KeepLog(string message, string stack, LogType type)
@@ -72,10 +72,8 @@ namespace Game.Tests
         /// <summary>A fresh device of a player past the tutorial; its local save as a former launch left it (none when null).</summary>
         static string Device(SaveData local, bool signedIn = true)
         {
-            string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
             EngineHost.Reset();
-            EngineHost.PersistentDataPath = path;
+            string path = Session.Folder();
             PlayerPrefsHelper.Save(GamePrefs.IntroShowed, true);
             PlayerPrefsHelper.Save(GamePrefs.SocialConnected, signedIn);
             if (local != null)
@@ -111,7 +109,7 @@ namespace Game.Tests
         /// <summary>Starts the game on the device and waits for the tavern and what its loading shows.</summary>
         static void Launch(string device)
         {
-            Host.Start(device);
+            Session.Start(device);
             Assert.True(Host.WaitUntil(() => Scene == 3, 20f), "the tavern is reached: " + Host.Show());
             Host.Wait(2f);
         }

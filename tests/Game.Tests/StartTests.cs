@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Example;
 using MelteVan;
 using UnityEngine;
@@ -9,16 +8,16 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class StartTests
+    public class StartTests : IDisposable
     {
+        public void Dispose() => Session.End();
+
         static int Scene => SceneManager.GetActiveScene().buildIndex;
 
         /// <summary>A fresh data folder holding the prefs a former launch left (none when no save data).</summary>
         static string Device(bool introShowed = false, string saveData = null)
         {
-            string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            EngineHost.PersistentDataPath = path;
+            string path = Session.Folder();
             if (introShowed)
             {
                 PlayerPrefsHelper.Save(GamePrefs.IntroShowed, true);
@@ -39,7 +38,7 @@ namespace Game.Tests
         /// <summary>Launches the game and waits until the logo has handed over to the next scene.</summary>
         static int Launch(string device)
         {
-            Host.Start(device);
+            Session.Start(device);
             Assert.Equal(0, Scene);
             Assert.True(Host.WaitUntil(() => Scene != 0, 10f), "the logo never loaded the next scene");
             return Scene;

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using DoozyUI;
 using Example;
@@ -16,7 +15,7 @@ namespace Game.Tests
     /// J36 tutorials), reached as the game reaches it; days and the courage timer pass by the dates the game saved.</summary>
     public class TavernDailyTests : IDisposable
     {
-        public void Dispose() => Host.Quit();
+        public void Dispose() => Session.End();
 
         #region Helpers
 
@@ -35,9 +34,7 @@ namespace Game.Tests
         /// reward and spin (edit changes it), and these prefs.</summary>
         static string Device(Action<SaveData> edit = null, params (string key, object value)[] prefs)
         {
-            string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            EngineHost.PersistentDataPath = path;
+            string path = Session.Folder();
             var data = new SaveData { tutorialFinished = true, welcomeRewardReceived = true, lastRewardDayIndex = Today, lastWheelDayIndex = Today };
             data.tutorials.Add("MenuTutorial");
             data.tutorials.Add("Alchemy");
@@ -55,7 +52,7 @@ namespace Game.Tests
         static void LaunchToTavern(string device)
         {
             Host.LogoDuration = 0f;
-            Host.Start(device);
+            Session.Start(device);
             Assert.True(Host.WaitUntil(() => Scene == 3, 10f), "the logo never loaded the tavern");
             Assert.True(Host.WaitUntil(() => SceneReferences.GetReference<LoadOverlayRefs>().loadOverlayCanvasGroup.alpha < 0.0001f, 5f));
             Host.Wait(0.5f);
@@ -345,12 +342,10 @@ namespace Game.Tests
         [Fact]
         public void J36_MenuTutorialAfterTheFirstTutorialLevelThenTheAlchemyTutorialAreRecorded()
         {
-            string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            EngineHost.PersistentDataPath = path;
+            string path = Session.Folder();
             PlayerPrefsHelper.Save(GamePrefs.IntroShowed, true);
             Host.LogoDuration = 0f;
-            Host.Start(path);
+            Session.Start(path);
             Assert.True(Host.WaitUntil(() => Scene == 4, 20f), "a new player goes to the first tutorial level");
             Host.Wait(3f);
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using DoozyUI;
 using Example;
@@ -13,8 +12,10 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The tavern's play, shop, crystals, remove ads, inventory, alchemy and potion slot jobs (J19-J24, J28).</summary>
-    public class TavernShopTests
+    public class TavernShopTests : IDisposable
     {
+        public void Dispose() => Session.End();
+
         static int Scene => SceneManager.GetActiveScene().buildIndex;
 
         static Inventory_Master Inventory => MasterSingleton<Inventory_Master>.Instance;
@@ -26,9 +27,7 @@ namespace Game.Tests
         {
             if (path == null)
             {
-                path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(path);
-                EngineHost.PersistentDataPath = path;
+                path = Session.Folder();
                 data.tutorialFinished = true;
                 data.welcomeRewardReceived = true;
                 data.dailyQuests.AddRange(new[] { 0, 1, 2, 3, 5 }.Select(i => new DailyQuestState(i)));
@@ -41,7 +40,7 @@ namespace Game.Tests
                 }
             }
             Host.LogoDuration = 0f;
-            Host.Start(path);
+            Session.Start(path);
             Assert.True(Host.WaitUntil(() => Scene == 3, 10f), "the logo never loaded the tavern");
             Host.Wait(1f);
             Click("DialogRight", required: false);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using DoozyUI;
 using Example;
 using MelteVan;
@@ -10,23 +9,23 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class TavernTests
+    public class TavernTests : IDisposable
     {
+        public void Dispose() => Session.End();
+
         static int Scene => SceneManager.GetActiveScene().buildIndex;
 
         /// <summary>A later launch of a player who has seen the intro and finished the tutorial (and the alchemy
         /// tutorial, which lets the daily reward show): the logo takes the game to the tavern.</summary>
         static void LaunchToTavern()
         {
-            string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            EngineHost.PersistentDataPath = path;
+            string path = Session.Folder();
             var data = new SaveData { tutorialFinished = true };
             data.tutorials.Add("Alchemy");
             PlayerPrefsHelper.Save(GamePrefs.IntroShowed, true);
             PlayerPrefsHelper.Save(GamePrefs.SaveString, DateTime.Now.Ticks + "%12%" + JsonUtility.ToJson(data));
             Host.LogoDuration = 0f;
-            Host.Start(path);
+            Session.Start(path);
             Assert.True(Host.WaitUntil(() => Scene == 3, 10f), "the logo never loaded the tavern");
         }
 

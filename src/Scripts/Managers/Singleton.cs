@@ -6,15 +6,15 @@ namespace MelteVan
     /// Base of the services that live across scenes (SoundManager, SocialManager_Master, TimerManager, ...).
     /// Instance finds the service in the loaded scenes or, when there is none, creates it on a new object;
     /// either way the service's object is kept when scenes change. The subclasses declare their own
-    /// Awake/OnEnable, so the base needs neither. While the application quits (the frame of
-    /// OnApplicationQuit, when every object is torn down), Instance is null and nothing is created.
+    /// Awake/OnEnable, so the base needs neither. Once the application quits (OnApplicationQuit, when
+    /// every object is torn down), Instance is null and nothing is created.
     /// </summary>
     public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
     {
         #region Fields
 
         private static T instance;
-        private static int quitFrame = -1;
+        private static bool applicationIsQuitting;
 
         #endregion
 
@@ -24,7 +24,7 @@ namespace MelteVan
         {
             get
             {
-                if (IsApplicationQuitting)
+                if (applicationIsQuitting)
                 {
                     return null;
                 }
@@ -44,26 +44,13 @@ namespace MelteVan
             }
         }
 
-        private static bool IsApplicationQuitting
-        {
-            get
-            {
-                // a later frame means the application plays again (the host restarted the engine)
-                if (quitFrame >= 0 && Time.frameCount != quitFrame)
-                {
-                    quitFrame = -1;
-                }
-                return quitFrame >= 0;
-            }
-        }
-
         #endregion
 
         #region MonoBehaviour Functions
 
         protected virtual void OnApplicationQuit()
         {
-            quitFrame = Time.frameCount;
+            applicationIsQuitting = true;
         }
 
         #endregion
