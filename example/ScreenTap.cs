@@ -1,8 +1,7 @@
-// The host's part: a tap on the screen as Unity's input and event system deliver it. The mouse button (the touch) goes
-// down at a screen point for a frame and up again; on the way up the event system sends a pointer click to the object
-// under the point (a 2D collider the main camera sees there, as a Physics2DRaycaster finds it).
+// The host's part: a tap on the screen as Unity's input delivers it. The mouse button (the touch) goes down at a screen
+// point for a frame and up again; the scripts read it there (OpenHyperlinks in LateUpdate). The scenes give the event
+// system no raycaster for world-space objects, so no pointer click goes with it and a tap acts once.
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 namespace Example
 {
@@ -14,13 +13,6 @@ namespace Example
             EngineHost.SetMouseButton(0, true);
             Host.Wait(Host.FrameTime);
             EngineHost.SetMouseButton(0, false);
-            var camera = Camera.main;
-            var hit = camera != null ? Physics2D.GetRayIntersection(camera.ScreenPointToRay(screenPoint)) : default;
-            if (hit.collider != null)
-            {
-                var data = new PointerEventData(EventSystem.current) { position = screenPoint };
-                ExecuteEvents.ExecuteHierarchy(hit.collider.gameObject, data, ExecuteEvents.pointerClickHandler);
-            }
             Host.Wait(Host.FrameTime);
         }
     }

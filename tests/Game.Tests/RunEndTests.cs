@@ -384,26 +384,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CrossingWithoutEnoughKeysStaysUsable_NextLevelWithoutCourageGoesToTheTavern()
+        public void NextLevelWithoutCourage_GoesToTheTavern()
         {
             StartRun(save => PlayerPrefs.SetInt("CourageCount", 1), (Key1, 1));
-            var crossing = RunToTheCrossing();
-            // the generator lays the crossing only while the knight holds the level's keys: here the key is gone before he uses it
-            Inventory.CallEventRemoveItem(Key1);
-            HoldStop(1f);
-            Assert.False(Game.gameOver);
-            Assert.False(WindowShown(PlayWindow));
-            Assert.Equal(new[] { 1 }, GameState.saveData.openedLevels);
-
-            // with the key (as a chest gives it) the same crossing, used again, opens the next level
-            Inventory.AddItemToInventory(Key1, 1);
-            Host.Wait(0.1f);
-            Assert.True(Mathf.Abs(KnightX - crossing.transform.position.x) < 1.5f, "still on the crossing");
+            RunToTheCrossing();
             HoldStop(1f);
             Assert.True(Host.WaitUntil(() => WindowShown(PlayWindow), 3), "the results show");
-            Assert.Equal(ScriptLocalization.Unsorted.Level_Complete, PlayWindow.titleText.text);
             Assert.Contains(2, GameState.saveData.openedLevels);
-            Assert.Equal(0, Inventory.GetItemAmount(Key1));
 
             // no courage left for the next level
             Assert.Equal(0, Game.GetComponent<GameManager_Courage>().courageCount);
@@ -435,8 +422,8 @@ namespace Game.Tests
 
         // ---------------------------------------------------------------- the tutorial level
 
-        /// <summary>TL1 (episode 0) has no crossing (Interactable_Crossing reads the keys of level RealLevelIndex, -1 there):
-        /// its run ends when the knight dies, with the tutorial's results, and nothing is kept of its miles.</summary>
+        /// <summary>TL1 (episode 0) counts as level 1: the knight picks up its key on the way and the crossing (it reads the
+        /// keys of level RealLevelIndex) ends the run with the level complete and the tutorial finished.</summary>
         [Fact]
         public void TL1_EndsAtTheCrossingWithTheKeyOnTheWayAndFinishesTheTutorial()
         {

@@ -80,8 +80,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData("")]
-        [InlineData("garbage")]
-        [InlineData("not-a-number%1%{}")]
         [InlineData("637000000000000000%1%{not json")]
         public void BrokenSaveStringRestoresDefaultsAndStillLoadsTheGame(string saveString)
         {

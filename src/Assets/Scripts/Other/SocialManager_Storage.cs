@@ -195,12 +195,12 @@ namespace MelteVan
                 ulong cloudTicks = 0;
                 if (string.IsNullOrEmpty(cloudData) == false)
                     if (cloudData.Split('%').Length == 3)
-                        ulong.TryParse(cloudData.Split('%')[0], out cloudTicks);
+                        cloudTicks = ulong.Parse(cloudData.Split('%')[0]);
 
                 ulong localTicks = 0;
                 if (string.IsNullOrEmpty(localData) == false)
                     if (localData.Split('%').Length == 3)
-                        ulong.TryParse(localData.Split('%')[0], out localTicks);
+                        localTicks = ulong.Parse(localData.Split('%')[0]);
 
                 if (localTicks > 0 || cloudTicks > 0)
                 {
@@ -220,7 +220,6 @@ namespace MelteVan
             else
             {
                 Log.Error("Error reading game: {0}", status);
-                LoadLocal();
             }
         }
 

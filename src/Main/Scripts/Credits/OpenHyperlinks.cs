@@ -31,5 +31,18 @@ namespace MelteVan
                 Application.OpenURL(linkInfo.GetLinkID());
             }
         }
+
+        void LateUpdate()
+        {
+            if (Input.GetMouseButtonDown(0))
+            {
+                var linkIndex = TMP_TextUtilities.FindIntersectingLink(pTextMeshPro, Input.mousePosition, pCamera);
+                if (linkIndex != -1)
+                { // was a link clicked?
+                    TMP_LinkInfo linkInfo = pTextMeshPro.textInfo.linkInfo[linkIndex];
+                    Application.OpenURL(linkInfo.GetLinkID());
+                }
+            }
+        }
     }
 }
