@@ -6,7 +6,7 @@ namespace MelteVan
 {
     /// <summary>
     /// PlayerPrefs by GamePrefs key (the enum name) or by a key of its own. Values are stored as
-    /// int, float or string; a bool as the int 1 or 0. Each Save writes the prefs to disk.
+    /// int or string; a bool as the int 1 or 0. Each Save writes the prefs to disk.
     /// </summary>
     public static class PlayerPrefsHelper
     {
@@ -24,15 +24,6 @@ namespace MelteVan
                     break;
                 case int intValue:
                     PlayerPrefs.SetInt(key, intValue);
-                    break;
-                case float floatValue:
-                    PlayerPrefs.SetFloat(key, floatValue);
-                    break;
-                case double doubleValue:
-                    PlayerPrefs.SetFloat(key, (float)doubleValue);
-                    break;
-                case null:
-                    PlayerPrefs.DeleteKey(key);
                     break;
                 default:
                     PlayerPrefs.SetString(key, Convert.ToString(value, CultureInfo.InvariantCulture));

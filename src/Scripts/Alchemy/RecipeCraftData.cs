@@ -11,10 +11,6 @@ namespace MelteVan
         public int recipeID;
         public int craftCount;
 
-        public RecipeCraftData()
-        {
-        }
-
         public RecipeCraftData(int recipeID)
         {
             this.recipeID = recipeID;

@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 namespace MelteVan
@@ -12,29 +9,5 @@ namespace MelteVan
     /// </summary>
     public abstract class AutoReferencerBase : MonoBehaviour
     {
-        /// <summary>
-        /// The public reference fields that are not set (null, or a destroyed object).
-        /// </summary>
-        public IEnumerable<FieldInfo> GetUnsetFields()
-        {
-            return GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)
-                            .Where(field => !field.FieldType.IsValueType && IsUnset(field.GetValue(this)));
-        }
-
-        /// <summary>
-        /// Warns about every reference field left unset.
-        /// </summary>
-        public void CheckReferences()
-        {
-            foreach (var field in GetUnsetFields())
-            {
-                Log.Warning("Please drop {0} on the {1}", field.Name, GetType());
-            }
-        }
-
-        private static bool IsUnset(object value)
-        {
-            return value == null || (value is Object unityObject && unityObject == null);
-        }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Firebase.Analytics;
@@ -7,14 +6,12 @@ using UnityEngine;
 namespace MelteVan
 {
     /// <summary>
-    /// The scene's analytics manager: every event is raised as EventSendAnalyticsEvent and handed to
-    /// Unity Analytics, and to Firebase Analytics once Firebase is initialised.
+    /// The scene's analytics manager: every event is handed to Unity Analytics, and to Firebase Analytics
+    /// once Firebase is initialised.
     /// </summary>
     public class Analytics_Master : MasterSingleton<Analytics_Master>
     {
         #region Events
-
-        public event Action<string, Dictionary<string, object>> EventSendAnalyticsEvent;
 
         public void CallEventSendAnalyticsEvent(string eventName)
         {
@@ -29,7 +26,6 @@ namespace MelteVan
         public void CallEventSendAnalyticsEvent(string eventName, Dictionary<string, object> parameters)
         {
             parameters = parameters ?? new Dictionary<string, object>();
-            EventSendAnalyticsEvent?.Invoke(eventName, parameters);
             SendAnalyticsEvent(eventName, parameters);
         }
 
@@ -53,12 +49,6 @@ namespace MelteVan
             {
                 case int intValue:
                     return new Parameter(name, intValue);
-                case long longValue:
-                    return new Parameter(name, longValue);
-                case float floatValue:
-                    return new Parameter(name, floatValue);
-                case double doubleValue:
-                    return new Parameter(name, doubleValue);
                 default:
                     return new Parameter(name, value == null ? string.Empty : value.ToString());
             }

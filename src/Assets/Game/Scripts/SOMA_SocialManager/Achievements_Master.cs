@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -26,32 +25,23 @@ namespace MelteVan
 
         #region Events
 
-        public event Action<string> EventEarnAchievement;
-        public event Action<string> EventFailAchievement;
-        public event Action<string, int> EventIncrementAchievement;
-        public event Action<string> EventRestartAchievement;
-
         public void CallEventEarnAchievement(string achievementName)
         {
-            EventEarnAchievement?.Invoke(achievementName);
             EarnAchievement(achievementName);
         }
 
         public void CallEventFailAchievement(string achievementName)
         {
-            EventFailAchievement?.Invoke(achievementName);
             failedInRun.Add(achievementName);
         }
 
         public void CallEventIncrementAchievement(string achievementName, int steps)
         {
-            EventIncrementAchievement?.Invoke(achievementName, steps);
             IncrementAchievement(achievementName, steps);
         }
 
         public void CallEventRestartAchievement(string achievementName)
         {
-            EventRestartAchievement?.Invoke(achievementName);
             failedInRun.Remove(achievementName);
             earnedInRun.Remove(achievementName);
         }

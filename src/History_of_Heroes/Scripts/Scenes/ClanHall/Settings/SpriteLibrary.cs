@@ -9,13 +9,6 @@ namespace MelteVan
     /// </summary>
     public class SpriteLibrary : ScriptableObject
     {
-        [Serializable]
-        public class BuffSprite
-        {
-            public BuffTypes buffType;
-            public Sprite sprite;
-        }
-
         public Sprite coinImage;
         public Sprite crystalImage;
 
@@ -30,14 +23,12 @@ namespace MelteVan
         public Sprite potionBigTop;
         public Sprite scrollSmallBack;
 
-        public BuffSprite[] buffSprites = new BuffSprite[0];
         [Tooltip("Sprites found by name: item slugs, potion and buff icons")]
         public Sprite[] sprites = new Sprite[0];
 
         public Sprite GetBuffSprite(BuffTypes buffType)
         {
-            var buffSprite = buffSprites.FirstOrDefault(b => b.buffType == buffType);
-            return buffSprite != null ? buffSprite.sprite : GetSpriteByName(buffType.ToString());
+            return GetSpriteByName(buffType.ToString());
         }
 
         public Sprite GetSpriteByName(string spriteName)

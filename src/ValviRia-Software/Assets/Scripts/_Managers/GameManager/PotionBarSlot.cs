@@ -159,11 +159,6 @@ namespace MelteVan
             }
 
             itemMaster = GetComponentInChildren<Item_Master>(true);
-            if (itemMaster == null)
-            {
-                itemMaster = gameObject.AddComponent<Item_Master>();
-                gameObject.AddComponent<Item_Data>();
-            }
         }
 
         private void ShowItem(bool show)
