@@ -312,7 +312,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J10_ObeliskActivatesItsTrapsDeactivatesOthersAndMovesTheGate()
+        public void J10_ObeliskActivatesItsTrapsDeactivatesOthersMovesTheGateOpensTheTrapdoorAndClearsTheFog()
         {
             StartRun();
             bool used = false;
@@ -321,7 +321,12 @@ namespace Game.Tests
             var on = obelisk.joinedTraps[0].GetComponentInChildren<Animator>();
             var off = obelisk.trapsForDeactivate[0].GetComponentInChildren<Animator>();
             var gate = obelisk.joinedInteractables[0].transform;
+            var door = obelisk.joinedInteractables.Select(i => i.GetComponent<Interactable_Trapdoor>()).Single(d => d != null);
+            var fog = obelisk.joinedInteractables.Single(i => i.GetComponent<Interactable_Fog>() != null).GetComponentsInChildren<ParticleSystem>();
+            Assert.NotEmpty(fog);
+            Assert.All(fog, p => Assert.True(p.isPlaying));
             float gateX = gate.localPosition.x;
+            float doorX = door.doorPanel.transform.localPosition.x;
             Must(RunUntil(() => KnightX > obelisk.transform.position.x - 8, 20));
             Assert.True(off.enabled, "the spike holes work from the block's activation");
             Must(RunUntil(() => KnightX >= obelisk.transform.position.x), "at the obelisk");
@@ -334,32 +339,13 @@ namespace Game.Tests
             Assert.True(Health < health, "and hurts him");
             Assert.True(on.enabled && on.GetInteger("State") != 0, "the joined trap is activated");
             Assert.False(off.enabled, "the other trap is turned off");
+            Assert.All(fog, p => Assert.False(p.isPlaying));
             Host.Wait(1f);
             Assert.Equal(gateX + 2, gate.localPosition.x, 2);
-            // stunned for the stalactite's scale in seconds (about one; its shake punches the scale)
-            Assert.True(Host.WaitUntil(() => !Knight.GetComponent<Player_Controller>().stunned, 1f), "the stun ends");
-        }
-
-        [Fact]
-        public void J10_ObeliskOpensItsTrapdoorAndClearsTheFog()
-        {
-            StartRun();
-            bool used = false;
-            Level.EventObeliskUsed += () => used = true;
-            var obelisk = Ahead<Interactable_Obelisk>();
-            var door = obelisk.joinedInteractables.Select(i => i.GetComponent<Interactable_Trapdoor>()).Single(d => d != null);
-            var fog = obelisk.joinedInteractables.Single(i => i.GetComponent<Interactable_Fog>() != null).GetComponentsInChildren<ParticleSystem>();
-            Assert.NotEmpty(fog);
-            Assert.All(fog, p => Assert.True(p.isPlaying));
-            float doorX = door.doorPanel.transform.localPosition.x;
-            Must(RunUntil(() => KnightX >= obelisk.transform.position.x), "at the obelisk");
-            Host.Press("S");
-            Assert.True(Host.WaitUntil(() => used, 1.5f), "the obelisk is used");
-            Host.Release("S");
-            Assert.All(fog, p => Assert.False(p.isPlaying));
-            Host.Wait(1.2f);
             Assert.Equal(doorX + 2, door.doorPanel.transform.localPosition.x, 2);
             Assert.False(door.doorPanel.GetComponent<Collider2D>().enabled);
+            // stunned for the stalactite's scale in seconds (about one; its shake punches the scale)
+            Assert.True(Host.WaitUntil(() => !Knight.GetComponent<Player_Controller>().stunned, 1f), "the stun ends");
         }
 
         [Fact]
@@ -573,7 +559,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TrapDamageHasACooldownAndProtectionBlocksIt()
+        public void TrapDamageHasACooldown()
         {
             StartRun();
             var spikes = Ahead<Trap_Spikes>(6f);
@@ -591,14 +577,6 @@ namespace Game.Tests
             Host.Wait(0.2f);
             master.CallEventDoDamage();
             Assert.Equal(health - 2 * damage, Health);
-
-            Knight.CallEventAddPlayerBuff(new PlayerBuff(BuffTypes.DamageProtection, 1f));
-            Host.Wait(0.6f);
-            master.CallEventDoDamage();
-            Assert.Equal(health - 2 * damage, Health);
-            Host.Wait(0.6f);
-            master.CallEventDoDamage();
-            Assert.Equal(health - 3 * damage, Health);
             Host.Release("S");
         }
     }

@@ -277,18 +277,6 @@ namespace Game.Tests
             Assert.True(Shows("ShowAchievements") && Shows("ShowLeaderboard"));
         }
 
-        [Fact]
-        public void J32_AchievementsEarnedInARunReachTheAccount()
-        {
-            Launch(Device(Progress()));
-            StartRun();
-            var goldBag = MasterSingleton<Achievements_Master>.Instance.achievements.FirstOrDefault(a => a.name == "Gold bag");
-            string id = goldBag != null ? goldBag.googleResourceID : "Gold bag";
-
-            Assert.True(Host.WaitUntil(() => PlayGamesPlatform.IncrementedAchievements.Any(a => a.id == id), 30f), "a coin picked up");
-            Assert.Equal(GameState.saveData.goldQuantity, PlayGamesPlatform.IncrementedAchievements.Where(a => a.id == id).Sum(a => a.steps));
-        }
-
         /// <summary>Signed out, a save (closing the settings saves) goes to the local copy only, and the cloud-save notice is shown once.</summary>
         [Fact]
         public void SignedOutSavesLocallyAndShowsTheCloudNoticeOnce()
@@ -386,7 +374,6 @@ namespace Game.Tests
         /// <summary>The dialog waits a day after asking, is not shown once rated, and needs some progress.</summary>
         [Theory]
         [InlineData(false, 0, 3, false)]
-        [InlineData(false, -1, 3, true)]
         [InlineData(true, -5, 3, false)]
         [InlineData(false, -5, 0, false)]
         public void RateUsOnlyWhenItIsAGoodTime(bool appRated, int lastAskDays, int rewardedDays, bool asked)

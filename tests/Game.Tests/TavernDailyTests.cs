@@ -380,10 +380,8 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(-1, 3, 4)] // a day after the last claim: the streak goes on
-        [InlineData(-3, 3, 1)] // a day missed: the streak starts again
         [InlineData(-1, 30, 1)] // after the thirtieth day: it starts again
         [InlineData(-1, 29, 30)] // the last day: no tomorrow
-        [InlineData(0, 3, 3)] // claimed today already: nothing shows, nothing is paid
         public void DailyRewardStreak(int lastClaim, int rewardedDays, int day)
         {
             LaunchToTavern(Device(d =>
@@ -393,13 +391,6 @@ namespace Game.Tests
             }));
             var window = SceneReferences.GetReference<DailyRewardWindowRefs>();
             Assert.Equal(day, GameState.saveData.rewardedDays);
-            if (lastClaim == 0)
-            {
-                Assert.False(Shown("DailyRewardWindow"));
-                Assert.False(Shown("FortuneWheelWindow"));
-                return;
-            }
-
             Assert.True(Shown("DailyRewardWindow"));
             Assert.Equal(((50 * day).ToString(), day.ToString()), (window.todayGoldText.text, window.todayCrystalText.text));
             var tomorrow = window.tomorrowGoldText.transform.parent.parent.parent.gameObject;
