@@ -345,6 +345,8 @@ namespace Game.Tests
             Assert.True(Host.QuitRequested);
             Assert.EndsWith("%" + Json(GameState.saveData), PlayerPrefsHelper.GetString(GamePrefs.SaveString));
             Assert.Contains("\"goldQuantity\":50", PlayerPrefsHelper.GetString(GamePrefs.SaveString));
+            Host.Quit();
+            Assert.Empty(errors);
         }
 
         [Fact]

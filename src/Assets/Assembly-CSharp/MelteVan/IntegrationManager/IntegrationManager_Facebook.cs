@@ -20,6 +20,7 @@ namespace MelteVan
 
         private void OnDisable()
         {
+            if (Singleton<IntegrationManager_Master>.Instance == null) return;
             Singleton<IntegrationManager_Master>.Instance.EventFacebookLogPurchase -= FacebookLogPurchase;
 
             Singleton<IntegrationManager_Master>.Instance.EventFacebookLogEvent -= SendFacebookEvent;
