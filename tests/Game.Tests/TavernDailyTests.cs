@@ -337,6 +337,7 @@ namespace Game.Tests
             Assert.True(SoundManager.Instance.MuteSound);
 
             Back();
+            Assert.False(Shown("SettingsWindow") || Shown("ConfirmationWindow"));
             OpenQuests();
             Assert.Equal(5, GameState.saveData.dailyQuests.Count);
             Assert.All(QuestRows, q => Assert.StartsWith("0/", q.progressText.text));

@@ -72,6 +72,7 @@ namespace MelteVan
                 confirmationWindowRefs.button2.onClick.AddListener(() => button2Click(null));
             }
 
+            StaticFunctions.AddNavigationHistory(conWinUIElement);
             UIManager.ShowUiElement(conWinUIElement.elementName, conWinUIElement.elementCategory, true, false);
         }
 
