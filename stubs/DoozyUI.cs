@@ -1,12 +1,14 @@
 // Stand-in for DoozyUI (2.x): UIElement shows/hides by fading its CanvasGroup (instantly or over its
 // in/out animation time, unscaled) and raises OnIn/OutAnimationsStart/Finish; UIButton clicks invoke OnClick
 // and hand buttonName to UIManager's button listeners; UIManager finds elements by name and category,
-// keeps notifications as data; UINavigation keeps the back-navigation history.
+// keeps notifications as data; UINavigation keeps the back-navigation history. Each scene starts with its own UI:
+// a scene load clears the history and enables the back button.
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace DoozyUI
@@ -207,6 +209,13 @@ namespace DoozyUI
         public static event Action BackButtonPressed;
 
         static readonly List<UINotification> notifications = new List<UINotification>();
+
+        /// <summary>A scene load clears the navigation history and enables the back button.</summary>
+        static UIManager() => SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            UINavigation.ClearNavigationHistory();
+            EnableBackButton();
+        };
 
         public static bool IsBackButtonEnabled { get; private set; } = true;
         public static void EnableBackButton() => IsBackButtonEnabled = true;

@@ -349,16 +349,25 @@ namespace Game.Tests
             Assert.Empty(errors);
         }
 
+        /// <summary>A run reached through Play (the episodes panel), paused by the back key, then left for the tavern,
+        /// where the back key asks to quit.</summary>
         [Fact]
         public void J33_BackKeyPausesARun()
         {
             Launch(Device(Progress()));
+            Assert.True(Host.Click("Play"));
             StartRun();
             PressBack();
             Assert.True(GameManager_Pause.gamePaused);
             Assert.Equal(0f, Time.timeScale);
             Assert.True(Shows("GoToLevelSelectFromGame"));
             Assert.False(Host.IsVisible(Dialog.gameObject));
+
+            Assert.True(Host.Click("GoToLevelSelectFromGame"));
+            Assert.True(Host.WaitUntil(() => Scene == 3, 20f), "the tavern is reached");
+            Host.Wait(2f);
+            PressBack();
+            Assert.True(DialogShown("Quit"));
         }
 
         [Fact]
