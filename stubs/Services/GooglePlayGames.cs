@@ -1,6 +1,7 @@
 // Stand-in for Google Play Games (GooglePlayGames, .BasicApi, .BasicApi.SavedGame), a plain stand-in:
 // the service is not rebuilt. PlayGamesPlatform becomes Social.Active, signs in the local player
-// (see UnityEngine.Social), and keeps saved games as files in Application.persistentDataPath
+// (see UnityEngine.Social), prints the achievement increments it records (the achievements view shows
+// their steps), and keeps saved games as files in Application.persistentDataPath
 // ("savedgames/<name>.bin" with "<name>.meta" holding the played time and description).
 using System;
 using System.Collections.Generic;
@@ -178,13 +179,18 @@ namespace GooglePlayGames
         public void IncrementAchievement(string achievementID, int steps, Action<bool> callback)
         {
             bool ok = localUser.authenticated;
-            if (ok) IncrementedAchievements.Add((achievementID, steps));
+            if (ok)
+            {
+                IncrementedAchievements.Add((achievementID, steps));
+                Debug.Log($"PlayGamesPlatform: achievement {achievementID} +{steps} steps");
+            }
             callback?.Invoke(ok);
         }
 
+        public override void ShowAchievementsUI() => ShowAchievements(IncrementedAchievements);
+
         public void SetDefaultLeaderboardForUI(string leaderboardId) => defaultLeaderboard = leaderboardId;
 
-        public override void ShowLeaderboardUI() =>
-            Social.ShownUI.Add(string.IsNullOrEmpty(defaultLeaderboard) ? "leaderboard" : "leaderboard:" + defaultLeaderboard);
+        public override void ShowLeaderboardUI() => ShowLeaderboard(string.IsNullOrEmpty(defaultLeaderboard) ? null : defaultLeaderboard);
     }
 }

@@ -2,8 +2,10 @@
 // service is not rebuilt): a local player signs in through the active platform (until a platform
 // such as PlayGamesPlatform is activated, Social.Active is a local platform); scores, achievement
 // progress and the requests to show the platform's UI are recorded in public lists tests can read.
+// Achievement reports are printed, and so are the achievements and leaderboard views when shown.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
@@ -44,7 +46,7 @@ namespace UnityEngine.SocialPlatforms
         }
     }
 
-    /// <summary>The platform active by default; records what it is given.</summary>
+    /// <summary>The platform active by default; records what it is given and prints its views.</summary>
     public class Local : ISocialPlatform
     {
         readonly LocalUser user = new LocalUser();
@@ -61,12 +63,36 @@ namespace UnityEngine.SocialPlatforms
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
             bool ok = user.authenticated;
-            if (ok) Social.ReportedProgress.Add((achievementID, progress));
+            if (ok)
+            {
+                Social.ReportedProgress.Add((achievementID, progress));
+                Debug.Log($"Social: achievement {achievementID} at {progress}%");
+            }
             callback?.Invoke(ok);
         }
 
-        public void ShowAchievementsUI() => Social.ShownUI.Add("achievements");
-        public virtual void ShowLeaderboardUI() => Social.ShownUI.Add("leaderboard");
+        public virtual void ShowAchievementsUI() => ShowAchievements(new List<(string, int)>());
+        public virtual void ShowLeaderboardUI() => ShowLeaderboard(null);
+
+        /// <summary>Prints each achievement with its progress: the highest percent reported, the steps incremented.</summary>
+        protected void ShowAchievements(List<(string id, int steps)> increments)
+        {
+            Social.ShownUI.Add("achievements");
+            var shown = Social.ReportedProgress.GroupBy(p => p.id).Select(g => $"\n  {g.Key}: {g.Max(p => p.progress)}%")
+                .Concat(increments.GroupBy(i => i.id).Select(g => $"\n  {g.Key}: {g.Sum(i => i.steps)} steps")).ToList();
+            Debug.Log("Achievements:" + (shown.Count == 0 ? " none yet" : string.Concat(shown)));
+        }
+
+        /// <summary>Prints the board (every board when null) with the player's scores, best first.</summary>
+        protected void ShowLeaderboard(string board)
+        {
+            Social.ShownUI.Add(board == null ? "leaderboard" : "leaderboard:" + board);
+            var boards = Social.ReportedScores.Where(s => board == null || s.board == board).GroupBy(s => s.board).ToList();
+            if (boards.Count == 0) Debug.Log($"Leaderboard {board ?? "(all)"}: no scores yet");
+            foreach (var b in boards)
+                Debug.Log($"Leaderboard {b.Key}:" + string.Concat(b.Select(s => s.score).OrderByDescending(s => s)
+                    .Select((score, i) => $"\n  {i + 1}. {user.userName} {score}")));
+        }
     }
 }
 

@@ -289,6 +289,8 @@ namespace Game.Tests
 
             Assert.True(Host.WaitUntil(() => PlayGamesPlatform.IncrementedAchievements.Any(a => a.id == id), 30f), "a coin picked up");
             Assert.Equal(GameState.saveData.goldQuantity, PlayGamesPlatform.IncrementedAchievements.Where(a => a.id == id).Sum(a => a.steps));
+            Singleton<SocialManager_Master>.Instance.CallEventShowAchievements();
+            Assert.Contains(log, m => m.StartsWith("Achievements:") && m.Contains($"\n  {id}: {GameState.saveData.goldQuantity} steps"));
         }
 
         /// <summary>Signed out, a save (closing the settings saves) goes to the local copy only, and the cloud-save notice is shown once.</summary>
