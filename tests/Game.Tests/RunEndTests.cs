@@ -418,6 +418,16 @@ namespace Game.Tests
             Assert.True(RunUntil(() => KnightX >= chest.transform.position.x, 20));
             HoldStop(2.6f);
             Assert.Equal(new[] { ("achievement_treasure_hunter", 100.0) }, Social.ReportedProgress.ToArray());
+
+            // the account's achievements view shows them with their progress
+            string shown = null;
+            Application.LogCallback keep = (message, stack, type) => shown ??= message.StartsWith("Achievements:") ? message : null;
+            Application.logMessageReceived += keep;
+            Singleton<SocialManager_Master>.Instance.CallEventShowAchievements();
+            Application.logMessageReceived -= keep;
+            int steps = PlayGamesPlatform.IncrementedAchievements.Where(a => a.id == "achievement_gold_bag").Sum(a => a.steps);
+            Assert.Contains("\n  achievement_treasure_hunter: 100%", shown);
+            Assert.Contains($"\n  achievement_gold_bag: {steps} steps", shown);
         }
 
         // ---------------------------------------------------------------- the tutorial level
