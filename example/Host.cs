@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using DoozyUI;
 using MelteVan;
 using UnityEngine;
@@ -82,22 +83,98 @@ namespace Example
             }
         }
 
-        /// <summary>Clicks a visible UIButton by its buttonName, else a Button by its object's name.</summary>
+        /// <summary>Taps a visible button by the name `show` lists it under, else by the text it shows.</summary>
         public static bool Click(string name)
         {
-            var uiButton = Visible<UIButton>().FirstOrDefault(b => b.buttonName == name)
-                           ?? Visible<UIButton>().FirstOrDefault(b => b.name == name);
-            if (uiButton != null)
-            {
-                uiButton.ExecuteClick();
-                return true;
-            }
-            var button = Visible<Button>().FirstOrDefault(b => b.name == name);
-            if (button == null)
+            var buttons = Buttons();
+            var target = buttons.FirstOrDefault(b => b.name == name).button ?? buttons.FirstOrDefault(b => b.text == name).button;
+            if (target == null)
             {
                 return false;
             }
-            button.onClick.Invoke();
+            var uiButton = target.GetComponent<UIButton>();
+            if (uiButton != null)
+            {
+                uiButton.ExecuteClick();
+            }
+            else
+            {
+                target.GetComponent<Button>().onClick.Invoke();
+            }
+            return true;
+        }
+
+        /// <summary>The visible buttons a player can tap, in the screen's order, each under the name `click` takes (its
+        /// DoozyUI buttonName, else its object's name; a name met again gets #2, #3...) with the text it shows.</summary>
+        public static List<(string name, string text, GameObject button)> Buttons()
+        {
+            var buttons = new List<(string, string, GameObject)>();
+            var seen = new Dictionary<string, int>();
+            foreach (var go in Visible<UIButton>().Select(b => b.gameObject).Concat(Visible<Button>().Select(b => b.gameObject)).Distinct())
+            {
+                var uiButton = go.GetComponent<UIButton>();
+                string name = uiButton != null && !string.IsNullOrEmpty(uiButton.buttonName) ? uiButton.buttonName : go.name.Replace("(Clone)", "");
+                seen[name] = seen.TryGetValue(name, out int count) ? count + 1 : 1;
+                string text = go.GetComponentsInChildren<TMPro.TMP_Text>().Where(t => IsVisible(t.gameObject))
+                    .Select(t => Plain(t.text)).FirstOrDefault(t => t.Length > 0);
+                buttons.Add((seen[name] == 1 ? name : $"{name}#{seen[name]}", text, go));
+            }
+            return buttons;
+        }
+
+        /// <summary>A text's first line as the player reads it, without rich-text tags.</summary>
+        static string Plain(string text) => Regex.Replace(text ?? "", "<[^>]*>", "").Split('\n')[0].Trim();
+
+        /// <summary>A tap on the item in inventory slot N (0-4 the character's, then the bag): its description shows.</summary>
+        public static bool TapItem(int slot)
+        {
+            var item = InventoryItem(slot);
+            if (item != null)
+            {
+                Pointer.Tap(item);
+            }
+            return item != null;
+        }
+
+        /// <summary>Drags the item in inventory slot FROM and drops it on slot TO (equips, moves or swaps it).</summary>
+        public static bool DragItem(int from, int to)
+        {
+            var item = InventoryItem(from);
+            var slots = InventorySlots();
+            if (item == null || to < 0 || to >= slots.Count)
+            {
+                return false;
+            }
+            Pointer.Drag(item, slots[to].gameObject);
+            return true;
+        }
+
+        /// <summary>The slots of a visible inventory window (none when it is hidden).</summary>
+        static List<Inventory_Slot> InventorySlots()
+        {
+            var window = SceneReferences.GetReference<InventoryWindowRefs>();
+            var inventory = MasterSingleton<Inventory_Master>.Instance;
+            return window != null && inventory != null && IsVisible(window.gameObject)
+                ? inventory.GetComponent<Inventory_UI>().slots : new List<Inventory_Slot>();
+        }
+
+        static GameObject InventoryItem(int slot)
+        {
+            var slots = InventorySlots();
+            var item = slot >= 0 && slot < slots.Count ? slots[slot].itemData : null;
+            return item != null && item.gameObject.activeInHierarchy ? item.gameObject : null;
+        }
+
+        /// <summary>Chooses an option of a visible dropdown by its text or number.</summary>
+        public static bool Choose(string dropdown, string option)
+        {
+            var target = Visible<TMPro.TMP_Dropdown>().FirstOrDefault(d => d.name == dropdown);
+            int index = target == null ? -1 : target.options.FindIndex(o => o.text == option);
+            if (index < 0 && (target == null || !int.TryParse(option, out index) || index < 0 || index >= target.options.Count))
+            {
+                return false;
+            }
+            target.value = index;
             return true;
         }
 
@@ -132,13 +209,37 @@ namespace Example
             {
                 text.AppendLine($"  {t.name}: {t.text.Replace("\n", " / ")}");
             }
-            var buttons = Visible<UIButton>().Select(b => b.buttonName).Where(n => !string.IsNullOrEmpty(n)).Distinct();
-            text.AppendLine("  buttons: " + string.Join(", ", buttons));
+            foreach (var d in Visible<TMPro.TMP_Dropdown>())
+            {
+                text.AppendLine($"  {d.name}: {(d.value < d.options.Count ? d.options[d.value].text : "")} (options: {string.Join(", ", d.options.Select(o => o.text))})");
+            }
+            var slots = InventorySlots();
+            if (slots.Count > 0)
+            {
+                var filled = slots.Select((slot, i) => (slot, i)).Where(s => s.i < Inventory_Items.CharacterSlotCount || InventoryItem(s.i) != null)
+                    .Select(s => $"{s.i} {(s.i < Inventory_Items.CharacterSlotCount ? s.slot.slotData.slotType + " " : "")}"
+                                 + (InventoryItem(s.i) == null ? "-" : $"{s.slot.itemData.itemStack.item.slug} x{s.slot.itemData.itemStack.amount}"));
+                text.AppendLine($"  inventory (slots 0-{slots.Count - 1}): {string.Join(", ", filled)}");
+            }
+            text.AppendLine("  buttons: " + string.Join(", ", Buttons().Select(b => b.text == null || b.text == b.name ? b.name : $"{b.name} \"{b.text}\"")));
             var player = MasterSingleton<Player_Master>.Instance;
             if (player != null && player.gameObject.activeInHierarchy)
             {
                 var p = player.transform.position;
                 text.AppendLine(FormattableString.Invariant($"  knight at ({p.x:0.0}, {p.y:0.0})"));
+            }
+            var dragon = MasterSingleton<Dragon_Master>.Instance;
+            if (dragon != null)
+            {
+                var p = dragon.transform.position;
+                text.AppendLine(FormattableString.Invariant(
+                    $"  dragon at ({p.x:0.0}, {p.y:0.0}), {(dragon.GetComponent<Dragon_Sleep>().sleeping ? "asleep" : "awake")}, size {Mathf.Abs(dragon.transform.localScale.y):0.0#}, {dragon.GetComponent<Animator>().currentStateName}")
+                    + (EZCameraShake.CameraShaker.Instance != null && EZCameraShake.CameraShaker.Instance.ShakeInstances.Count > 0 ? ", the camera shakes" : ""));
+            }
+            var potionBar = SceneReferences.GetReference<PotionBarRefs>();
+            if (potionBar != null && IsVisible(potionBar.gameObject))
+            {
+                text.AppendLine($"  potion bar on the {(potionBar.potionBar.anchorMin.x < 0.5f ? "left" : "right")}");
             }
             return text.ToString().TrimEnd();
         }

@@ -43,6 +43,26 @@ namespace Example
                             Console.WriteLine($"> no button '{arg}' on the screen");
                         }
                         break;
+                    case "item":
+                        if (!int.TryParse(arg, out int slot) || !Host.TapItem(slot))
+                        {
+                            Console.WriteLine($"> no item in inventory slot '{arg}' on the screen");
+                        }
+                        break;
+                    case "drag":
+                        string[] slots = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                        if (slots.Length != 2 || !int.TryParse(slots[0], out int from) || !int.TryParse(slots[1], out int to) || !Host.DragItem(from, to))
+                        {
+                            Console.WriteLine($"> no item to drag from '{arg}' on the screen");
+                        }
+                        break;
+                    case "choose":
+                        string[] choice = arg.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+                        if (choice.Length != 2 || !Host.Choose(choice[0], choice[1]))
+                        {
+                            Console.WriteLine($"> no option '{arg}' on the screen");
+                        }
+                        break;
                     case "touch":
                         string[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                         ScreenTap.At(new UnityEngine.Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
@@ -54,7 +74,7 @@ namespace Example
                         Host.Quit();
                         return 0;
                     default:
-                        Console.WriteLine("> commands: wait SECONDS | press KEY | release KEY | tap KEY | touch X Y | click NAME | show | quit");
+                        Console.WriteLine("> commands: wait SECONDS | press KEY | release KEY | tap KEY | touch X Y | click NAME | item SLOT | drag SLOT SLOT | choose DROPDOWN OPTION | show | quit");
                         break;
                 }
             }

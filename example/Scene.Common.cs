@@ -150,14 +150,11 @@ namespace Example
         public static UIButton BackButton(Transform window) => Button(UIManager.BACK_BUTTON_NAME, window, "Back");
 
         /// <summary>A menu button that shows a window as the DoozyUI inspector set it (added to the navigation history).</summary>
-        public static void Opens(UIButton button, UIElement window, bool addToHistory = true)
+        public static void Opens(UIButton button, UIElement window)
         {
             button.OnClick.AddListener(() =>
             {
-                if (addToHistory)
-                {
-                    StaticFunctions.AddNavigationHistory(window);
-                }
+                StaticFunctions.AddNavigationHistory(window);
                 UIManager.ShowUiElement(window.elementName, window.elementCategory);
             });
         }
@@ -260,6 +257,8 @@ namespace Example
             window.languageButton = Button("Language", window.transform, "Language");
             Button("RestorePurchaces", window.transform, "Restore purchases");
             Button("ResetProgress", window.transform, "Reset progress");
+            window.potionPanelPositionDropdown = Rect("potionPanelPositionDropdown", window.transform).gameObject.AddComponent<TMP_Dropdown>();
+            window.potionPanelPositionDropdown.AddOptions(new List<string> { "Left", "Right" });
 
             var account = kit.Refs<AccountWindowRefs>("Account", window.transform);
             account.accountButtonText = Text("Text", Button("GooglePlayGames", account.transform).transform);

@@ -282,6 +282,7 @@ namespace Example
             }
             knight.transform.position = new Vector3(1, 1.5f, 0);
 
+            // the animator sits on the Graphics child, whose rotation Player_Controller rocks: the relay hands its clip events on
             var graphics = Obj("Graphics", knight.transform, typeof(SpriteRenderer));
             var animator = graphics.AddComponent<Animator>();
             graphics.AddComponent<KnightAnimationEvents>();
@@ -346,8 +347,7 @@ namespace Example
             body.bodyType = RigidbodyType2D.Kinematic;
             var head = Obj("Head", dragon.transform, typeof(SpriteRenderer));
             head.transform.localPosition = new Vector3(2, 0.5f, 0);
-            var animator = head.AddComponent<Animator>();
-            head.AddComponent<DragonAnimationEvents>();
+            var animator = dragon.AddComponent<Animator>(); // its clip events call Dragon_Master's methods
             Obj("Flame", head.transform).AddComponent<ParticleSystem>();
             foreach (var type in new[]
                      {
@@ -485,15 +485,5 @@ namespace Example
         public void CallEventShowDeathEffect() => Player.CallEventShowDeathEffect();
         public void PlayStepsSound() => Player.CallEventPlayStepsSound();
         public void PlayLandingSound() => Player.CallEventPlayLandingSound();
-    }
-
-    /// <summary>The clip events of the dragon's animator (on its Head child) handed to Dragon_Master.</summary>
-    public class DragonAnimationEvents : MonoBehaviour
-    {
-        static Dragon_Master Dragon => MasterSingleton<Dragon_Master>.Instance;
-        public void CallEventAttack() => Dragon.CallEventAttack();
-        public void CallEventEndAttack() => Dragon.CallEventEndAttack();
-        public void CallEventGrow() => Dragon.CallEventGrow();
-        public void CallEventPlayStepSound() => Dragon.CallEventPlayStepSound();
     }
 }

@@ -19,8 +19,7 @@ namespace Example
             ResourceBar(kit);
             var panel = ButtonsPanel(kit);
 
-            var shop = ShopWindow(kit);
-            Common.Opens(panel.shopButton.shopButton, shop.shopWindow, addToHistory: false);
+            ShopWindow(kit);
             Common.ResourceShopWindow(kit);
             var inventory = Common.InventoryWindow(kit);
             Common.Opens(panel.inventoryButton.inventoryButton, inventory.inventoryWindow);
@@ -30,6 +29,8 @@ namespace Example
             panel.questButton.OnClick.AddListener(() => StaticFunctions.AddNavigationHistory(quests.questsWindow));
             var settings = Common.SettingsWindow(kit);
             Common.Opens(Common.Button("GoToSettingsMenu", panel.transform, "Settings"), settings.settingsWindow);
+            var replayIntro = Common.Button("ReplayIntro", settings.transform, "Intro");
+            replayIntro.OnClick.AddListener(replayIntro.gameObject.AddComponent<ReplayIntro>().ShowIntroScene);
             DailyRewardWindow(kit);
             FortuneWheelWindow(kit);
             TavernPlay(EpisodesWindow(kit, panel), panel);
