@@ -78,6 +78,21 @@ namespace Game.Tests
             Assert.True(Host.WaitUntil(() => Scene == 4, 10f), "the tutorial level was not loaded");
         }
 
+        [Fact]
+        public void ReplayIntroFromTheTavernSettingsGoesBackToTheTavern()
+        {
+            Assert.Equal(3, Launch(Device(introShowed: true, SaveString(tutorialFinished: true))));
+            Host.Wait(1f);
+            Assert.True(Host.Click("GoToSettingsMenu"));
+            Host.Wait(0.5f);
+            Assert.True(Host.Click("ReplayIntro"));
+            Assert.True(Host.WaitUntil(() => Scene == 2, 5f), "the intro was not replayed");
+
+            Assert.True(Host.Click("Skip"));
+            Assert.True(Host.Click("Skip"));
+            Assert.True(Host.WaitUntil(() => Scene == 3, 10f), "the intro did not go back to the tavern");
+        }
+
         [Theory]
         [InlineData("")]
         [InlineData("637000000000000000%1%{not json")]

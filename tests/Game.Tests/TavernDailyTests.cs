@@ -271,7 +271,7 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("SoundMute"));
             Assert.True(Host.Click("MuteMusic"));
             Assert.True(SoundManager.Instance.MuteMusic);
-            settings.potionPanelPositionDropdown.value = 1;
+            Assert.True(Host.Choose("potionPanelPositionDropdown", "Right"));
             Back();
             Assert.Equal(1, SavedData().potionBarPosition);
 

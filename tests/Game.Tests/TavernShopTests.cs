@@ -62,8 +62,7 @@ namespace Game.Tests
 
         static void Category(string caption)
         {
-            Host.Visible<ShopCategory>().Single(c => c.GetComponentInChildren<TMP_Text>().text == caption)
-                .GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.True(Host.Click(caption));
             Host.Wait(0.5f);
         }
 
@@ -250,7 +249,7 @@ namespace Game.Tests
             Click("GoToInventoryMenu");
             Assert.True(Shown<InventoryWindowRefs>());
 
-            Pointer.Tap(ItemIn(6));
+            Assert.True(Host.TapItem(6));
             Host.Wait(0.5f);
             Assert.True(Shown<ItemDescrWindowRefs>());
             Assert.Equal("herb sage", Text("titleText"));
@@ -259,12 +258,12 @@ namespace Game.Tests
             Assert.Equal(2, Inventory.GetItemAmount(301));
 
             int health = Inventory.BonusHealth;
-            Pointer.Drag(ItemIn(5), Slot(1));
+            Assert.True(Host.DragItem(5, 1));
             Assert.Equal("armor_3", Inventory.ItemsOnCharacter.Single().slug);
             Assert.Equal(health + ItemsDatabase.FetchItemByID(23).health, Inventory.BonusHealth);
             Assert.Equal(23, GameState.saveData.itemIDs[1]);
 
-            Pointer.Drag(ItemIn(6), Slot(20));
+            Assert.True(Host.DragItem(6, 20));
             Assert.Null(ItemIn(6));
             Assert.Equal("herb_sage", ItemIn(20).name);
             Assert.Equal(301, GameState.saveData.itemIDs[20]);
@@ -279,13 +278,13 @@ namespace Game.Tests
             LaunchToTavern(new SaveData { itemIDs = ids, quantity = ids.Select(id => id < 0 ? 0 : 1).ToArray() });
             Click("GoToInventoryMenu");
 
-            Pointer.Drag(ItemIn(39), Slot(0));
-            Pointer.Drag(ItemIn(6), Slot(0));
+            Assert.True(Host.DragItem(39, 0));
+            Assert.True(Host.DragItem(6, 0));
             Assert.Empty(Inventory.ItemsOnCharacter);
             Assert.Equal("herb_sage", ItemIn(39).name);
             Assert.Same(Slot(6).transform, ItemIn(6).transform.parent);
 
-            Pointer.Tap(ItemIn(39));
+            Assert.True(Host.TapItem(39));
             Host.Wait(0.5f);
             Click("DescriptionLeft");
             Assert.Equal(2, GameState.saveData.goldQuantity);
