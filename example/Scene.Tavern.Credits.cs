@@ -49,10 +49,9 @@ namespace Example
             Inspector.Set(credits, "musicTracks", new[] { "Tavern Tales", "Dragon Run" });
             Inspector.Set(credits, "licenseText", "Licensed under Creative Commons: By Attribution 4.0");
 
-            // The line of links: a world-space text with a collider the event system hits, its link where the host draws it.
+            // The line of links: a world-space text, its link where the host draws it (OpenHyperlinks reads the tap there).
             var links = Add<TextMeshPro>("CreditsLinks", window.transform);
             links.text = "Music licence: <link=\"" + CreditsLink + "\">CC BY 4.0</link>";
-            links.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(6f, 1f);
             links.transform.position = kit.MainCamera.ScreenToWorldPoint(CreditsLinkRect.center);
             links.SetLinkScreenRect(CreditsLink, CreditsLinkRect);
             links.gameObject.AddComponent<OpenHyperlinks>();
