@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's 2D physics: colliders are axis-aligned boxes (box, circle, polygon, edge: their
-// bounds), Physics2D.Raycast/OverlapCircle/OverlapBox/OverlapPoint/GetRayIntersection against layer masks,
+// Stand-in for UnityEngine's 2D physics: colliders are axis-aligned boxes (box, polygon: their
+// bounds), Physics2D.Raycast/GetRayIntersection against layer masks,
 // OnTrigger*2D / OnCollision*2D enter/stay/exit where one side has a Rigidbody2D, and Rigidbody2D velocity and
 // gravity for dynamic bodies. There is no collision response.
 using System;
@@ -10,53 +10,22 @@ namespace UnityEngine
 {
     public enum RigidbodyType2D { Dynamic, Kinematic, Static }
     [Flags] public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4, FreezeAll = 7 }
-    public enum ForceMode2D { Force, Impulse }
-    public enum RigidbodyInterpolation2D { None, Interpolate, Extrapolate }
-    public enum CollisionDetectionMode2D { Discrete, Continuous }
-    public enum RigidbodySleepMode2D { NeverSleep, StartAwake, StartAsleep }
-    public enum CapsuleDirection2D { Vertical, Horizontal }
-
-    public class PhysicsMaterial2D : Object { public float friction { get; set; } = 0.4f; public float bounciness { get; set; } }
 
     public class Rigidbody2D : Component
     {
         RigidbodyType2D m_BodyType;
         public RigidbodyType2D bodyType { get => m_BodyType; set { m_BodyType = value; if (value == RigidbodyType2D.Static) velocity = Vector2.zero; } }
-        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
         public float gravityScale { get; set; } = 1f;
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public RigidbodyConstraints2D constraints { get; set; }
-        public bool freezeRotation { get => (constraints & RigidbodyConstraints2D.FreezeRotation) != 0; set => constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation; }
         public bool simulated { get; set; } = true;
         public bool useFullKinematicContacts { get; set; }
-        public bool useAutoMass { get; set; }
-        public float inertia { get; set; } = 1f;
-        public Vector2 centerOfMass { get; set; }
-        public RigidbodyInterpolation2D interpolation { get; set; }
-        public CollisionDetectionMode2D collisionDetectionMode { get; set; }
-        public RigidbodySleepMode2D sleepMode { get; set; } = RigidbodySleepMode2D.StartAwake;
-        public PhysicsMaterial2D sharedMaterial { get; set; }
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
         public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.Euler(0, 0, value); }
         bool sleeping;
-        public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
-        public void AddForce(Vector2 force, ForceMode2D mode)
-        {
-            if (bodyType != RigidbodyType2D.Dynamic || mass <= 0) return;
-            velocity += force / mass * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime);
-            sleeping = false;
-        }
-        public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force) { if (bodyType == RigidbodyType2D.Dynamic) angularVelocity += torque / inertia * (mode == ForceMode2D.Impulse ? 1 : Time.fixedDeltaTime); }
-        public void MovePosition(Vector2 p) => position = p;
-        public void MoveRotation(float angle) => rotation = angle;
-        public void Sleep() => sleeping = true;
-        public void WakeUp() => sleeping = false;
-        public bool IsSleeping() => sleeping;
-        public bool IsAwake() => !sleeping;
         internal override void EngineEnable() { if (!Physics2D.bodies.Contains(this)) Physics2D.bodies.Add(this); }
         internal override void EngineDisable() => Physics2D.bodies.Remove(this);
 
@@ -81,10 +50,6 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public bool usedByEffector { get; set; }
-        public bool usedByComposite { get; set; }
-        public float density { get; set; } = 1f;
-        public PhysicsMaterial2D sharedMaterial { get; set; }
         public Rigidbody2D attachedRigidbody => go == null ? null : GetComponentInParent<Rigidbody2D>(true);
         internal virtual Rect LocalRect => new Rect(-0.5f, -0.5f, 1, 1);
         /// <summary>World axis-aligned box: the local shape moved by offset, scaled and placed by the transform.</summary>
@@ -105,8 +70,6 @@ namespace UnityEngine
             }
         }
         public bool OverlapPoint(Vector2 point) { var b = bounds; return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y; }
-        public bool IsTouching(Collider2D other) => other != null && Physics2D.Touching(this, other);
-        public bool IsTouchingLayers(int layerMask = -1) => Physics2D.colliders.Any(c => c != this && ((1 << c.go.layer) & layerMask) != 0 && Physics2D.Touching(this, c));
         public Vector2 ClosestPoint(Vector2 position) { var b = bounds; return new Vector2(Mathf.Clamp(position.x, b.min.x, b.max.x), Mathf.Clamp(position.y, b.min.y, b.max.y)); }
         internal override void EngineEnable() { if (!Physics2D.colliders.Contains(this)) Physics2D.colliders.Add(this); }
         internal override void EngineDisable() => Physics2D.colliders.Remove(this);
@@ -115,63 +78,24 @@ namespace UnityEngine
     {
         public Vector2 size { get; set; } = Vector2.one;
         public float edgeRadius { get; set; }
-        public bool autoTiling { get; set; }
         internal override Rect LocalRect => new Rect(-size.x / 2 - edgeRadius, -size.y / 2 - edgeRadius, size.x + 2 * edgeRadius, size.y + 2 * edgeRadius);
-    }
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius { get; set; } = 0.5f;
-        internal override Rect LocalRect => new Rect(-radius, -radius, 2 * radius, 2 * radius);
-    }
-    public class CapsuleCollider2D : Collider2D
-    {
-        public Vector2 size { get; set; } = new Vector2(0.5f, 1f);
-        public CapsuleDirection2D direction { get; set; }
-        internal override Rect LocalRect => new Rect(-size.x / 2, -size.y / 2, size.x, size.y);
     }
     public class PolygonCollider2D : Collider2D
     {
         List<Vector2[]> paths = new List<Vector2[]> { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
-        public bool autoTiling { get; set; }
-        public Vector2[] points { get => paths.Count > 0 ? paths[0] : Array.Empty<Vector2>(); set { if (paths.Count == 0) paths.Add(value); else paths[0] = value; } }
-        public int pathCount { get => paths.Count; set { while (paths.Count < value) paths.Add(Array.Empty<Vector2>()); if (paths.Count > value) paths.RemoveRange(value, paths.Count - value); } }
-        public Vector2[] GetPath(int index) => paths[index];
-        public void SetPath(int index, Vector2[] points) { pathCount = Math.Max(pathCount, index + 1); paths[index] = points; }
-        public int GetTotalPointCount() => paths.Sum(p => p.Length);
         internal override Rect LocalRect => Physics2D.RectOf(paths.SelectMany(p => p));
-    }
-    public class EdgeCollider2D : Collider2D
-    {
-        public Vector2[] points { get; set; } = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
-        public float edgeRadius { get; set; }
-        public int pointCount => points.Length;
-        internal override Rect LocalRect { get { var r = Physics2D.RectOf(points); return new Rect(r.x - edgeRadius, r.y - edgeRadius, r.width + 2 * edgeRadius, r.height + 2 * edgeRadius); } }
     }
 
     public struct JointAngleLimits2D { public float min { get; set; } public float max { get; set; } }
-    public struct JointMotor2D { public float motorSpeed { get; set; } public float maxMotorTorque { get; set; } }
     public class Joint2D : Behaviour
     {
-        public Rigidbody2D connectedBody { get; set; }
-        public Rigidbody2D attachedRigidbody => GetComponent<Rigidbody2D>();
-        public bool enableCollision { get; set; }
-        public float breakForce { get; set; } = float.PositiveInfinity;
-        public float breakTorque { get; set; } = float.PositiveInfinity;
     }
     public class AnchoredJoint2D : Joint2D
     {
-        public Vector2 anchor { get; set; }
-        public Vector2 connectedAnchor { get; set; }
-        public bool autoConfigureConnectedAnchor { get; set; } = true;
     }
     public class HingeJoint2D : AnchoredJoint2D
     {
-        public bool useMotor { get; set; }
-        public bool useLimits { get; set; }
-        public JointMotor2D motor { get; set; }
         public JointAngleLimits2D limits { get; set; }
-        public float jointAngle => transform.eulerAngles.z;
-        public float jointSpeed => 0f;
     }
 
     public struct RaycastHit2D
@@ -183,7 +107,6 @@ namespace UnityEngine
         public float distance { get; set; }
         public float fraction { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
@@ -191,11 +114,8 @@ namespace UnityEngine
     {
         public Vector2 point { get; set; }
         public Vector2 normal { get; set; }
-        public float separation { get; set; }
         public Collider2D collider { get; set; }
         public Collider2D otherCollider { get; set; }
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Rigidbody2D otherRigidbody => otherCollider != null ? otherCollider.attachedRigidbody : null;
     }
 
     /// <summary>A contact as seen by the receiver: collider is the other side, otherCollider the receiver's own.</summary>
@@ -204,39 +124,25 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
         public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Rigidbody2D otherRigidbody => otherCollider != null ? otherCollider.attachedRigidbody : null;
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider?.gameObject;
-        public Transform transform => gameObject?.transform;
         public Vector2 relativeVelocity { get; internal set; }
-        public bool enabled => true;
         public ContactPoint2D[] contacts { get; internal set; } = Array.Empty<ContactPoint2D>();
-        public int contactCount => contacts.Length;
-        public ContactPoint2D GetContact(int index) => contacts[index];
-        public int GetContacts(ContactPoint2D[] array) { int n = Math.Min(array.Length, contacts.Length); Array.Copy(contacts, array, n); return n; }
     }
 
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int AllLayers = -1;
         public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
         public static bool queriesStartInColliders { get; set; } = true;
         public static bool queriesHitTriggers { get; set; } = true;
-        public static bool callbacksOnDisable { get; set; } = true;
-        public static bool autoSimulation { get; set; } = true;
-        public static float defaultContactOffset { get; set; } = 0.01f;
 
         internal static readonly List<Collider2D> colliders = new List<Collider2D>();
         internal static readonly List<Rigidbody2D> bodies = new List<Rigidbody2D>();
-        static readonly int[] ignoredLayers = new int[32];
-        static readonly HashSet<(Collider2D, Collider2D)> ignoredPairs = new HashSet<(Collider2D, Collider2D)>();
         static Dictionary<(Collider2D, Collider2D), bool> contacts = new Dictionary<(Collider2D, Collider2D), bool>();
 
         internal static void Reset()
         {
-            colliders.Clear(); bodies.Clear(); ignoredPairs.Clear(); contacts.Clear();
-            Array.Clear(ignoredLayers, 0, 32);
+            colliders.Clear(); bodies.Clear(); contacts.Clear();
             gravity = new Vector2(0, -9.81f);
             queriesStartInColliders = queriesHitTriggers = true;
         }
@@ -248,18 +154,6 @@ namespace UnityEngine
             return x0 > x1 ? new Rect(0, 0, 0, 0) : new Rect(x0, y0, x1 - x0, y1 - y0);
         }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (ignore) { ignoredLayers[layer1] |= 1 << layer2; ignoredLayers[layer2] |= 1 << layer1; }
-            else { ignoredLayers[layer1] &= ~(1 << layer2); ignoredLayers[layer2] &= ~(1 << layer1); }
-        }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (ignoredLayers[layer1] & (1 << layer2)) != 0;
-        public static void IgnoreCollision(Collider2D a, Collider2D b, bool ignore = true)
-        {
-            var k = Key(a, b);
-            if (ignore) ignoredPairs.Add(k); else ignoredPairs.Remove(k);
-        }
-        public static bool GetIgnoreCollision(Collider2D a, Collider2D b) => ignoredPairs.Contains(Key(a, b));
         static (Collider2D, Collider2D) Key(Collider2D a, Collider2D b) => a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
 
         static IEnumerable<Collider2D> Candidates(int layerMask) =>
@@ -267,11 +161,7 @@ namespace UnityEngine
                                            && (queriesHitTriggers || !c.isTrigger) && (c.attachedRigidbody?.simulated ?? true));
 
         // ---------------- queries ----------------
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, DefaultRaycastLayers);
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask, float minDepth) => Raycast(origin, direction, distance, layerMask);
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask, float minDepth, float maxDepth) => Raycast(origin, direction, distance, layerMask);
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             var dir = direction.normalized;
@@ -315,7 +205,6 @@ namespace UnityEngine
         }
 
         public static RaycastHit2D GetRayIntersection(Ray ray) => GetRayIntersection(ray, float.PositiveInfinity, DefaultRaycastLayers);
-        public static RaycastHit2D GetRayIntersection(Ray ray, float distance) => GetRayIntersection(ray, distance, DefaultRaycastLayers);
         /// <summary>Where a 3D ray meets the 2D colliders: the point on the ray at each collider's z, nearest first.</summary>
         public static RaycastHit2D GetRayIntersection(Ray ray, float distance, int layerMask)
         {
@@ -335,22 +224,8 @@ namespace UnityEngine
             static Bounds bounds(Collider2D c) => c.bounds;
         }
 
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => Candidates(layerMask).FirstOrDefault(c => c.OverlapPoint(point));
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers) => Candidates(layerMask).Where(c => c.OverlapPoint(point)).ToArray();
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) => OverlapCircleAll(point, radius, layerMask).FirstOrDefault();
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) =>
-            Candidates(layerMask).Where(c => (c.ClosestPoint(point) - point).sqrMagnitude <= radius * radius).ToArray();
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) => OverlapBoxAll(point, size, angle, layerMask).FirstOrDefault();
-        public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
-        {
-            var box = new Bounds(point, size);
-            return Candidates(layerMask).Where(c => Overlap(c.bounds, box, 0)).ToArray();
-        }
-        public static Collider2D OverlapArea(Vector2 a, Vector2 b, int layerMask = DefaultRaycastLayers) => OverlapBox((a + b) / 2, new Vector2(Math.Abs(a.x - b.x), Math.Abs(a.y - b.y)), 0, layerMask);
-
         static bool Overlap(Bounds a, Bounds b, float eps) =>
             a.min.x <= b.max.x + eps && a.max.x >= b.min.x - eps && a.min.y <= b.max.y + eps && a.max.y >= b.min.y - eps;
-        internal static bool Touching(Collider2D a, Collider2D b) => a.enabledState && b.enabledState && Overlap(a.bounds, b.bounds, 0.001f);
 
         // ---------------- simulation ----------------
         /// <summary>One fixed step: moves the bodies, then sends enter/stay/exit for the touching pairs.</summary>
@@ -376,7 +251,6 @@ namespace UnityEngine
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (!trigger && !(ra?.bodyType == RigidbodyType2D.Dynamic || rb?.bodyType == RigidbodyType2D.Dynamic
                                       || (ra?.useFullKinematicContacts ?? false) || (rb?.useFullKinematicContacts ?? false))) continue;
-                    if (GetIgnoreLayerCollision(a.go.layer, b.go.layer) || ignoredPairs.Count > 0 && ignoredPairs.Contains(Key(a, b))) continue;
                     if (!Overlap(bnd[i], bnd[j], 0.001f)) continue;
                     now[Key(a, b)] = trigger;
                 }
