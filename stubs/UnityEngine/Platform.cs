@@ -14,17 +14,12 @@ using System.Text.Json;
 namespace UnityEngine
 {
     public enum LogType { Error, Assert, Warning, Log, Exception }
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
     public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Russian = 30, Spanish = 34, Unknown = 42 }
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
 
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
-        public static event Action<bool> focusChanged;
         public static event Action quitting;
         internal static string dataPathOverride;
 
@@ -39,22 +34,10 @@ namespace UnityEngine
             }
         }
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string temporaryCachePath => Path.GetTempPath();
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => true;
-        public static bool isFocused => true;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string version => "1.0";
-        public static string identifier => "com.meltevan.game";
-        public static string productName => "MelteVan";
-        public static string companyName => "MelteVan";
-        public static string unityVersion => "2019.4";
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
 
         public static void OpenURL(string url)
@@ -74,9 +57,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
-        public static bool developerConsoleVisible { get; set; }
-
         static void Write(LogType type, object message)
         {
             var text = message is null ? "Null" : message.ToString();
@@ -85,29 +65,12 @@ namespace UnityEngine
             try { Application.RaiseLog(text, "", type); } catch { }
         }
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-        public static void LogWarningFormat(Object context, string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
-        public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
-        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message); }
-        public static void Assert(bool condition, object message, Object context) { if (!condition) Write(LogType.Assert, message); }
-        public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write(LogType.Assert, string.Format(format, args)); }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0, bool depthTest = true) { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0, bool depthTest = true) { }
-        public static void Break() { }
     }
 
     /// <summary>Keys of three kinds in one JSON file "PlayerPrefs.json" in persistentDataPath, written on every change.</summary>
@@ -141,7 +104,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { Remove(key); S.floats[key] = value; Save(); }
         public static void SetString(string key, string value) { Remove(key); S.strings[key] = value ?? ""; Save(); }
         public static int GetInt(string key, int defaultValue = 0) => S.ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => S.floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
         public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
         public static void DeleteKey(string key) { Remove(key); Save(); }
@@ -290,16 +252,6 @@ namespace UnityEngine
         static object Default(Type t) => t.IsValueType ? Activator.CreateInstance(t) : null;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch
-    {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
-    }
-
     /// <summary>Keys and mouse buttons held by the host (EngineHost.SetKey/SetMouseButton); Down/Up hold for the next frame.</summary>
     public static class Input
     {
@@ -322,55 +274,8 @@ namespace UnityEngine
         internal static void Reset() { held.Clear(); pendingDown.Clear(); pendingUp.Clear(); down.Clear(); up.Clear(); mousePos = default; touches = 0; }
 
         public static bool GetKey(KeyCode key) => held.Contains(key) || down.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetKey(string name) => GetKey(KeyFromName(name));
-        public static bool GetKeyDown(string name) => GetKeyDown(KeyFromName(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool GetButton(string name) => ButtonKeys(name).Any(GetKey);
-        public static bool GetButtonDown(string name) => ButtonKeys(name).Any(GetKeyDown);
-        public static bool GetButtonUp(string name) => ButtonKeys(name).Any(GetKeyUp);
-        public static float GetAxis(string name) => GetAxisRaw(name);
-        public static float GetAxisRaw(string name) => name switch
-        {
-            "Horizontal" => (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1 : 0) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1 : 0),
-            "Vertical" => (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1 : 0) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1 : 0),
-            _ => 0
-        };
         public static Vector3 mousePosition => mousePos;
-        public static bool anyKey => held.Count > 0 || down.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
-        public static int touchCount => touches;
-        public static bool touchSupported => true;
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static Touch GetTouch(int index) => new Touch { fingerId = index, position = mousePos, phase = GetMouseButtonDown(0) ? TouchPhase.Began : GetMouseButtonUp(0) ? TouchPhase.Ended : TouchPhase.Stationary, tapCount = 1 };
-
-        static KeyCode[] ButtonKeys(string name) => name switch
-        {
-            "Jump" => new[] { KeyCode.Space },
-            "Fire1" => new[] { KeyCode.LeftControl, KeyCode.Mouse0 },
-            "Submit" => new[] { KeyCode.Return, KeyCode.Space },
-            "Cancel" => new[] { KeyCode.Escape },
-            _ => Array.Empty<KeyCode>()
-        };
-        static KeyCode KeyFromName(string name)
-        {
-            switch (name?.ToLowerInvariant())
-            {
-                case "left": return KeyCode.LeftArrow;
-                case "right": return KeyCode.RightArrow;
-                case "up": return KeyCode.UpArrow;
-                case "down": return KeyCode.DownArrow;
-                case "enter": case "return": return KeyCode.Return;
-                case "left shift": return KeyCode.LeftShift;
-                case "left ctrl": return KeyCode.LeftControl;
-            }
-            if (name != null && name.Length == 1 && char.IsDigit(name[0])) return KeyCode.Alpha0 + (name[0] - '0');
-            return Enum.TryParse<KeyCode>(name, true, out var k) ? k : KeyCode.None;
-        }
     }
 
     public enum KeyCode
@@ -385,7 +290,6 @@ namespace UnityEngine
         Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6, JoystickButton0 = 330
     }
 
-    public struct Resolution { public int width { get; set; } public int height { get; set; } public int refreshRate { get; set; } }
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public static class Screen
@@ -393,16 +297,6 @@ namespace UnityEngine
         internal static int w = 1920, h = 1080;
         public static int width => w;
         public static int height => h;
-        public static float dpi => 320f;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
-        public static bool fullScreen { get; set; } = true;
-        public static Rect safeArea => new Rect(0, 0, w, h);
-        public static Resolution currentResolution => new Resolution { width = w, height = h, refreshRate = 60 };
-        public static void SetResolution(int width, int height, bool fullscreen) { w = width; h = height; }
     }
 }
