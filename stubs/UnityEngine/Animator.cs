@@ -8,17 +8,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
-    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
-
-    public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips { get; set; } = Array.Empty<AnimationClip>(); }
-    public class AnimationClip : Object { public float length { get; set; } = 1f; public float frameRate { get; set; } = 60f; public bool isLooping { get; set; } }
-    public class AnimatorControllerParameter
-    {
-        public string name { get; set; }
-        public int nameHash => Animator.StringToHash(name);
-        public AnimatorControllerParameterType type { get; set; }
-    }
 
     public struct AnimatorStateInfo
     {
@@ -54,7 +43,6 @@ namespace UnityEngine
         }
         /// <summary>Enter `state` whenever the int parameter takes this value.</summary>
         public AnimatorClipTable WhenInt(string param, int value, string state) { rules.Add(new Rule { param = param, value = value, state = state }); return this; }
-        public AnimatorClipTable WhenBool(string param, bool value, string state) { rules.Add(new Rule { param = param, value = value, state = state }); return this; }
         /// <summary>Enter `state` when the trigger is set (the trigger is used up).</summary>
         public AnimatorClipTable WhenTrigger(string trigger, string state) { rules.Add(new Rule { param = trigger, value = null, state = state }); return this; }
         internal State Get(string name) => name != null && states.TryGetValue(name, out var s) ? s : null;
@@ -71,20 +59,8 @@ namespace UnityEngine
         readonly HashSet<AnimatorClipTable.Rule> matched = new HashSet<AnimatorClipTable.Rule>();
 
         public float speed { get; set; } = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public bool applyRootMotion { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
         public bool keepAnimatorControllerStateOnDisable { get; set; }
-        public bool isInitialized => enabledState;
-        public bool hasBoundPlayables => true;
-        public int layerCount => 1;
-        public int parameterCount => names.Count;
-        public AnimatorControllerParameter[] parameters => names.Select(kv => new AnimatorControllerParameter
-        {
-            name = kv.Value,
-            type = triggers.Contains(kv.Key) ? AnimatorControllerParameterType.Trigger : values.TryGetValue(kv.Key, out var v) && v is bool ? AnimatorControllerParameterType.Bool : v is int ? AnimatorControllerParameterType.Int : AnimatorControllerParameterType.Float
-        }).ToArray();
         /// <summary>The current state's name (for the host's display and tests).</summary>
         public string currentStateName => state;
 
@@ -103,34 +79,20 @@ namespace UnityEngine
         // Unity takes parameter changes at the animator's update, not at once: a value set and set back within a frame enters nothing.
         void Set(int h, object v) { values[h] = v; changed = true; }
 
-        public void SetFloat(string n, float v) => Set(Hash(n), v);
         public void SetFloat(int id, float v) => Set(id, v);
-        public void SetFloat(string n, float v, float dampTime, float deltaTime) => SetFloat(n, v);
-        public float GetFloat(string n) => Get<float>(Hash(n));
         public float GetFloat(int id) => Get<float>(id);
-        public void SetInteger(string n, int v) => Set(Hash(n), v);
         public void SetInteger(int id, int v) => Set(id, v);
         public int GetInteger(string n) => Get<int>(Hash(n));
         public int GetInteger(int id) => Get<int>(id);
-        public void SetBool(string n, bool v) => Set(Hash(n), v);
         public void SetBool(int id, bool v) => Set(id, v);
-        public bool GetBool(string n) => Get<bool>(Hash(n));
-        public bool GetBool(int id) => Get<bool>(id);
-        public void SetTrigger(string n) => SetTrigger(Hash(n));
         public void SetTrigger(int id) { triggers.Add(id); values[id] = true; Evaluate(); }
-        public void ResetTrigger(string n) => ResetTrigger(Hash(n));
         public void ResetTrigger(int id) { triggers.Add(id); values[id] = false; }
-        public bool IsParameterControlledByCurve(string n) => false;
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Enter(stateName, null, normalizedTime);
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Enter(NameOf(stateNameHash), null, normalizedTime);
-        public void CrossFade(string stateName, float duration, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(stateName, layer, normalizedTime);
-        public void CrossFadeInFixedTime(string stateName, float duration, int layer = -1) => Play(stateName, layer);
         public bool HasState(int layer, int stateId) => table?.states.Keys.Any(n => StringToHash(n) == stateId) ?? false;
         public void Rebind() { state = table?.defaultState; stateTime = 0; matched.Clear(); }
         public void Update(float deltaTime) => Advance(deltaTime);
-        public float GetLayerWeight(int layer) => 1f;
-        public void SetLayerWeight(int layer, float w) { }
         public bool IsInTransition(int layer) => false;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {

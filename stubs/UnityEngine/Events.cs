@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events (UnityEvent, UnityAction) and UnityEngine.Assertions (Assert).
+// Stand-in for UnityEngine.Events (UnityEvent, UnityAction) and the UnityEngine.Assertions namespace (named in usings only).
 // Listeners run in the order added; Invoke works on a snapshot, so a listener added during Invoke runs next time;
 // an exception in a listener is logged and the rest still run. Inspector (persistent) listeners are AddListener calls by the host.
 using System;
@@ -41,34 +41,11 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) => Raise(d => ((UnityAction<T0>)d)(arg0));
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-        public void Invoke(T0 arg0, T1 arg1) => Raise(d => ((UnityAction<T0, T1>)d)(arg0, arg1));
     }
 }
 
 namespace UnityEngine.Assertions
 {
-    /// <summary>Unity's default: a failed assertion is logged as an error and the code goes on.</summary>
-    public static class Assert
-    {
-        static void Fail(string what, string message) => Debug.LogError("Assertion failed. " + what + (message != null ? "\n" + message : ""));
-        public static void IsTrue(bool condition, string message = null) { if (!condition) Fail("Value was False", message); }
-        public static void IsFalse(bool condition, string message = null) { if (condition) Fail("Value was True", message); }
-        public static void IsNotNull(object value, string message = null)
-        {
-            if (value == null || (value is Object o && o == null)) Fail("Value was Null", message);
-        }
-        public static void AreEqual<T>(T expected, T actual, string message = null)
-        {
-            if (!EqualityComparer<T>.Default.Equals(expected, actual)) Fail($"Values are not equal. Expected: {expected} == {actual}", message);
-        }
-    }
+    internal static class Placeholder { }
 }

@@ -23,18 +23,11 @@ namespace UnityEngine
 
         /// <summary>Runs one frame of dt seconds (unscaled; Time.deltaTime = dt * timeScale, not clamped).</summary>
         public static void Step(float dt) => Engine.Step(dt);
-        /// <summary>Runs frames of frameDt until the given unscaled time has passed.</summary>
-        public static void Run(float seconds, float frameDt = 1f / 60f)
-        {
-            for (float t = 0; t < seconds - 1e-5f; t += frameDt) Engine.Step(Math.Min(frameDt, seconds - t));
-        }
         public static void RegisterScene(int index, string name, Action build) => SceneManager.Register(index, name, build);
         /// <summary>Loads a registered scene at once (e.g. the first scene at start-up).</summary>
         public static void LoadSceneNow(int index) => SceneManager.LoadNow(index);
         public static void LogException(Exception e) => Debug.LogException(e);
 
-        /// <summary>Builds objects as a scene does: Awake/OnEnable run after the whole action, in creation order.</summary>
-        public static void Build(Action build) => Engine.Deferred(build);
         /// <summary>A prefab asset: outside every scene, gets no lifecycle, is not found by Find*; Instantiate clones it.</summary>
         public static GameObject CreatePrefab(string name, params Type[] components)
         {
@@ -49,11 +42,7 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool down) => Input.Set(key, down);
         public static void SetMouseButton(int button, bool down) => Input.Set(KeyCode.Mouse0 + button, down);
         public static void SetMousePosition(Vector3 position) => Input.mousePos = position;
-        public static void SetTouchCount(int count) => Input.touches = count;
-        public static void SetScreenSize(int width, int height) { Screen.w = width; Screen.h = height; }
         public static string PersistentDataPath { get => Application.persistentDataPath; set => Application.dataPathOverride = value; }
-        /// <summary>Sends OnApplicationPause(paused) to every live script.</summary>
-        public static void Pause(bool paused) => Engine.Broadcast("OnApplicationPause", paused);
         /// <summary>Ends play: OnApplicationQuit to every script, then every object is destroyed.</summary>
         public static void Shutdown() { Engine.Broadcast("OnApplicationQuit", null); Application.RaiseQuitting(); Engine.Clear(); }
         /// <summary>Destroys everything and resets time, input, scenes and PlayerPrefs' cache (scene list stays).</summary>
@@ -69,19 +58,12 @@ namespace UnityEngine
         internal static bool inFixed;
         public static float deltaTime => inFixed ? fixedDeltaTime : dt;
         public static float unscaledDeltaTime => udt;
-        public static float smoothDeltaTime => dt;
         public static float time => inFixed ? fixedT : t;
         public static float unscaledTime => ut;
-        public static float fixedTime => fixedT;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float realtimeSinceStartup => ut;
-        public static double timeAsDouble => t;
-        public static float timeSinceLevelLoad => t - SceneManager.loadTime;
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
-        public static int captureFramerate { get; set; }
         internal static void Reset() { dt = udt = t = ut = fixedT = 0; frameCount = 0; timeScale = 1; fixedDeltaTime = 0.02f; inFixed = false; }
     }
 
@@ -117,12 +99,6 @@ namespace UnityEngine
         readonly Func<bool> predicate;
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
     public sealed class Coroutine : YieldInstruction
     {
@@ -457,8 +433,6 @@ namespace UnityEngine
         {
             foreach (var e in invokes) if (e.mb == (object)mb && (name == null || e.name == name)) e.dead = true;
         }
-        internal static bool IsInvoking(MonoBehaviour mb, string name) =>
-            invokes.Any(e => !e.dead && e.mb == (object)mb && (name == null || e.name == name));
         static void RunInvokes()
         {
             foreach (var e in invokes.ToArray())

@@ -14,12 +14,6 @@ namespace UnityEngine
         public bool isDone { get; private set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed
-        {
-            add { if (isDone) value(this); else m_Completed += value; }
-            remove { m_Completed -= value; }
-        }
         internal void Finish()
         {
             progress = 1f;
@@ -32,7 +26,6 @@ namespace UnityEngine
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
-    public enum UnloadSceneOptions { None, UnloadAllEmbeddedSceneObjects }
 
     public struct Scene
     {
@@ -41,17 +34,11 @@ namespace UnityEngine.SceneManagement
         SceneManager.SceneData Data => SceneManager.Data(handle);
         public string name => Data?.name;
         public int buildIndex => Data?.index ?? -1;
-        public string path => Data == null || Data.index < 0 ? "" : SceneUtility.GetScenePathByBuildIndex(Data.index);
-        public bool isLoaded => Data?.loaded ?? false;
-        public bool IsValid() => Data != null;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects()
         {
             int h = handle;
             return Engine.LiveObjects().Where(g => g.transform.parent == null && g.sceneHandle == h).ToArray();
         }
-        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public override bool Equals(object o) => o is Scene s && s.handle == handle;
         public override int GetHashCode() => handle;
     }
@@ -79,7 +66,6 @@ namespace UnityEngine.SceneManagement
         internal static void Register(int index, string name, Action build) => registry[index] = (name, build);
         internal static SceneData Data(int handle) => handle == 1 ? dontDestroy : scenes.FirstOrDefault(s => s.handle == handle);
         internal static string GetSceneNameOf(int index) => registry.TryGetValue(index, out var r) ? r.name : null;
-        internal static Scene SceneFromHandle(int handle) => new Scene(handle);
         internal static int HandleForNewObject() => (building ?? active).handle;
 
         internal static void Reset()
@@ -91,27 +77,9 @@ namespace UnityEngine.SceneManagement
             loadTime = 0;
         }
 
-        public static int sceneCount => scenes.Count;
         public static int sceneCountInBuildSettings => registry.Count == 0 ? 0 : registry.Keys.Max() + 1;
         public static Scene GetActiveScene() => new Scene(active.handle);
-        public static bool SetActiveScene(Scene scene)
-        {
-            var d = Data(scene.handle);
-            if (d == null || d == dontDestroy) return false;
-            var old = active;
-            active = d;
-            activeSceneChanged?.Invoke(new Scene(old.handle), scene);
-            return true;
-        }
-        public static Scene GetSceneAt(int index) => new Scene(scenes[index].handle);
-        public static Scene GetSceneByName(string name) => new Scene(scenes.FirstOrDefault(s => s.name == name)?.handle ?? 0);
-        public static Scene GetSceneByBuildIndex(int index) => new Scene(scenes.FirstOrDefault(s => s.index == index)?.handle ?? 0);
 
-        static int IndexOf(string name)
-        {
-            foreach (var kv in registry) if (kv.Value.name == name || SceneUtility.GetScenePathByBuildIndex(kv.Key) == name) return kv.Key;
-            return -1;
-        }
         static bool Check(int index)
         {
             if (registry.ContainsKey(index)) return true;
@@ -120,15 +88,11 @@ namespace UnityEngine.SceneManagement
         }
 
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName) => LoadScene(IndexOf(sceneName), LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadScene(IndexOf(sceneName), mode);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
         {
             if (Check(sceneBuildIndex)) syncLoads.Add(new Request { index = sceneBuildIndex, mode = mode });
         }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(IndexOf(sceneName), LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => LoadSceneAsync(IndexOf(sceneName), mode);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
         {
             if (!Check(sceneBuildIndex)) return null;
@@ -137,8 +101,6 @@ namespace UnityEngine.SceneManagement
             return op;
         }
         public static AsyncOperation UnloadSceneAsync(string sceneName) => Unload(scenes.FirstOrDefault(s => s.name == sceneName));
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => Unload(scenes.FirstOrDefault(s => s.index == sceneBuildIndex));
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => Unload(Data(scene.handle));
 
         static AsyncOperation Unload(SceneData d)
         {
@@ -217,10 +179,5 @@ namespace UnityEngine.SceneManagement
     {
         public static string GetScenePathByBuildIndex(int buildIndex) =>
             SceneManager.sceneCountInBuildSettings > buildIndex && buildIndex >= 0 && SceneManager.GetSceneNameOf(buildIndex) is string n ? $"Assets/Scenes/{n}.unity" : "";
-        public static int GetBuildIndexByScenePath(string scenePath)
-        {
-            for (int i = 0; i < SceneManager.sceneCountInBuildSettings; i++) if (GetScenePathByBuildIndex(i) == scenePath) return i;
-            return -1;
-        }
     }
 }
