@@ -202,9 +202,6 @@ namespace DG.Tweening
             tweens.Add(t);
         }
 
-        /// <summary>Number of live top-level tweens (for the host and tests).</summary>
-        public static int TotalActiveTweens() => tweens.FindAll(t => t.active && t.parent == null).Count;
-
         static void Update(float scaledDt, float unscaledDt)
         {
             foreach (var t in tweens.ToArray())
@@ -235,16 +232,6 @@ namespace DG.Tweening
                 t.DoKill(complete);
                 n++;
             }
-            return n;
-        }
-
-        /// <summary>Kills every tween (for the host and tests, e.g. between runs).</summary>
-        public static int KillAll(bool complete = false)
-        {
-            int n = 0;
-            foreach (var t in tweens.ToArray())
-                if (t.active && t.parent == null) { t.DoKill(complete); n++; }
-            tweens.RemoveAll(t => !t.active);
             return n;
         }
 
@@ -441,9 +428,6 @@ namespace DG.Tweening
         // Graphic (Image, Text, TMP text), Image
         public static Tweener DOFade(this Graphic g, float endValue, float duration) =>
             Make(g, duration, tw => { float a = g.color.a, b = End(tw, a, endValue); return k => g.color = Alpha(g.color, L(a, b, k)); });
-
-        public static Tweener DOColor(this Graphic g, Color endValue, float duration) =>
-            Make(g, duration, tw => { var a = g.color; return k => g.color = L(a, endValue, k); });
 
         public static Tweener DOFillAmount(this Image img, float endValue, float duration) =>
             Make(img, duration, tw => { float a = img.fillAmount, b = End(tw, a, endValue); return k => img.fillAmount = L(a, b, k); });

@@ -136,7 +136,6 @@ namespace DoozyUI
         public string title, message;
         public float lifetime, shownAt;
         public GameObject prefab;
-        public bool IsVisible => lifetime < 0f || Time.realtimeSinceStartup < shownAt + lifetime;
     }
 
     public class NavigationPointer
@@ -255,13 +254,6 @@ namespace DoozyUI
 
         public static UINotification ShowNotification(GameObject notificationPrefab, float lifetime, bool addToNotificationQueue, string message) =>
             ShowNotification(notificationPrefab, lifetime, addToNotificationQueue, "", message);
-
-        /// <summary>The notifications still on screen (their lifetime has not run out).</summary>
-        public static List<UINotification> GetVisibleNotifications()
-        {
-            notifications.RemoveAll(n => !n.IsVisible);
-            return new List<UINotification>(notifications);
-        }
 
         internal static void SendButtonClick(string buttonName)
         {

@@ -37,13 +37,6 @@ namespace EZCameraShake
             : sustain ? CameraShakeState.Sustained
             : CameraShakeState.FadingOut;
 
-        public void StartFadeOut(float fadeOutTime)
-        {
-            fadeOutDuration = fadeOutTime;
-            sustain = false;
-            if (fadeOutTime <= 0) fade = 0f;
-        }
-
         /// <summary>Advances the shake by dt; returns its displacement (before the influences).</summary>
         public Vector3 UpdateShake(float dt)
         {
@@ -67,9 +60,6 @@ namespace EZCameraShake
     {
         public static CameraShaker Instance { get; private set; }
 
-        public Vector3 DefaultPosInfluence = new Vector3(0.15f, 0.15f, 0.15f);
-        public Vector3 DefaultRotInfluence = Vector3.one;
-
         readonly List<CameraShakeInstance> shakes = new List<CameraShakeInstance>();
         Vector3 appliedPos, appliedRot;
 
@@ -87,12 +77,6 @@ namespace EZCameraShake
             shakes.Add(shake);
             return shake;
         }
-
-        public CameraShakeInstance ShakeOnce(float magnitude, float roughness, float fadeInTime, float fadeOutTime) =>
-            Shake(new CameraShakeInstance(magnitude, roughness, fadeInTime, fadeOutTime)
-            {
-                PositionInfluence = DefaultPosInfluence, RotationInfluence = DefaultRotInfluence
-            });
 
         void Update()
         {

@@ -8,7 +8,6 @@ public class Ferr2DT_Material : ScriptableObject { }
 public class Ferr2D_Path : MonoBehaviour
 {
     public List<Vector2> pathVerts = new List<Vector2>();
-    public bool closed;
 }
 
 public class Ferr2DT_PathTerrain : MonoBehaviour

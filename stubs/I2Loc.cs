@@ -74,7 +74,6 @@ namespace I2.Loc
     public class Localize : MonoBehaviour
     {
         public string mTerm = "";
-        public string Term => mTerm;
 
         void Start() => OnLocalize();
 

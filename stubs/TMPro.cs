@@ -36,7 +36,6 @@ namespace TMPro
         public int linkTextLength;
         internal string id, linkText;
         public string GetLinkID() => id;
-        public string GetLinkText() => linkText;
     }
 
     public class TMP_TextInfo

@@ -52,20 +52,14 @@ namespace UnityEngine.EventSystems
         public RaycastResult pointerCurrentRaycast;
     }
 
-    /// <summary>current is the last enabled EventSystem; the host says what the pointer is over.</summary>
+    /// <summary>current is the last enabled EventSystem.</summary>
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
         public int pixelDragThreshold = 10;
-        public GameObject currentSelectedGameObject { get; private set; }
-        /// <summary>Set by the host: the UI object under the pointer, or null.</summary>
-        public GameObject pointerOverGameObject;
 
         protected virtual void OnEnable() { current = this; }
         protected virtual void OnDisable() { if (current == this) current = null; }
-
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-        public bool IsPointerOverGameObject() => pointerOverGameObject != null;
     }
 
     /// <summary>Sends a pointer event to the handlers on an object (Execute) or on the nearest object up the tree that has one (ExecuteHierarchy).</summary>
@@ -126,7 +120,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected Color m_Color = Color.white;
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public bool raycastTarget = true;
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -201,7 +194,6 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         public RectTransform content;
-        public Vector2 velocity;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         [SerializeField] Vector2 position = new Vector2(0f, 1f);
 
@@ -217,14 +209,12 @@ namespace UnityEngine.UI
             }
         }
         public float horizontalNormalizedPosition { get => position.x; set => normalizedPosition = new Vector2(value, position.y); }
-        public void StopMovement() => velocity = Vector2.zero;
     }
 
     public abstract class LayoutGroup : UIBehaviour { }
 
     public class HorizontalLayoutGroup : LayoutGroup
     {
-        public float spacing;
     }
 
     public class GridLayoutGroup : LayoutGroup

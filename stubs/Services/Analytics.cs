@@ -11,8 +11,6 @@ namespace UnityEngine.Analytics
         /// <summary>Recorded custom events: (name, data).</summary>
         public static readonly List<(string name, IDictionary<string, object> data)> Events = new List<(string, IDictionary<string, object>)>();
 
-        public static AnalyticsResult CustomEvent(string customEventName) => CustomEvent(customEventName, null);
-
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             if (string.IsNullOrEmpty(customEventName)) return AnalyticsResult.InvalidData;

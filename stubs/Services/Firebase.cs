@@ -33,13 +33,11 @@ namespace Firebase.Messaging
     public class TokenReceivedEventArgs : EventArgs
     {
         public string Token { get; }
-        public TokenReceivedEventArgs(string token) { Token = token; }
     }
 
     public class MessageReceivedEventArgs : EventArgs
     {
         public FirebaseMessage Message { get; }
-        public MessageReceivedEventArgs(FirebaseMessage message) { Message = message; }
     }
 
     public static class FirebaseMessaging
@@ -80,12 +78,6 @@ namespace Firebase.Analytics
     {
         /// <summary>Recorded events: (name, parameters).</summary>
         public static readonly List<(string name, Dictionary<string, object> parameters)> Events = new List<(string, Dictionary<string, object>)>();
-
-        public static void LogEvent(string name) => LogEvent(name, new Parameter[0]);
-        public static void LogEvent(string name, string parameterName, string parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
-        public static void LogEvent(string name, string parameterName, long parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
-        public static void LogEvent(string name, string parameterName, int parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
-        public static void LogEvent(string name, string parameterName, double parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
 
         public static void LogEvent(string name, params Parameter[] parameters)
         {

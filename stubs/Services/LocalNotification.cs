@@ -8,17 +8,6 @@ public static class LocalNotification
     /// <summary>A button shown on a notification.</summary>
     public class Action
     {
-        public string Identifier;
-        public string Title;
-        public string Icon;
-        public bool Foreground = true;
-        public MonoBehaviour Handler;
-        public Action(string identifier, string title, MonoBehaviour handler)
-        {
-            Identifier = identifier;
-            Title = title;
-            Handler = handler;
-        }
     }
 
     public class Record

@@ -73,8 +73,6 @@ namespace UnityEngine.Networking
     {
         public Texture2D texture { get; private set; }
 
-        public static Texture2D GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerTexture)?.texture;
-
         internal override string Receive(byte[] body)
         {
             base.Receive(body);
@@ -115,7 +113,6 @@ namespace UnityEngine.Networking
         public UnityWebRequest webRequest { get; }
         internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
         public bool isDone => webRequest.isDone;
-        public float progress => isDone ? 1f : 0f;
         public override bool keepWaiting => !isDone;
     }
 
@@ -162,7 +159,6 @@ namespace UnityEngine.Networking
 
         public bool isDone => Response != null;
         public Result result => Response?.result ?? Result.InProgress;
-        public long responseCode => Response?.code ?? 0;
         public string error => Response?.error;
         public bool isNetworkError => result == Result.ConnectionError || result == Result.DataProcessingError;
         public bool isHttpError => result == Result.ProtocolError;

@@ -47,9 +47,7 @@ namespace UnityEngine.Purchasing
     /// <summary>The store stand-in has no price list: prices are 0.</summary>
     public class ProductMetadata
     {
-        public string localizedPriceString => localizedPrice.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " " + isoCurrencyCode;
         public string localizedTitle { get; internal set; }
-        public string localizedDescription { get; internal set; } = "";
         public string isoCurrencyCode { get; internal set; } = "USD";
         public decimal localizedPrice { get; internal set; }
     }
@@ -73,7 +71,6 @@ namespace UnityEngine.Purchasing
     {
         readonly List<Product> list;
         internal ProductCollection(IEnumerable<Product> products) { list = products.ToList(); }
-        public Product[] all => list.ToArray();
         public Product WithID(string id) => list.FirstOrDefault(p => p.definition.id == id);
     }
 

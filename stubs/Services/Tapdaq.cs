@@ -12,15 +12,12 @@ namespace Tapdaq
 
     public class TDAdError
     {
-        public int code;
-        public string message;
     }
 
     public class TDAdEvent
     {
         public string adType;
         public string tag;
-        public string message;
         public TDAdEvent(string adType, string tag) { this.adType = adType; this.tag = tag; }
         public bool IsVideoEvent() => adType == "VIDEO";
         public bool IsRewardedVideoEvent() => adType == "REWARD_AD";
