@@ -1,28 +1,13 @@
 // Stand-ins for small outside scripts: BoxBlur (a camera blur effect, switched on and off only),
-// UnityStandardAssets.Utility.FPSCounter (counts frames per second), and namespaces the game names in
-// usings without using their types (EasyMobile, Talvafen.Utils, KeyValueStorage, BayatGames.SaveGameFree).
+// UnityStandardAssets.Utility.FPSCounter (a bare component: nothing reads a frame count), and namespaces the
+// game names in usings without using their types (EasyMobile, Talvafen.Utils, KeyValueStorage, BayatGames.SaveGameFree).
 using UnityEngine;
 
 public class BoxBlur : MonoBehaviour { }
 
 namespace UnityStandardAssets.Utility
 {
-    public class FPSCounter : MonoBehaviour
-    {
-        public float fps;
-        float elapsed;
-        int frames;
-
-        void Update()
-        {
-            frames++;
-            elapsed += Time.unscaledDeltaTime;
-            if (elapsed < 0.5f) return;
-            fps = frames / elapsed;
-            frames = 0;
-            elapsed = 0f;
-        }
-    }
+    public class FPSCounter : MonoBehaviour { }
 }
 
 namespace EasyMobile { internal static class Placeholder { } }

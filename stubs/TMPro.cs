@@ -13,8 +13,6 @@ namespace TMPro
 {
     public struct TMP_CharacterInfo
     {
-        public char character;
-        public int index;
         public bool isVisible;
         public int vertexIndex;
         public int materialReferenceIndex;
@@ -31,10 +29,7 @@ namespace TMPro
 
     public struct TMP_LinkInfo
     {
-        public TMP_Text textComponent;
-        public int linkTextfirstCharacterIndex;
-        public int linkTextLength;
-        internal string id, linkText;
+        internal string id;
         public string GetLinkID() => id;
     }
 
@@ -98,7 +93,7 @@ namespace TMPro
             var links = new List<TMP_LinkInfo>();
             var verts = new List<Vector3>();
             float w = fontSize * 0.6f, h = fontSize, lineH = fontSize * 1.2f;
-            int line = 0, col = 0, linkStart = -1;
+            int line = 0, col = 0;
             string linkId = null;
             Vector3 lo = new Vector3(float.MaxValue, float.MaxValue), hi = -lo;
             string s = m_text ?? "";
@@ -117,14 +112,10 @@ namespace TMPro
                         if (tag.StartsWith("link", StringComparison.OrdinalIgnoreCase))
                         {
                             linkId = tag.Length > 5 ? tag.Substring(5).Trim('"', '\'') : "";
-                            linkStart = chars.Count;
                         }
                         else if (tag.Equals("/link", StringComparison.OrdinalIgnoreCase) && linkId != null)
                         {
-                            var text = new System.Text.StringBuilder();
-                            for (int k = linkStart; k < chars.Count; k++) text.Append(chars[k].character);
-                            links.Add(new TMP_LinkInfo { textComponent = this, id = linkId, linkText = text.ToString(),
-                                linkTextfirstCharacterIndex = linkStart, linkTextLength = chars.Count - linkStart });
+                            links.Add(new TMP_LinkInfo { id = linkId });
                             linkId = null;
                         }
                         if (!tag.StartsWith("sprite", StringComparison.OrdinalIgnoreCase)) continue;
@@ -132,7 +123,7 @@ namespace TMPro
                     }
                 }
 
-                var ci = new TMP_CharacterInfo { character = sprite ? '\u25A0' : ch, index = i, baseLine = -line * lineH };
+                var ci = new TMP_CharacterInfo { baseLine = -line * lineH };
                 ci.isVisible = sprite || !char.IsWhiteSpace(ch);
                 if (ci.isVisible && chars.Count < maxVisibleCharacters)
                 {

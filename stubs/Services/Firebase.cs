@@ -14,9 +14,8 @@ namespace Firebase
     public class FirebaseApp
     {
         static FirebaseApp defaultInstance;
-        public static FirebaseApp DefaultInstance => defaultInstance ??= new FirebaseApp("[DEFAULT]");
-        public string Name { get; }
-        FirebaseApp(string name) { Name = name; }
+        public static FirebaseApp DefaultInstance => defaultInstance ??= new FirebaseApp();
+        FirebaseApp() { }
 
         public static Task<DependencyStatus> CheckAndFixDependenciesAsync() => Task.FromResult(DependencyStatus.Available);
     }

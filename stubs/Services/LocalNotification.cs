@@ -13,10 +13,7 @@ public static class LocalNotification
     public class Record
     {
         public int id;
-        public long delayMs, timeoutMs;
-        public bool repeating;
-        public string title, message, channel;
-        public Action[] actions;
+        public long delayMs;
     }
 
     /// <summary>Recorded notifications (ClearNotifications clears the shown ones, not this record).</summary>
@@ -27,19 +24,15 @@ public static class LocalNotification
 
     public static int SendNotification(int id, long delayMs, string title, string message, Color32 bgColor, bool sound = true,
         bool vibrate = true, bool lights = true, string bigIcon = "", string soundName = null, string channel = "default",
-        params Action[] actions) => Add(id, delayMs, 0, false, title, message, channel, actions);
+        params Action[] actions) => Add(id, delayMs, 0, false, title);
 
     public static int SendRepeatingNotification(int id, long delayMs, long timeoutMs, string title, string message, Color32 bgColor,
         bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "", string soundName = null,
-        string channel = "default", params Action[] actions) => Add(id, delayMs, timeoutMs, true, title, message, channel, actions);
+        string channel = "default", params Action[] actions) => Add(id, delayMs, timeoutMs, true, title);
 
-    static int Add(int id, long delayMs, long timeoutMs, bool repeating, string title, string message, string channel, Action[] actions)
+    static int Add(int id, long delayMs, long timeoutMs, bool repeating, string title)
     {
-        Sent.Add(new Record
-        {
-            id = id, delayMs = delayMs, timeoutMs = timeoutMs, repeating = repeating, title = title, message = message,
-            channel = channel, actions = actions,
-        });
+        Sent.Add(new Record { id = id, delayMs = delayMs });
         Debug.Log($"LocalNotification {id}: '{title}' in {delayMs} ms" + (repeating ? $", every {timeoutMs} ms" : ""));
         return id;
     }

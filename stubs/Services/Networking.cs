@@ -56,13 +56,11 @@ namespace UnityEngine.Networking
         byte[] bytes;
         public byte[] data => bytes;
         public string text => bytes == null ? null : Encoding.UTF8.GetString(bytes);
-        public bool isDone { get; private set; }
 
         /// <summary>Takes the received body; returns an error when the handler cannot use it.</summary>
         internal virtual string Receive(byte[] body)
         {
             bytes = body;
-            isDone = true;
             return null;
         }
     }
@@ -180,12 +178,10 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             request = UnityWebRequest.Get(url);
             request.SendWebRequest();
         }
 
-        public string url { get; }
         public bool isDone => request.isDone;
         public override bool keepWaiting => !isDone;
         public string error => request.error;

@@ -40,14 +40,12 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; }
         public string storeSpecificId { get; }
-        public ProductType type { get; }
-        public ProductDefinition(string id, ProductType type) { this.id = id; storeSpecificId = id; this.type = type; }
+        public ProductDefinition(string id, ProductType type) { this.id = id; storeSpecificId = id; }
     }
 
     /// <summary>The store stand-in has no price list: prices are 0.</summary>
     public class ProductMetadata
     {
-        public string localizedTitle { get; internal set; }
         public string isoCurrencyCode { get; internal set; } = "USD";
         public decimal localizedPrice { get; internal set; }
     }
@@ -63,7 +61,7 @@ namespace UnityEngine.Purchasing
         internal Product(ProductDefinition definition)
         {
             this.definition = definition;
-            metadata = new ProductMetadata { localizedTitle = definition.id };
+            metadata = new ProductMetadata();
         }
     }
 

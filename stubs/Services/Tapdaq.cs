@@ -57,11 +57,9 @@ namespace Tapdaq
 
         /// <summary>Recorded shows: (ad type, tag), e.g. ("REWARD_AD", "rewarded-video").</summary>
         public static readonly List<(string adType, string tag)> Shown = new List<(string, string)>();
-        public static bool Initialised { get; private set; }
 
         public static void InitWithConsent(TDStatus userConsent, TDStatus isAgeRestrictedUser, TDStatus ccpaConsent)
         {
-            Initialised = true;
             Debug.Log($"Tapdaq: init (consent {userConsent}, age restricted {isAgeRestrictedUser}, ccpa {ccpaConsent})");
             TDCallbacks.ConfigLoaded();
         }

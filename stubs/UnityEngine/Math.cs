@@ -329,9 +329,8 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
-        static int currentSeed;
 
-        public static void InitState(int seed) { currentSeed = seed; rng = new System.Random(seed); }
+        public static void InitState(int seed) { rng = new System.Random(seed); }
 
         /// <summary>Float range, both ends inclusive.</summary>
         public static float Range(float min, float max) => min + (max - min) * value;
@@ -375,7 +374,7 @@ namespace UnityEngine
     /// <summary>Only the affine part the scripts use: TRS and transforming points.</summary>
     public struct Matrix4x4
     {
-        public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m33;
+        public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23;
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
@@ -385,7 +384,6 @@ namespace UnityEngine
                 m00 = (1 - 2 * (y * y + z * z)) * s.x, m01 = 2 * (x * y - w * z) * s.y, m02 = 2 * (x * z + w * y) * s.z, m03 = pos.x,
                 m10 = 2 * (x * y + w * z) * s.x, m11 = (1 - 2 * (x * x + z * z)) * s.y, m12 = 2 * (y * z - w * x) * s.z, m13 = pos.y,
                 m20 = 2 * (x * z - w * y) * s.x, m21 = 2 * (y * z + w * x) * s.y, m22 = (1 - 2 * (x * x + y * y)) * s.z, m23 = pos.z,
-                m33 = 1,
             };
         }
 

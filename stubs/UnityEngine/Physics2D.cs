@@ -70,7 +70,6 @@ namespace UnityEngine
             }
         }
         public bool OverlapPoint(Vector2 point) { var b = bounds; return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y; }
-        public Vector2 ClosestPoint(Vector2 position) { var b = bounds; return new Vector2(Mathf.Clamp(position.x, b.min.x, b.max.x), Mathf.Clamp(position.y, b.min.y, b.max.y)); }
         internal override void EngineEnable() { if (!Physics2D.colliders.Contains(this)) Physics2D.colliders.Add(this); }
         internal override void EngineDisable() => Physics2D.colliders.Remove(this);
     }
@@ -103,30 +102,17 @@ namespace UnityEngine
         public Collider2D collider { get; set; }
         public Vector2 point { get; set; }
         public Vector2 normal { get; set; }
-        public Vector2 centroid { get; set; }
         public float distance { get; set; }
-        public float fraction { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
-    public struct ContactPoint2D
-    {
-        public Vector2 point { get; set; }
-        public Vector2 normal { get; set; }
-        public Collider2D collider { get; set; }
-        public Collider2D otherCollider { get; set; }
-    }
-
-    /// <summary>A contact as seen by the receiver: collider is the other side, otherCollider the receiver's own.</summary>
+    /// <summary>A contact as seen by the receiver: collider is the other side.</summary>
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider?.gameObject;
-        public Vector2 relativeVelocity { get; internal set; }
-        public ContactPoint2D[] contacts { get; internal set; } = Array.Empty<ContactPoint2D>();
     }
 
     public static class Physics2D
@@ -182,7 +168,7 @@ namespace UnityEngine
             if (inside)
             {
                 if (!queriesStartInColliders) return false;
-                hit.point = o; hit.normal = -d; hit.distance = 0; hit.centroid = o;
+                hit.point = o; hit.normal = -d; hit.distance = 0;
                 return true;
             }
             for (int axis = 0; axis < 2; axis++)
@@ -198,9 +184,7 @@ namespace UnityEngine
             }
             hit.distance = tmin;
             hit.point = o + d * tmin;
-            hit.centroid = hit.point;
             hit.normal = n;
-            hit.fraction = float.IsInfinity(maxDist) ? 0 : tmin / maxDist;
             return true;
         }
 
@@ -218,7 +202,7 @@ namespace UnityEngine
                 var p = ray.GetPoint(t);
                 if (!c.OverlapPoint(p)) continue;
                 bestT = t;
-                best = new RaycastHit2D { collider = c, point = p, distance = t, normal = -new Vector2(ray.direction.x, ray.direction.y), centroid = p };
+                best = new RaycastHit2D { collider = c, point = p, distance = t, normal = -new Vector2(ray.direction.x, ray.direction.y) };
             }
             return best;
             static Bounds bounds(Collider2D c) => c.bounds;
@@ -273,20 +257,11 @@ namespace UnityEngine
             }
             else
             {
-                Deliver(a, "OnCollision" + phase + "2D", MakeCollision(a, b));
-                Deliver(b, "OnCollision" + phase + "2D", MakeCollision(b, a));
+                Deliver(a, "OnCollision" + phase + "2D", MakeCollision(b));
+                Deliver(b, "OnCollision" + phase + "2D", MakeCollision(a));
             }
         }
-        static Collision2D MakeCollision(Collider2D self, Collider2D other)
-        {
-            var sb = self.bounds; var ob = other.bounds;
-            var p = other.ClosestPoint(sb.center);
-            var d = (Vector2)sb.center - p;
-            var n = Math.Abs(d.x) > Math.Abs(d.y) ? new Vector2(Math.Sign(d.x), 0) : new Vector2(0, d.y >= 0 ? 1 : -1);
-            var cp = new ContactPoint2D { point = p, normal = n, collider = other, otherCollider = self };
-            var rv = (other.attachedRigidbody?.velocity ?? Vector2.zero) - (self.attachedRigidbody?.velocity ?? Vector2.zero);
-            return new Collision2D { collider = other, otherCollider = self, contacts = new[] { cp }, relativeVelocity = rv };
-        }
+        static Collision2D MakeCollision(Collider2D other) => new Collision2D { collider = other };
         static void Deliver(Collider2D to, string message, object arg)
         {
             if (to.m_Destroyed || to.go == null || to.go.m_Destroyed) return;

@@ -252,26 +252,24 @@ namespace UnityEngine
         static object Default(Type t) => t.IsValueType ? Activator.CreateInstance(t) : null;
     }
 
-    /// <summary>Keys and mouse buttons held by the host (EngineHost.SetKey/SetMouseButton); Down/Up hold for the next frame.</summary>
+    /// <summary>Keys and mouse buttons held by the host (EngineHost.SetKey/SetMouseButton); a press counts as held for the next frame.</summary>
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), pendingDown = new HashSet<KeyCode>(), pendingUp = new HashSet<KeyCode>();
-        static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), pendingDown = new HashSet<KeyCode>();
+        static HashSet<KeyCode> down = new HashSet<KeyCode>();
         internal static Vector3 mousePos;
-        internal static int touches;
 
         internal static void Set(KeyCode key, bool isDown)
         {
             if (isDown && held.Add(key)) pendingDown.Add(key);
-            else if (!isDown && held.Remove(key)) pendingUp.Add(key);
+            else if (!isDown) held.Remove(key);
         }
         internal static void BeginFrame()
         {
             down = new HashSet<KeyCode>(pendingDown);
-            up = new HashSet<KeyCode>(pendingUp);
-            pendingDown.Clear(); pendingUp.Clear();
+            pendingDown.Clear();
         }
-        internal static void Reset() { held.Clear(); pendingDown.Clear(); pendingUp.Clear(); down.Clear(); up.Clear(); mousePos = default; touches = 0; }
+        internal static void Reset() { held.Clear(); pendingDown.Clear(); down.Clear(); mousePos = default; }
 
         public static bool GetKey(KeyCode key) => held.Contains(key) || down.Contains(key);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);

@@ -17,20 +17,17 @@ namespace UnityEngine
     }
     public class Texture2D : Texture
     {
-        Color[] pixels;
-        public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[Math.Max(0, width * height)]; }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+            new Sprite { rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
     }
 
     public class Shader : Object
@@ -40,8 +37,7 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, object> props = new Dictionary<string, object>();
-        public Material(Shader shader) { this.shader = shader; }
-        public Shader shader { get; set; }
+        public Material(Shader shader) { }
         public Vector2 mainTextureOffset { get => Get("_MainTex_ST", Vector2.zero); set => props["_MainTex_ST"] = value; }
         T Get<T>(string n, T d) => props.TryGetValue(n, out var v) && v is T t ? t : d;
     }
@@ -202,17 +198,16 @@ namespace UnityEngine
     {
         public int samples { get; private set; }
         public int frequency { get; private set; } = 44100;
-        public int channels { get; private set; } = 1;
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
     }
 
     /// <summary>Plays nothing; isPlaying is true from Play() until the clip's length has passed (or until Stop, if looping).</summary>
     public class AudioSource : Behaviour
     {
-        bool playing, paused;
-        float startedAt, oneShotEnd = -1;
+        bool playing;
+        float startedAt;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
@@ -227,9 +222,9 @@ namespace UnityEngine
 
         float Now => Time.unscaledTime;
         float ClipTime => clip == null || clip.length <= 0 ? float.MaxValue : clip.length / Math.Max(0.01f, Math.Abs(pitch));
-        public bool isPlaying => (playing && !paused && (loop || Now - startedAt < ClipTime)) || (oneShotEnd >= 0 && Now < oneShotEnd);
-        public void Play() { playing = true; paused = false; startedAt = Now; }
-        public void Stop() { playing = false; paused = false; oneShotEnd = -1; }
+        public bool isPlaying => playing && (loop || Now - startedAt < ClipTime);
+        public void Play() { playing = true; startedAt = Now; }
+        public void Stop() { playing = false; }
         internal override void EngineEnable() { if (playOnAwake && clip != null) Play(); }
         internal override void EngineDisable() => Stop();
     }
@@ -240,27 +235,21 @@ namespace UnityEngine
 
     // ---------------- particles ----------------
     public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
-    public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
 
     /// <summary>Emits nothing; isPlaying holds from Play() for duration + start lifetime (scaled time), or until Stop when looping.</summary>
     public class ParticleSystem : Component
     {
         public struct MinMaxCurve
         {
-            public ParticleSystemCurveMode mode { get; set; }
-            public float constant { get => constantMax; set { constantMin = constantMax = value; mode = ParticleSystemCurveMode.Constant; } }
-            public float constantMin { get; set; }
             public float constantMax { get; set; }
-            public MinMaxCurve(float constant) : this() { this.constant = constant; }
-            public MinMaxCurve(float min, float max) : this() { constantMin = min; constantMax = max; mode = ParticleSystemCurveMode.TwoConstants; }
+            public MinMaxCurve(float constant) : this() { constantMax = constant; }
+            public MinMaxCurve(float min, float max) : this() { constantMax = max; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
         public struct MinMaxGradient
         {
             public Color color { get; set; }
-            public Color colorMin { get; set; }
-            public Color colorMax { get; set; }
-            public MinMaxGradient(Color color) : this() { this.color = colorMin = colorMax = color; }
+            public MinMaxGradient(Color color) : this() { this.color = color; }
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
         [Serializable]
@@ -307,7 +296,6 @@ namespace UnityEngine
 
         bool playing, paused;
         float startedAt, pausedAt;
-        int emitted;
 
         public MainModule main => new MainModule(s);
         public ShapeModule shape => new ShapeModule(s);
@@ -321,9 +309,9 @@ namespace UnityEngine
         IEnumerable<ParticleSystem> Systems(bool withChildren) => withChildren && go != null ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
         public void Play() => Play(true);
         public void Play(bool withChildren) { foreach (var p in Systems(withChildren)) p.Start(); }
-        void Start() { if (paused) { paused = false; startedAt += Now - pausedAt; return; } if (isPlaying) return; playing = true; startedAt = Now; emitted = 0; }
+        void Start() { if (paused) { paused = false; startedAt += Now - pausedAt; return; } if (isPlaying) return; playing = true; startedAt = Now; }
         public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
-        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) { foreach (var p in Systems(withChildren)) { p.playing = p.paused = false; p.emitted = 0; } }
+        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) { foreach (var p in Systems(withChildren)) p.playing = p.paused = false; }
         public void Simulate(float t, bool withChildren, bool restart) { foreach (var p in Systems(withChildren)) { if (restart) p.startedAt = p.Now; p.startedAt -= t; p.playing = true; p.paused = true; p.pausedAt = p.Now; } }
         internal override void EngineEnable() { if (s.playOnAwake) Start(); }
         internal override void EngineDisable() { playing = paused = false; }

@@ -103,8 +103,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal Wait kind;
@@ -188,8 +186,7 @@ namespace UnityEngine
             try
             {
                 foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                    foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                        if (req != null && !req.IsAbstract && g.GetComponent(req) == null && !adding.Contains((g, req))) AddComponent(g, req);
+                    if (rc.m_Type0 is Type req && !req.IsAbstract && g.GetComponent(req) == null && !adding.Contains((g, req))) AddComponent(g, req);
             }
             finally { adding.Remove((g, type)); }
             var c = (Component)Activator.CreateInstance(type, true);
@@ -266,7 +263,7 @@ namespace UnityEngine
             {
                 var ps = m.GetParameters();
                 var r = m.Invoke(target, ps.Length == 0 ? null : new[] { arg });
-                if (r is IEnumerator e && target is MonoBehaviour mb) StartCoroutine(mb, e, name);
+                if (r is IEnumerator e && target is MonoBehaviour mb) StartCoroutine(mb, e);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             catch (Exception e) { Debug.LogException(e); }
@@ -340,7 +337,7 @@ namespace UnityEngine
         }
 
         // ---------------- coroutines ----------------
-        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
             if (mb.m_Destroyed || !mb.go.activeInHierarchy)
@@ -348,7 +345,7 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{mb.name}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = mb, root = routine, methodName = name };
+            var co = new Coroutine { owner = mb };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -579,7 +576,7 @@ namespace UnityEngine
                 }
         }
 
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        internal static Object Clone(Object original, Transform parent, bool worldStays)
         {
             if (original is null || original.m_Destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -601,13 +598,7 @@ namespace UnityEngine
                     if (pair.Key is Component sc && !(sc is Transform)) CopyFields(sc, pair.Value, map, 0);
                 root.name = src.name + "(Clone)";
                 var t = root.transform;
-                if (pos.HasValue)
-                {
-                    if (parent != null) t.SetParent(parent, false);
-                    t.position = pos.Value;
-                    t.rotation = rot ?? Quaternion.identity;
-                }
-                else if (parent != null)
+                if (parent != null)
                 {
                     if (worldStays) { t.localPos = src.transform.position; t.localRot = src.transform.rotation; t.localScl = src.transform.lossyScale; }
                     t.SetParent(parent, worldStays);

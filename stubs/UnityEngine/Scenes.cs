@@ -45,17 +45,16 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        internal class SceneData { public int handle, index; public string name; public bool loaded; }
+        internal class SceneData { public int handle, index; public string name; }
         class Request { public int index; public LoadSceneMode mode; public AsyncOperation op; }
 
         static readonly SortedDictionary<int, (string name, Action build)> registry = new SortedDictionary<int, (string, Action)>();
         static readonly List<SceneData> scenes = new List<SceneData>();
         static readonly List<Request> syncLoads = new List<Request>();
         static readonly List<Request> asyncLoads = new List<Request>();
-        static readonly SceneData dontDestroy = new SceneData { handle = 1, index = -1, name = "DontDestroyOnLoad", loaded = true };
+        static readonly SceneData dontDestroy = new SceneData { handle = 1, index = -1, name = "DontDestroyOnLoad" };
         static SceneData active, building;
         static int nextHandle = 2;
-        internal static float loadTime;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
@@ -71,10 +70,9 @@ namespace UnityEngine.SceneManagement
         internal static void Reset()
         {
             scenes.Clear(); syncLoads.Clear(); asyncLoads.Clear();
-            active = new SceneData { handle = nextHandle++, index = -1, name = "", loaded = true };
+            active = new SceneData { handle = nextHandle++, index = -1, name = "" };
             scenes.Add(active);
             building = null;
-            loadTime = 0;
         }
 
         public static int sceneCountInBuildSettings => registry.Count == 0 ? 0 : registry.Keys.Max() + 1;
@@ -115,7 +113,6 @@ namespace UnityEngine.SceneManagement
         static void DestroyScene(SceneData d)
         {
             foreach (var g in new Scene(d.handle).GetRootGameObjects()) Engine.DestroyNow(g);
-            d.loaded = false;
             scenes.Remove(d);
             Raise(() => sceneUnloaded?.Invoke(new Scene(d.handle)));
         }
@@ -156,13 +153,12 @@ namespace UnityEngine.SceneManagement
             var old = active;
             if (mode == LoadSceneMode.Single)
                 foreach (var s in scenes.ToArray()) DestroyScene(s);
-            var d = new SceneData { handle = nextHandle++, index = index, name = name, loaded = true };
+            var d = new SceneData { handle = nextHandle++, index = index, name = name };
             scenes.Add(d);
             if (mode == LoadSceneMode.Single) active = d;
             building = d;
             try { Engine.Deferred(() => { try { build?.Invoke(); } catch (Exception e) { Debug.LogException(e); } }); }
             finally { building = null; }
-            loadTime = Time.time;
             var scene = new Scene(d.handle);
             foreach (var h in sceneLoaded?.GetInvocationList() ?? Array.Empty<Delegate>())
                 Raise(() => ((UnityAction<Scene, LoadSceneMode>)h)(scene, mode));

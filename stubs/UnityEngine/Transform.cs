@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Transform and RectTransform: the parent/child hierarchy with local and world
 // position, rotation and scale (world = parent's TRS applied to the local values).
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -21,11 +20,10 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-        public bool hasChanged { get; set; }
 
-        public Vector3 localPosition { get => localPos; set { localPos = value; hasChanged = true; } }
-        public Quaternion localRotation { get => localRot; set { localRot = value; hasChanged = true; } }
-        public Vector3 localScale { get => localScl; set { localScl = value; hasChanged = true; } }
+        public Vector3 localPosition { get => localPos; set => localPos = value; }
+        public Quaternion localRotation { get => localRot; set => localRot = value; }
+        public Vector3 localScale { get => localScl; set => localScl = value; }
 
         public Vector3 position
         {
