@@ -1,5 +1,5 @@
 // Stand-in for Ferr2D terrain: the path and terrain components keep the values the game reads and writes;
-// Build only records that the terrain was rebuilt (no mesh is made).
+// Build makes no mesh.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -20,8 +20,5 @@ public class Ferr2DT_PathTerrain : MonoBehaviour
         set => terrainMaterial = value;
     }
 
-    /// <summary>How many times the terrain was built.</summary>
-    public int BuildCount { get; private set; }
-
-    public void Build(bool fullBuild = true) => BuildCount++;
+    public void Build(bool fullBuild = true) { }
 }

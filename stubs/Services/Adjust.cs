@@ -1,6 +1,5 @@
 // Stand-in for the Adjust attribution SDK (com.adjust.sdk), a plain stand-in: nothing is sent;
-// tracked events are recorded in Adjust.TrackedEvents.
-using System.Collections.Generic;
+// tracked events are logged.
 using UnityEngine;
 
 namespace com.adjust.sdk
@@ -13,13 +12,9 @@ namespace com.adjust.sdk
 
     public static class Adjust
     {
-        /// <summary>Recorded event tokens, in order.</summary>
-        public static readonly List<string> TrackedEvents = new List<string>();
-
         public static void trackEvent(AdjustEvent adjustEvent)
         {
             if (adjustEvent == null) return;
-            TrackedEvents.Add(adjustEvent.eventToken);
             Debug.Log("Adjust: event " + adjustEvent.eventToken);
         }
     }

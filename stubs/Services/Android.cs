@@ -8,9 +8,8 @@ namespace UnityEngine
 {
     public class AndroidJavaObject
     {
-        /// <summary>Recorded by startActivity: what was last shared, and how many times.</summary>
+        /// <summary>Recorded by startActivity: what was last shared.</summary>
         public static string LastSharedText, LastSharedSubject;
-        public static int ShareCount;
 
         public string ClassName { get; }
         internal readonly Dictionary<string, object> values = new Dictionary<string, object>();
@@ -36,7 +35,6 @@ namespace UnityEngine
                     {
                         LastSharedText = text as string;
                         LastSharedSubject = intent.values.TryGetValue("EXTRA_SUBJECT", out var subject) ? subject as string : null;
-                        ShareCount++;
                         Debug.Log("Share: " + LastSharedSubject + " | " + LastSharedText);
                     }
                     break;

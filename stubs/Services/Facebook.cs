@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK (Facebook.Unity), a plain stand-in: no Facebook service is reached.
-// Init completes at once; app activations, app events and purchases are recorded in public lists.
+// Init completes at once; app events and purchases are logged.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,11 +11,6 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        /// <summary>Recorded calls: app event names, purchases (amount, currency), activations.</summary>
-        public static readonly List<string> AppEvents = new List<string>();
-        public static readonly List<(float amount, string currency, Dictionary<string, object> parameters)> Purchases = new List<(float, string, Dictionary<string, object>)>();
-        public static int Activations { get; private set; }
-
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn => false;
 
@@ -25,17 +20,15 @@ namespace Facebook.Unity
             onInitComplete?.Invoke();
         }
 
-        public static void ActivateApp() => Activations++;
+        public static void ActivateApp() { }
 
         public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
         {
-            AppEvents.Add(logEvent);
             Debug.Log("FB: app event " + logEvent);
         }
 
         public static void LogPurchase(float logPurchase, string currency, Dictionary<string, object> parameters = null)
         {
-            Purchases.Add((logPurchase, currency, parameters));
             Debug.Log($"FB: purchase {logPurchase} {currency}");
         }
     }

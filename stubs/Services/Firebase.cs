@@ -1,6 +1,6 @@
 // Stand-in for Firebase (Firebase, Firebase.Messaging, Firebase.Analytics), a plain stand-in: no
-// Google service is reached. Dependencies are available at once; messaging records the topics
-// subscribed to; analytics records the events it is given (FirebaseAnalytics.Events).
+// Google service is reached. Dependencies are available at once; messaging logs the topics
+// subscribed to; analytics logs the events it is given.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,24 +41,16 @@ namespace Firebase.Messaging
 
     public static class FirebaseMessaging
     {
-        /// <summary>Topics currently subscribed to.</summary>
-        public static readonly HashSet<string> Topics = new HashSet<string>();
-
         public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
 
         public static Task SubscribeAsync(string topic)
         {
-            lock (Topics) Topics.Add(topic);
             Debug.Log("FirebaseMessaging: subscribed to " + topic);
             return Task.CompletedTask;
         }
 
-        public static Task UnsubscribeAsync(string topic)
-        {
-            lock (Topics) Topics.Remove(topic);
-            return Task.CompletedTask;
-        }
+        public static Task UnsubscribeAsync(string topic) => Task.CompletedTask;
     }
 }
 
@@ -75,14 +67,10 @@ namespace Firebase.Analytics
 
     public static class FirebaseAnalytics
     {
-        /// <summary>Recorded events: (name, parameters).</summary>
-        public static readonly List<(string name, Dictionary<string, object> parameters)> Events = new List<(string, Dictionary<string, object>)>();
-
         public static void LogEvent(string name, params Parameter[] parameters)
         {
             var values = new Dictionary<string, object>();
             foreach (var p in parameters) values[p.Name] = p.Value;
-            Events.Add((name, values));
             Debug.Log("FirebaseAnalytics: " + name + string.Concat(values.Select(v => $" {v.Key}={v.Value}")));
         }
     }

@@ -18,9 +18,8 @@ public static class LocalNotification
 
     /// <summary>Recorded notifications (ClearNotifications clears the shown ones, not this record).</summary>
     public static readonly List<Record> Sent = new List<Record>();
-    public static int ClearCount { get; private set; }
 
-    public static void ClearNotifications() => ClearCount++;
+    public static void ClearNotifications() { }
 
     public static int SendNotification(int id, long delayMs, string title, string message, Color32 bgColor, bool sound = true,
         bool vibrate = true, bool lights = true, string bigIcon = "", string soundName = null, string channel = "default",

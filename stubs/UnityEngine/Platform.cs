@@ -20,7 +20,6 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
-        public static event Action quitting;
         internal static string dataPathOverride;
 
         public static string persistentDataPath
@@ -51,7 +50,6 @@ namespace UnityEngine
             Debug.Log("Application.Quit");
             EngineHost.RaiseQuit();
         }
-        internal static void RaiseQuitting() => quitting?.Invoke();
         internal static void RaiseLog(string message, string stack, LogType type) => logMessageReceived?.Invoke(message, stack, type);
     }
 

@@ -377,7 +377,7 @@ namespace UnityEngine.Video
     public class VideoPlayer : Behaviour
     {
         public delegate void EventHandler(VideoPlayer source);
-        public event EventHandler loopPointReached, prepareCompleted, started;
+        public event EventHandler loopPointReached, prepareCompleted;
         public VideoClip clip { get; set; }
         public string url { get; set; }
         public VideoSource source { get; set; }
@@ -390,7 +390,7 @@ namespace UnityEngine.Video
         public double length => clip != null ? clip.length : 0;
 
         public void Prepare() { isPrepared = true; prepareCompleted?.Invoke(this); }
-        public void Play() { if (!isPrepared) Prepare(); isPlaying = true; if (!Engine.tickers.Contains(this)) Engine.tickers.Add(this); started?.Invoke(this); }
+        public void Play() { if (!isPrepared) Prepare(); isPlaying = true; if (!Engine.tickers.Contains(this)) Engine.tickers.Add(this); }
         public void Stop() { isPlaying = false; time = 0; isPrepared = false; }
         internal override void EngineEnable() { if (playOnAwake) Play(); }
         internal override void EngineDisable() => Stop();

@@ -18,7 +18,6 @@ namespace UnityEngine
         public static event Action<float, float> TweenUpdate;
         /// <summary>Set when the game calls Application.Quit().</summary>
         public static bool QuitRequested { get; internal set; }
-        public static event Action QuitRequestedEvent;
         public static readonly List<string> OpenedUrls = new List<string>();
 
         /// <summary>Runs one frame of dt seconds (unscaled; Time.deltaTime = dt * timeScale, not clamped).</summary>
@@ -44,12 +43,12 @@ namespace UnityEngine
         public static void SetMousePosition(Vector3 position) => Input.mousePos = position;
         public static string PersistentDataPath { get => Application.persistentDataPath; set => Application.dataPathOverride = value; }
         /// <summary>Ends play: OnApplicationQuit to every script, then every object is destroyed.</summary>
-        public static void Shutdown() { Engine.Broadcast("OnApplicationQuit", null); Application.RaiseQuitting(); Engine.Clear(); }
+        public static void Shutdown() { Engine.Broadcast("OnApplicationQuit", null); Engine.Clear(); }
         /// <summary>Destroys everything and resets time, input, scenes and PlayerPrefs' cache (scene list stays).</summary>
         public static void Reset() { Engine.Clear(); }
 
         internal static void RaiseTween(float dt, float udt) => TweenUpdate?.Invoke(dt, udt);
-        internal static void RaiseQuit() { QuitRequested = true; QuitRequestedEvent?.Invoke(); }
+        internal static void RaiseQuit() => QuitRequested = true;
     }
 
     public static class Time
