@@ -120,6 +120,7 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected Color m_Color = Color.white;
         public virtual Color color { get => m_Color; set => m_Color = value; }
+        public bool raycastTarget = true;
     }
 
     public abstract class MaskableGraphic : Graphic { }

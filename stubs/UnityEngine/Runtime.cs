@@ -108,7 +108,7 @@ namespace UnityEngine
         internal float until;
         internal int frame;
         internal object waitObj;
-        internal enum Wait { Frame, Time, Realtime, EndOfFrame, Fixed, Custom, Coroutine, Async }
+        internal enum Wait { Frame, Time, EndOfFrame, Fixed, Custom, Coroutine, Async }
     }
 
     /// <summary>The engine's state and loop (internal; the host uses EngineHost).</summary>
