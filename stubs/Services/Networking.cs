@@ -56,13 +56,11 @@ namespace UnityEngine.Networking
         byte[] bytes;
         public byte[] data => bytes;
         public string text => bytes == null ? null : Encoding.UTF8.GetString(bytes);
-        public bool isDone { get; private set; }
 
         /// <summary>Takes the received body; returns an error when the handler cannot use it.</summary>
         internal virtual string Receive(byte[] body)
         {
             bytes = body;
-            isDone = true;
             return null;
         }
     }
@@ -72,8 +70,6 @@ namespace UnityEngine.Networking
     public class DownloadHandlerTexture : DownloadHandler
     {
         public Texture2D texture { get; private set; }
-
-        public static Texture2D GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerTexture)?.texture;
 
         internal override string Receive(byte[] body)
         {
@@ -115,7 +111,6 @@ namespace UnityEngine.Networking
         public UnityWebRequest webRequest { get; }
         internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
         public bool isDone => webRequest.isDone;
-        public float progress => isDone ? 1f : 0f;
         public override bool keepWaiting => !isDone;
     }
 
@@ -162,7 +157,6 @@ namespace UnityEngine.Networking
 
         public bool isDone => Response != null;
         public Result result => Response?.result ?? Result.InProgress;
-        public long responseCode => Response?.code ?? 0;
         public string error => Response?.error;
         public bool isNetworkError => result == Result.ConnectionError || result == Result.DataProcessingError;
         public bool isHttpError => result == Result.ProtocolError;
@@ -184,12 +178,10 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             request = UnityWebRequest.Get(url);
             request.SendWebRequest();
         }
 
-        public string url { get; }
         public bool isDone => request.isDone;
         public override bool keepWaiting => !isDone;
         public string error => request.error;

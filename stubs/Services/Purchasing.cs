@@ -40,16 +40,12 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; }
         public string storeSpecificId { get; }
-        public ProductType type { get; }
-        public ProductDefinition(string id, ProductType type) { this.id = id; storeSpecificId = id; this.type = type; }
+        public ProductDefinition(string id, ProductType type) { this.id = id; storeSpecificId = id; }
     }
 
     /// <summary>The store stand-in has no price list: prices are 0.</summary>
     public class ProductMetadata
     {
-        public string localizedPriceString => localizedPrice.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " " + isoCurrencyCode;
-        public string localizedTitle { get; internal set; }
-        public string localizedDescription { get; internal set; } = "";
         public string isoCurrencyCode { get; internal set; } = "USD";
         public decimal localizedPrice { get; internal set; }
     }
@@ -65,7 +61,7 @@ namespace UnityEngine.Purchasing
         internal Product(ProductDefinition definition)
         {
             this.definition = definition;
-            metadata = new ProductMetadata { localizedTitle = definition.id };
+            metadata = new ProductMetadata();
         }
     }
 
@@ -73,7 +69,6 @@ namespace UnityEngine.Purchasing
     {
         readonly List<Product> list;
         internal ProductCollection(IEnumerable<Product> products) { list = products.ToList(); }
-        public Product[] all => list.ToArray();
         public Product WithID(string id) => list.FirstOrDefault(p => p.definition.id == id);
     }
 

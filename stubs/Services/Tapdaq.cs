@@ -12,15 +12,12 @@ namespace Tapdaq
 
     public class TDAdError
     {
-        public int code;
-        public string message;
     }
 
     public class TDAdEvent
     {
         public string adType;
         public string tag;
-        public string message;
         public TDAdEvent(string adType, string tag) { this.adType = adType; this.tag = tag; }
         public bool IsVideoEvent() => adType == "VIDEO";
         public bool IsRewardedVideoEvent() => adType == "REWARD_AD";
@@ -60,11 +57,9 @@ namespace Tapdaq
 
         /// <summary>Recorded shows: (ad type, tag), e.g. ("REWARD_AD", "rewarded-video").</summary>
         public static readonly List<(string adType, string tag)> Shown = new List<(string, string)>();
-        public static bool Initialised { get; private set; }
 
         public static void InitWithConsent(TDStatus userConsent, TDStatus isAgeRestrictedUser, TDStatus ccpaConsent)
         {
-            Initialised = true;
             Debug.Log($"Tapdaq: init (consent {userConsent}, age restricted {isAgeRestrictedUser}, ccpa {ccpaConsent})");
             TDCallbacks.ConfigLoaded();
         }

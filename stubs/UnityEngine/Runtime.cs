@@ -18,23 +18,15 @@ namespace UnityEngine
         public static event Action<float, float> TweenUpdate;
         /// <summary>Set when the game calls Application.Quit().</summary>
         public static bool QuitRequested { get; internal set; }
-        public static event Action QuitRequestedEvent;
         public static readonly List<string> OpenedUrls = new List<string>();
 
         /// <summary>Runs one frame of dt seconds (unscaled; Time.deltaTime = dt * timeScale, not clamped).</summary>
         public static void Step(float dt) => Engine.Step(dt);
-        /// <summary>Runs frames of frameDt until the given unscaled time has passed.</summary>
-        public static void Run(float seconds, float frameDt = 1f / 60f)
-        {
-            for (float t = 0; t < seconds - 1e-5f; t += frameDt) Engine.Step(Math.Min(frameDt, seconds - t));
-        }
         public static void RegisterScene(int index, string name, Action build) => SceneManager.Register(index, name, build);
         /// <summary>Loads a registered scene at once (e.g. the first scene at start-up).</summary>
         public static void LoadSceneNow(int index) => SceneManager.LoadNow(index);
         public static void LogException(Exception e) => Debug.LogException(e);
 
-        /// <summary>Builds objects as a scene does: Awake/OnEnable run after the whole action, in creation order.</summary>
-        public static void Build(Action build) => Engine.Deferred(build);
         /// <summary>A prefab asset: outside every scene, gets no lifecycle, is not found by Find*; Instantiate clones it.</summary>
         public static GameObject CreatePrefab(string name, params Type[] components)
         {
@@ -49,18 +41,14 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool down) => Input.Set(key, down);
         public static void SetMouseButton(int button, bool down) => Input.Set(KeyCode.Mouse0 + button, down);
         public static void SetMousePosition(Vector3 position) => Input.mousePos = position;
-        public static void SetTouchCount(int count) => Input.touches = count;
-        public static void SetScreenSize(int width, int height) { Screen.w = width; Screen.h = height; }
         public static string PersistentDataPath { get => Application.persistentDataPath; set => Application.dataPathOverride = value; }
-        /// <summary>Sends OnApplicationPause(paused) to every live script.</summary>
-        public static void Pause(bool paused) => Engine.Broadcast("OnApplicationPause", paused);
         /// <summary>Ends play: OnApplicationQuit to every script, then every object is destroyed.</summary>
-        public static void Shutdown() { Engine.Broadcast("OnApplicationQuit", null); Application.RaiseQuitting(); Engine.Clear(); }
+        public static void Shutdown() { Engine.Broadcast("OnApplicationQuit", null); Engine.Clear(); }
         /// <summary>Destroys everything and resets time, input, scenes and PlayerPrefs' cache (scene list stays).</summary>
         public static void Reset() { Engine.Clear(); }
 
         internal static void RaiseTween(float dt, float udt) => TweenUpdate?.Invoke(dt, udt);
-        internal static void RaiseQuit() { QuitRequested = true; QuitRequestedEvent?.Invoke(); }
+        internal static void RaiseQuit() => QuitRequested = true;
     }
 
     public static class Time
@@ -69,19 +57,12 @@ namespace UnityEngine
         internal static bool inFixed;
         public static float deltaTime => inFixed ? fixedDeltaTime : dt;
         public static float unscaledDeltaTime => udt;
-        public static float smoothDeltaTime => dt;
         public static float time => inFixed ? fixedT : t;
         public static float unscaledTime => ut;
-        public static float fixedTime => fixedT;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float realtimeSinceStartup => ut;
-        public static double timeAsDouble => t;
-        public static float timeSinceLevelLoad => t - SceneManager.loadTime;
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
-        public static int captureFramerate { get; set; }
         internal static void Reset() { dt = udt = t = ut = fixedT = 0; frameCount = 0; timeScale = 1; fixedDeltaTime = 0.02f; inFixed = false; }
     }
 
@@ -118,24 +99,16 @@ namespace UnityEngine
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => !predicate();
     }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal Wait kind;
         internal float until;
         internal int frame;
         internal object waitObj;
-        internal enum Wait { Frame, Time, Realtime, EndOfFrame, Fixed, Custom, Coroutine, Async }
+        internal enum Wait { Frame, Time, EndOfFrame, Fixed, Custom, Coroutine, Async }
     }
 
     /// <summary>The engine's state and loop (internal; the host uses EngineHost).</summary>
@@ -212,8 +185,7 @@ namespace UnityEngine
             try
             {
                 foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                    foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                        if (req != null && !req.IsAbstract && g.GetComponent(req) == null && !adding.Contains((g, req))) AddComponent(g, req);
+                    if (rc.m_Type0 is Type req && !req.IsAbstract && g.GetComponent(req) == null && !adding.Contains((g, req))) AddComponent(g, req);
             }
             finally { adding.Remove((g, type)); }
             var c = (Component)Activator.CreateInstance(type, true);
@@ -290,7 +262,7 @@ namespace UnityEngine
             {
                 var ps = m.GetParameters();
                 var r = m.Invoke(target, ps.Length == 0 ? null : new[] { arg });
-                if (r is IEnumerator e && target is MonoBehaviour mb) StartCoroutine(mb, e, name);
+                if (r is IEnumerator e && target is MonoBehaviour mb) StartCoroutine(mb, e);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             catch (Exception e) { Debug.LogException(e); }
@@ -364,7 +336,7 @@ namespace UnityEngine
         }
 
         // ---------------- coroutines ----------------
-        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
             if (mb.m_Destroyed || !mb.go.activeInHierarchy)
@@ -372,7 +344,7 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{mb.name}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = mb, root = routine, methodName = name };
+            var co = new Coroutine { owner = mb };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -457,8 +429,6 @@ namespace UnityEngine
         {
             foreach (var e in invokes) if (e.mb == (object)mb && (name == null || e.name == name)) e.dead = true;
         }
-        internal static bool IsInvoking(MonoBehaviour mb, string name) =>
-            invokes.Any(e => !e.dead && e.mb == (object)mb && (name == null || e.name == name));
         static void RunInvokes()
         {
             foreach (var e in invokes.ToArray())
@@ -605,7 +575,7 @@ namespace UnityEngine
                 }
         }
 
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        internal static Object Clone(Object original, Transform parent, bool worldStays)
         {
             if (original is null || original.m_Destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -627,13 +597,7 @@ namespace UnityEngine
                     if (pair.Key is Component sc && !(sc is Transform)) CopyFields(sc, pair.Value, map, 0);
                 root.name = src.name + "(Clone)";
                 var t = root.transform;
-                if (pos.HasValue)
-                {
-                    if (parent != null) t.SetParent(parent, false);
-                    t.position = pos.Value;
-                    t.rotation = rot ?? Quaternion.identity;
-                }
-                else if (parent != null)
+                if (parent != null)
                 {
                     if (worldStays) { t.localPos = src.transform.position; t.localRot = src.transform.rotation; t.localScl = src.transform.lossyScale; }
                     t.SetParent(parent, worldStays);
