@@ -250,7 +250,7 @@ namespace UnityEngine
         static object Default(Type t) => t.IsValueType ? Activator.CreateInstance(t) : null;
     }
 
-    /// <summary>Keys and mouse buttons held by the host (EngineHost.SetKey/SetMouseButton); a press counts as held for the next frame.</summary>
+    /// <summary>Keys and mouse buttons held by the host (EngineHost.SetKey/SetMouseButton); a press counts as held, and as down, for the next frame.</summary>
     public static class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), pendingDown = new HashSet<KeyCode>();
@@ -271,6 +271,7 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => held.Contains(key) || down.Contains(key);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
         public static Vector3 mousePosition => mousePos;
     }
 

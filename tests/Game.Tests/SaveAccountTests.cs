@@ -123,6 +123,7 @@ namespace Game.Tests
         /// <summary>From the tavern into a run of Episode1, as its episode button does (select the episode, play), then Continue.</summary>
         static void StartRun()
         {
+            UnityEngine.Random.InitState(Host.Seed); // the tavern's fortune wheel seeds it with the clock: the level's chances repeat
             MasterSingleton<GameManager_Master>.Instance.CallEventSelectEpisode(1);
             MasterSingleton<GameManager_Master>.Instance.CallEventPlayGame();
             Assert.True(Host.WaitUntil(() => Shows("Continue"), 20f), "the prepare window shows");
