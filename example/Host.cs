@@ -128,7 +128,7 @@ namespace Example
         /// <summary>A tap on the item in inventory slot N (0-4 the character's, then the bag): its description shows.</summary>
         public static bool TapItem(int slot)
         {
-            var item = InventoryItem(slot);
+            var item = InventoryItem(InventorySlots(), slot);
             if (item != null)
             {
                 Pointer.Tap(item);
@@ -139,8 +139,8 @@ namespace Example
         /// <summary>Drags the item in inventory slot FROM and drops it on slot TO (equips, moves or swaps it).</summary>
         public static bool DragItem(int from, int to)
         {
-            var item = InventoryItem(from);
             var slots = InventorySlots();
+            var item = InventoryItem(slots, from);
             if (item == null || to < 0 || to >= slots.Count)
             {
                 return false;
@@ -158,9 +158,9 @@ namespace Example
                 ? inventory.GetComponent<Inventory_UI>().slots : new List<Inventory_Slot>();
         }
 
-        static GameObject InventoryItem(int slot)
+        /// <summary>The item shown in a slot, null when the slot is empty or not there.</summary>
+        static GameObject InventoryItem(List<Inventory_Slot> slots, int slot)
         {
-            var slots = InventorySlots();
             var item = slot >= 0 && slot < slots.Count ? slots[slot].itemData : null;
             return item != null && item.gameObject.activeInHierarchy ? item.gameObject : null;
         }
@@ -216,10 +216,11 @@ namespace Example
             var slots = InventorySlots();
             if (slots.Count > 0)
             {
-                var filled = slots.Select((slot, i) => (slot, i)).Where(s => s.i < Inventory_Items.CharacterSlotCount || InventoryItem(s.i) != null)
-                    .Select(s => $"{s.i} {(s.i < Inventory_Items.CharacterSlotCount ? s.slot.slotData.slotType + " " : "")}"
-                                 + (InventoryItem(s.i) == null ? "-" : $"{s.slot.itemData.itemStack.item.slug} x{s.slot.itemData.itemStack.amount}"));
-                text.AppendLine($"  inventory (slots 0-{slots.Count - 1}): {string.Join(", ", filled)}");
+                var shown = slots.Select((slot, i) => (i, slot, item: InventoryItem(slots, i)))
+                    .Where(s => s.i < Inventory_Items.CharacterSlotCount || s.item != null)
+                    .Select(s => (s.i < Inventory_Items.CharacterSlotCount ? $"{s.i} {s.slot.slotData.slotType} " : $"{s.i} ")
+                                 + (s.item == null ? "-" : $"{s.slot.itemData.itemStack.item.slug} x{s.slot.itemData.itemStack.amount}"));
+                text.AppendLine($"  inventory (slots 0-{slots.Count - 1}): {string.Join(", ", shown)}");
             }
             text.AppendLine("  buttons: " + string.Join(", ", Buttons().Select(b => b.text == null || b.text == b.name ? b.name : $"{b.name} \"{b.text}\"")));
             var player = MasterSingleton<Player_Master>.Instance;
