@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using DoozyUI;
 using Example;
 using MelteVan;
 using UnityEngine;
@@ -51,8 +50,6 @@ namespace Game.Tests
             Settings.spawnSettings = null;
             Settings.difficultySettings = null;
             Settings.dailyQuests = null;
-            UIManager.EnableBackButton();
-            UINavigation.ClearNavigationHistory();
             // the services' Instance is null from the application's quit on
             foreach (var type in typeof(Settings).Assembly.GetTypes())
             {
