@@ -24,7 +24,13 @@ namespace Example
                 switch (words[0])
                 {
                     case "wait":
-                        Host.Wait(arg.Length > 0 ? float.Parse(arg, CultureInfo.InvariantCulture) : 1f);
+                        float seconds = 1f;
+                        if (arg.Length > 0 && !float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                        {
+                            Console.WriteLine($"> '{arg}' is not a number of seconds");
+                            break;
+                        }
+                        Host.Wait(seconds);
                         break;
                     case "press":
                         Host.Press(arg);
@@ -65,7 +71,13 @@ namespace Example
                         break;
                     case "touch":
                         string[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                        ScreenTap.At(new UnityEngine.Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
+                        if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+                            || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+                        {
+                            Console.WriteLine($"> no screen point '{arg}': touch X Y");
+                            break;
+                        }
+                        ScreenTap.At(new UnityEngine.Vector2(x, y));
                         break;
                     case "show":
                         Console.WriteLine(Host.Show());

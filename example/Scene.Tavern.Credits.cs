@@ -52,7 +52,7 @@ namespace Example
             // The line of links: a world-space text, its link where the host draws it (OpenHyperlinks reads the tap there).
             var links = Add<TextMeshPro>("CreditsLinks", window.transform);
             links.text = "Music licence: <link=\"" + CreditsLink + "\">CC BY 4.0</link>";
-            links.transform.position = kit.MainCamera.ScreenToWorldPoint(CreditsLinkRect.center);
+            links.transform.position = kit.MainCamera.ScreenToWorldPoint((Vector3)CreditsLinkRect.center + 10f * Vector3.forward);
             links.SetLinkScreenRect(CreditsLink, CreditsLinkRect);
             links.gameObject.AddComponent<OpenHyperlinks>();
 

@@ -63,7 +63,7 @@ namespace Example
             Common.Shop(kit, withShopWindow: true);
             Common.Inventory(kit);
             Common.Alchemy(kit);
-            AlchemyTutorial(tutorialGui, panel, alchemy);
+            AlchemyTutorial(tutorialGui, panel);
             Common.Prefabs(kit);
             kit.End();
         }
@@ -269,7 +269,7 @@ namespace Example
 
         /// <summary>The alchemy tutorial (Tutorial_Name "Alchemy"): one step, pointing at the alchemy button; Alchemy_Tutorial
         /// moves past it when the alchemy window has opened, which finishes the tutorial.</summary>
-        static void AlchemyTutorial(TutorialGUIRefs gui, ButtonsPanelRefs panel, AlchemyWindowRefs alchemy)
+        static void AlchemyTutorial(TutorialGUIRefs gui, ButtonsPanelRefs panel)
         {
             var go = Obj("Alchemy Tutorial", gui.transform, typeof(Tutorial_Name), typeof(Tutorial_Master));
             go.GetComponent<Tutorial_Name>().tutorialName = "Alchemy";

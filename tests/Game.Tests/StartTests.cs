@@ -58,6 +58,31 @@ namespace Game.Tests
             Assert.Equal(9, GameState.saveData.goldQuantity);
         }
 
+        /// <summary>The README's start: a typed command with a number missing or misspelt is answered, and the game goes on.</summary>
+        [Fact]
+        public void TypedCommandWithABadNumberIsAnsweredAndTheGameGoesOn()
+        {
+            string device = Device();
+            Session.Start(device);
+            var screen = new System.IO.StringWriter();
+            var (input, output) = (Console.In, Console.Out);
+            Console.SetIn(new System.IO.StringReader("wait soon\ntouch 10\ntouch 10 y\nshow\nquit\n"));
+            Console.SetOut(screen);
+            try
+            {
+                Assert.Equal(0, Program.Main(new[] { device }));
+            }
+            finally
+            {
+                (Host.RealTime, Host.Seed) = (false, 1);
+                Console.SetIn(input);
+                Console.SetOut(output);
+            }
+            Assert.Contains("> 'soon' is not a number of seconds", screen.ToString());
+            Assert.Contains("> no screen point '10': touch X Y", screen.ToString());
+            Assert.Contains("> no screen point '10 y': touch X Y", screen.ToString());
+        }
+
         [Fact]
         public void IntroSkipsToItsEndThenLoadsTheTutorialThroughTheLoadingScene()
         {
