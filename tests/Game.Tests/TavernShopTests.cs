@@ -295,6 +295,23 @@ namespace Game.Tests
             Assert.Equal(40, InventoryUI.slots.Count);
         }
 
+        [Fact]
+        public void ItemBoughtAfterSellingTheLastOfAStackShowsInTheInventory()
+        {
+            LaunchToTavern(new SaveData { goldQuantity = 1000, itemIDs = new[] { -1, -1, -1, -1, -1, 301 }, quantity = new[] { 0, 0, 0, 0, 0, 1 } });
+            Click("GoToInventoryMenu");
+            Assert.True(Host.TapItem(5));
+            Host.Wait(0.5f);
+            Click("DescriptionLeft");
+            Click("Back");
+            Click("GoToShopMenu");
+            Click("Button Buy sword_1");
+            Click("DescriptionRight");
+            Click("Back");
+            Click("GoToInventoryMenu");
+            Assert.Equal("sword_1", ItemIn(3)?.name);
+        }
+
         #endregion
 
         #region J24 Alchemy

@@ -64,7 +64,10 @@ namespace MelteVan
                 slots[i].slotData = inventoryItems.slots[i];
 
                 if (slots[i].itemData != null)
+                {
                     slots[i].itemData.gameObject.Recycle();
+                    slots[i].itemData = null;
+                }
                 
                 if (inventoryItems.slots[i].itemStack != null)
                     AddItemIntoSlot(inventoryItems.slots[i].itemStack, i);
