@@ -28,6 +28,10 @@ namespace MelteVan
 
         private void StartAnimation()
         {
+            if (originScale == Vector3.zero)
+            {
+                originScale = transform.localScale;
+            }
             tweenwer = transform.DOScale(originScale, animationDuration).SetEase(animationEase);
         }
 

@@ -86,7 +86,7 @@ namespace MelteVan
                     hasTextChanged = false;
                 }
 
-                int characterCount = textInfo.characterCount;
+                int characterCount = Mathf.Min(textInfo.characterCount, maxVisibleCharacters);
 
                 if (characterCount == 0)
                 {
@@ -162,6 +162,7 @@ namespace MelteVan
 
                 CurveScale_old = CurveScale;
                 VertexCurve_old = CopyAnimationCurve(VertexCurve);
+                oldScale = rectTrasform.localScale;
 
                 m_TextComponent.ForceMeshUpdate();
 

@@ -112,7 +112,7 @@ namespace MelteVan
                 return;
             }
 
-            foreach (var timer in activeTimers.timers)
+            foreach (var timer in activeTimers.timers.ToList())
             {
                 var timeSpan = DateTime.Now - new DateTime(timer.startTime);
                 var turns = Mathf.FloorToInt((float) timeSpan.TotalSeconds / timer.duration);

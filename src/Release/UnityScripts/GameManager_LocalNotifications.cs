@@ -34,7 +34,8 @@ namespace MelteVan
             {
                 Log.DebugLog("Send repeating notification");
                 global::LocalNotification.SendRepeatingNotification(notification.id, notification.delay, notification.timeOut,
-                    notification.title, notification.text, notification.color, true, true, true, "", null, "default");
+                    notification.title, notification.text, notification.color, notification.sound, notification.vibrate, notification.lights,
+                    notification.bigIconName, notification.soundName, notification.channel);
             }
             else
             {

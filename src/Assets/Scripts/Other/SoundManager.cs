@@ -110,7 +110,7 @@ namespace MelteVan
 
         private void UpdateStandAloneAudioSources()
         {
-            foreach (var audioSource in audioSources)
+            foreach (var audioSource in standAloneAudioSources)
             {
                 audioSource.mute = MuteSound;
                 audioSource.volume = SoundVolume;
@@ -259,7 +259,7 @@ namespace MelteVan
                 source.DOFade(0, fadeTime).SetUpdate(true).OnComplete(() => { source.mute = true; });
             }
 
-            musicSource.DOFade(0, fadeTime).SetUpdate(true).OnComplete(() => { musicSource.mute = true; });
+            MusicSource.DOFade(0, fadeTime).SetUpdate(true).OnComplete(() => { MusicSource.mute = true; });
         }
 
         public void EnableSound(float fadeTime = 1f)
@@ -270,8 +270,8 @@ namespace MelteVan
                 source.DOFade(soundVolume, fadeTime).SetUpdate(true);
             }
 
-            musicSource.mute = muteMusic;
-            musicSource.DOFade(musicVolume, fadeTime).SetUpdate(true);
+            MusicSource.mute = muteMusic;
+            MusicSource.DOFade(musicVolume, fadeTime).SetUpdate(true);
         }
     }
 }

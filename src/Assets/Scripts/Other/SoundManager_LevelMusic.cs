@@ -26,6 +26,7 @@ namespace MelteVan
 
         private void OnLevelFinishedLoading(Scene scene, LoadSceneMode mode)
         {
+            StopAllCoroutines();
             PlaySceneMusic();
         }
 

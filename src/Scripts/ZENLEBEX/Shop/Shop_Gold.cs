@@ -120,6 +120,8 @@ namespace MelteVan {
 
             foreach (ShopItem item in goldPacks)
             {
+                if (item.notForSale)
+                    continue;
                 var button = buttonPrefab.Spawn(shopWindowRefs.shopContentGrid.transform);
                 button.transform.localScale = Vector3.one;
                 button.name = "ButtonBuy" + item.nameTerm.Split('/')[1];
