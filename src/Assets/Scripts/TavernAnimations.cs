@@ -27,7 +27,11 @@ namespace MelteVan
         {
             float delay = animationInterval + Random.Range(-intervalSpread, intervalSpread);
             yield return new WaitForSeconds(delay);
-            var anims = animators.Where(a => a != lastAnimation).ToArray();
+            var anims = animators.Length > 1 ? animators.Where(a => a != lastAnimation).ToArray() : animators;
+            if (anims.Length == 0)
+            {
+                yield break;
+            }
             lastAnimation = anims[Random.Range(0, anims.Length)];
             lastAnimation.speed = Random.Range(0.4f, 1f);
             if (IsAnimatorIdle(lastAnimation))

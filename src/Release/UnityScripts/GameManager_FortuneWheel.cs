@@ -112,6 +112,7 @@ namespace MelteVan
         {
             RandomizeRewardsOnWheel();
 
+            fortuneWheelWindow.spinButton.OnClick.RemoveListener(SpinWheel);
             fortuneWheelWindow.spinButton.OnClick.AddListener(SpinWheel);
 
             UIManager.ShowUiElement(fortuneWheelElement.elementName, fortuneWheelElement.elementCategory);
@@ -132,7 +133,7 @@ namespace MelteVan
 
             float offset = 11;
 
-            randomTime = Random.Range(1, 2);
+            randomTime = Random.Range(1, 3);
             winnerIndex = Random.Range(0, rewards.Count);
 
             float maxAngle = 360 * randomTime + (winnerIndex * anglePerItem) + offset;

@@ -44,6 +44,7 @@ namespace MelteVan
         }
         void ShowOverlay()
         {
+            screenOverlay.DOKill();
             screenOverlay.color = screenOverlay.color.GetChangedAlpha(0);
             screenOverlay.gameObject.SetActive(true);
             screenOverlay.DOFade(alphaValue, showHideDuration).SetUpdate(true);

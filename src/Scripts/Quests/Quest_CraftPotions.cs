@@ -12,7 +12,9 @@ namespace MelteVan {
 		}
 
 		private void OnDisable() {
-			MasterSingleton<Alchemy_Master>.Instance.EventPotionCrafted -= PotionCrafted;
+			if (MasterSingleton<Alchemy_Master>.Instance != null) {
+				MasterSingleton<Alchemy_Master>.Instance.EventPotionCrafted -= PotionCrafted;
+			}
 		}
 
 		void PotionCrafted() {

@@ -103,6 +103,7 @@ namespace MelteVan {
 			questRefs.checkMark.gameObject.SetActive(false);
 			questRefs.objectivesText.color = Settings.gameSettings.normalQuestColor;
 			questRefs.progressText.color = Settings.gameSettings.normalQuestColor;
+			questRefs.rewardText.color = Settings.gameSettings.normalQuestColor;
 		}
 	}
 }

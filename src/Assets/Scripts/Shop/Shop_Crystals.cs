@@ -44,6 +44,8 @@ namespace MelteVan
 			resourceShopWindowRefs.windowTitleText.text = ScriptLocalization.Shop.Crystals;
 			FillGridContent ();
 
+			if (afterCloseAction != null)
+				resourceShopUIElement.OnOutAnimationsFinish.RemoveListener (afterCloseAction);
 			afterCloseAction = () => AfterCloseEvent (buttonEvent);
 			resourceShopUIElement.OnOutAnimationsFinish.AddListener (afterCloseAction);
 			StartCoroutine (ShowResourceWindow ());

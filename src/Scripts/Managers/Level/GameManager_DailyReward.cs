@@ -5,6 +5,7 @@ using DoozyUI;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.Assertions;
+using UnityEngine.Events;
 
 #endregion
 
@@ -71,6 +72,7 @@ namespace MelteVan
 
         private void UpdateDailyRewardWindow()
         {
+            dailyRewardWindow.closeButton.OnClick.RemoveListener(CloseDailyRewardWindow);
             dailyRewardWindow.closeButton.OnClick.AddListener(CloseDailyRewardWindow);
 
             int days = GameState.saveData.rewardedDays;
@@ -124,10 +126,13 @@ namespace MelteVan
             ReceiveReward();
             UIManager.HideUiElement(dailyRewardElement.elementName, dailyRewardElement.elementCategory);
 
-            dailyRewardElement.OnOutAnimationsFinish.AddListener(() =>
+            UnityAction showFortuneWheel = null;
+            showFortuneWheel = () =>
             {
+                dailyRewardElement.OnOutAnimationsFinish.RemoveListener(showFortuneWheel);
                 MasterSingleton<GameManager_Master>.Instance.CallEventShowFortuneWheel();
-            });
+            };
+            dailyRewardElement.OnOutAnimationsFinish.AddListener(showFortuneWheel);
         }
 
         private void ReceiveReward()

@@ -9,7 +9,7 @@ namespace MelteVan
 {
     public class GameManager_DeviceSleep : MonoBehaviour
     {
-        private int sleepTimeout;
+        private int sleepTimeout = SleepTimeout.SystemSetting;
 
         private void OnEnable()
         {
@@ -32,7 +32,10 @@ namespace MelteVan
 
         private void DisableSleepTimeout()
         {
-            sleepTimeout = Screen.sleepTimeout;
+            if (Screen.sleepTimeout != SleepTimeout.NeverSleep)
+            {
+                sleepTimeout = Screen.sleepTimeout;
+            }
             Screen.sleepTimeout = SleepTimeout.NeverSleep;
             Debug.Log(string.Format("DisableSleepTimeout sleepTimeout = {0}", sleepTimeout));
         }

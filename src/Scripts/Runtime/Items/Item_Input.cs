@@ -81,7 +81,7 @@ namespace MelteVan
 
             screenPoint = eventData.position;
             screenPoint.z = 1;
-            transform.position = uiCamera.ScreenToWorldPoint(screenPoint - offset);
+            transform.position = uiCamera.ScreenToWorldPoint(screenPoint) - offset;
 
             canvasGroup.blocksRaycasts = false;
         }

@@ -36,6 +36,7 @@ namespace MelteVan
 	    void SetInitialReferences()
         {
             shopWindowRefs = SceneReferences.GetReference<ShopWindowRefs>();
+            shopWindowRefs.shopWindow.OnOutAnimationsStart.RemoveListener(MasterSingleton<GameManager_Master>.Instance.CallEventHideShopNotification);
             shopWindowRefs.shopWindow.OnOutAnimationsStart.AddListener(MasterSingleton<GameManager_Master>.Instance.CallEventHideShopNotification);
         }
 
