@@ -121,6 +121,14 @@ namespace Game.Tests
             Assert.True(slowed < speed * 0.7f, $"stink slows the dragon: {speed} -> {slowed}");
             Assert.True(Host.WaitUntil(() => !Knight.Bonuses.Any(b => b.buffType == BuffTypes.Stink), 2));
 
+            // a speed deduction raised on the dragon slows it until the same increase
+            Dragon.CallEventSpeedDeduction(speed / 2);
+            x0 = Dragon.transform.position.x;
+            Host.Wait(0.5f);
+            float deducted = (Dragon.transform.position.x - x0) / 0.5f;
+            Dragon.CallEventSpeedIncrease(speed / 2);
+            Assert.True(deducted < speed * 0.7f, $"the deduction slows the dragon: {speed} -> {deducted}");
+
             // the knight stops; the dragon comes up behind him and breathes fire at him
             int attacks = 0;
             Dragon.EventAttack += () => attacks++;
@@ -454,6 +462,7 @@ namespace Game.Tests
             Assert.False(Level.levelFailed);
             Assert.Equal(ScriptLocalization.Unsorted.Level_Complete, PlayWindow.titleText.text);
             Assert.True(GameState.saveData.tutorialFinished);
+            Assert.Contains("\"tutorialFinished\":true", PlayerPrefs.GetString("SaveString")); // saved with the level's end
             Host.Wait(1f);
             Assert.True(Host.Click(PlayWindow.menuButton.name), "the menu button");
             Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 20), "the menu button goes to the tavern");

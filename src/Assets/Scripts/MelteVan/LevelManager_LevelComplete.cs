@@ -97,7 +97,6 @@ namespace MelteVan
 		private void LevelComplete()
 		{
 			infoPanelRefs.activeScroll.CallEventDestroyScroll();
-			Singleton<SocialManager_Master>.Instance.CallEventSaveData();
 
 			MasterSingleton<Dragon_Master>.Instance.CallEventDisableDragon();
 
@@ -115,6 +114,7 @@ namespace MelteVan
 			{
 				playWindowRefs.nextLevelButton.transform.parent.gameObject.SetActive(true);
 			}
+			Singleton<SocialManager_Master>.Instance.CallEventSaveData();
 
 			if (GameState.currentLevelIndex == 3)
 			{

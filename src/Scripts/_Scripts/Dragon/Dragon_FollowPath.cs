@@ -117,12 +117,12 @@ namespace MelteVan
 
         void DeductSpeed(float value)
         {
-            maxSpeed -= value;
+            baseSpeed -= value;
         }
 
         void IncreaseSpeed(float value)
         {
-            maxSpeed += value;
+            baseSpeed += value;
         }
         
         void FixedUpdate ()
