@@ -48,11 +48,13 @@ namespace MelteVan
 
         void HideRulers()
         {
-            foreach (Transform child in rightHook.transform)
-                child.gameObject.SetActive(false);
+            if (rightHook != null)
+                foreach (Transform child in rightHook.transform)
+                    child.gameObject.SetActive(false);
 
-            foreach (Transform child in leftHook.transform)
-                child.gameObject.SetActive(false);
+            if (leftHook != null)
+                foreach (Transform child in leftHook.transform)
+                    child.gameObject.SetActive(false);
         }
 
         private void ConnectTo(Vector3 aToHook, Side aToHookSide)

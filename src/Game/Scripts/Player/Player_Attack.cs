@@ -83,8 +83,9 @@ namespace MelteVan
             {
                 return;
             }
-            var destructableObject = attackedTarget.GetComponent<Trap_Master>() ??
-                                     attackedTarget.GetComponentInParent<Trap_Master>();
+            var destructableObject = attackedTarget.GetComponent<Trap_Master>();
+            if (destructableObject == null)
+                destructableObject = attackedTarget.GetComponentInParent<Trap_Master>();
             if (destructableObject == null)
             {
                 return;

@@ -102,7 +102,8 @@ namespace MelteVan
                     this.playerController.collisionMask |= 1 << 24;
                     break;
                 case BuffTypes.Time:
-                    this.lastGameTimeScale = Time.timeScale;
+                    if (buffs.Count(b => b.buffType == BuffTypes.Time) == 1)
+                        this.lastGameTimeScale = Time.timeScale;
                     var scaleTime = Time.timeScale * playerBuff.DynamicValue / 100f;
                     MasterSingleton<GameManager_Master>.Instance.CallEventSetTimeScale(scaleTime);
                     break;
@@ -114,7 +115,8 @@ namespace MelteVan
             switch (playerBuff.buffType)
             {
                 case BuffTypes.Gecko:
-                    playerController.collisionMask ^= 1 << 24;
+                    if (!buffs.Any(b => b.buffType == BuffTypes.Gecko))
+                        playerController.collisionMask ^= 1 << 24;
                     break;
                 case BuffTypes.Time:
                     MasterSingleton<GameManager_Master>.Instance.CallEventSetTimeScale(lastGameTimeScale);

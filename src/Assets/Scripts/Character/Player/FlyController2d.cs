@@ -83,7 +83,7 @@ namespace MelteVan
                 if (hit)
                 {
                     hitSomething = true;
-                    float correctedY = (hit.distance - skinWidth - currentFlyHeight) * directionY;
+                    float correctedY = (hit.distance - skinWidth - (directionY == -1 ? currentFlyHeight : 0)) * directionY;
                     Log.DebugLog("currentFlyHeight {0}, moveAmount.y {1}, correctedY {2}", currentFlyHeight, moveAmount.y, correctedY);
                     moveAmount.y = correctedY;
                     raysLength = hit.distance;

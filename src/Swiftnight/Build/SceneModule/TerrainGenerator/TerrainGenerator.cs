@@ -346,7 +346,7 @@ namespace MelteVan
 
     private bool CanSpawnBlock(TerrainBlockSlot blockSlot, float blockPositionX)
     {
-      var isChance = UnityEngine.Random.Range(0, blockSlot.spawnChance) <= blockSlot.spawnChance;
+      var isChance = UnityEngine.Random.Range(0, 101) < blockSlot.spawnChance;
       var hasFreeInstance = false;
 
       if (terrainPool.TryGetValue(blockSlot.terrainBlockMaster, out var value))

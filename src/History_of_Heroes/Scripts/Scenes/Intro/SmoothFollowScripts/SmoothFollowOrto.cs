@@ -28,6 +28,7 @@ namespace MelteVan
         {
             if (Player_Master.Instance == null)
             {
+                enabled = false;
                 return;
             }
             
