@@ -61,6 +61,7 @@ namespace MelteVan
             // Filter traps by spawnPointType (Gold or Trap)
             foreach (var element in objects)
             {
+                if (element == null) continue;
                 var elementSettings = element.GetComponent<Element_SpawnSettings>();
                 if (elementSettings == null) continue;
 

@@ -31,7 +31,7 @@ namespace MelteVan
 
         void UpdateVisibility()
         {
-            var visibility = Random.Range(0, 101) <= chance;
+            var visibility = Random.Range(0, 101) < chance;
             
             foreach (var spriteRenderer in spriteRenderers)
             {

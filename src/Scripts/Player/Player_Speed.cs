@@ -16,6 +16,8 @@ namespace MelteVan
 
         private void OnDisable()
         {
+            if(MasterSingleton<Player_Master>.Instance == null) return;
+
             MasterSingleton<Player_Master>.Instance.EventUpdatePlayerAttributes -= UpdateCurrentSpeed;
         }
 

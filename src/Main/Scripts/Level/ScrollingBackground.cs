@@ -173,7 +173,7 @@ namespace MelteVan
 
             if (additionalSpriteRenderers.Count > layerIndex)
             {
-                for (int x = 1; x < additionalSpriteRenderers[layerIndex].Count; x++)
+                for (int x = 0; x < additionalSpriteRenderers[layerIndex].Count; x++)
                 {
                     additionalSpriteRenderers[layerIndex][x].enabled = System.Convert.ToBoolean(Random.Range(0, 2));
                 }

@@ -76,10 +76,10 @@ namespace MelteVan
 
         private IEnumerator Grow(float timeToGrow)
         {
+            yield return new WaitForSeconds(timeToGrow);
+
             if (MasterSingleton<GameManager_Master>.Instance.gameOver)
                 yield break;
-
-            yield return new WaitForSeconds(timeToGrow);
 
             // Check if dragon in attack, don't grow
             if (!dragonFollowPath.inAttack)
@@ -90,7 +90,7 @@ namespace MelteVan
             // If dragon in attack, get next grow
             else
             {
-                DragonGrow();
+                StartCoroutine(Grow(Random.Range(growInterval, growInterval + growIntervalRange)));
             }
         }
 

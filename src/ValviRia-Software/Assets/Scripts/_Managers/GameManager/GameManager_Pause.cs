@@ -145,7 +145,7 @@ namespace MelteVan {
                     ShowCountdown(newValue);
                 });
                 gamePaused = false;
-                timeScaleTweener = DOTween.To(x => Time.timeScale = x, 0, 1, 0.8f).Play().SetUpdate(true).SetDelay(timeToHide).OnComplete(() => pauseUIButton.enabled = true);
+                timeScaleTweener = DOTween.To(x => Time.timeScale = x, 0, GameManager_TimeScale.storedTimeScale, 0.8f).Play().SetUpdate(true).SetDelay(timeToHide).OnComplete(() => pauseUIButton.enabled = true);
             } else {
                 gamePaused = false;
                 pauseUIButton.enabled = true;
