@@ -50,6 +50,8 @@ namespace Game.Tests
             Settings.spawnSettings = null;
             Settings.difficultySettings = null;
             Settings.dailyQuests = null;
+            // nor the tweens of a former session (a level's countdown would set the time scale in the next one)
+            ((System.Collections.IList)typeof(DG.Tweening.DOTween).GetField("tweens", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             // the services' Instance is null from the application's quit on
             foreach (var type in typeof(Settings).Assembly.GetTypes())
             {
