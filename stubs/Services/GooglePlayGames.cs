@@ -2,7 +2,8 @@
 // the service is not rebuilt. PlayGamesPlatform becomes Social.Active, signs in the local player
 // (see UnityEngine.Social), prints the achievement increments it records (the achievements view shows
 // their steps), and keeps saved games as files in Application.persistentDataPath
-// ("savedgames/<name>.bin" with "<name>.meta" holding the played time and description).
+// ("savedgames/<name>.bin" with "<name>.meta" holding the played time and description). Only a test's own
+// call, PlayGamesPlatform.FailNextReadForTest(), makes the next read of a saved game fail.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -118,6 +119,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
         {
             if (metadata == null || !metadata.IsOpen) { completedCallback(SavedGameRequestStatus.BadInputError, null); return; }
             if (access() != SavedGameRequestStatus.Success) { completedCallback(access(), null); return; }
+            if (PlayGamesPlatform.failNextRead) { PlayGamesPlatform.failNextRead = false; completedCallback(SavedGameRequestStatus.InternalError, null); return; }
             string path = DataPath(metadata.Filename);
             completedCallback(SavedGameRequestStatus.Success, File.Exists(path) ? File.ReadAllBytes(path) : new byte[0]);
         }
@@ -149,6 +151,8 @@ namespace GooglePlayGames
         static PlayGamesPlatform instance;
         public static PlayGamesPlatform Instance => instance ??= new PlayGamesPlatform();
         public static bool DebugLogEnabled { get; set; }
+        internal static bool failNextRead;
+        public static void FailNextReadForTest() => failNextRead = true;
 
         /// <summary>Recorded calls of IncrementAchievement: (achievement id, steps).</summary>
         public static readonly List<(string id, int steps)> IncrementedAchievements = new List<(string, int)>();

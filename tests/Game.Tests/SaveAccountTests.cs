@@ -250,6 +250,16 @@ namespace Game.Tests
             Assert.Equal(10, GameState.saveData.goldQuantity);
         }
 
+        [Fact]
+        public void FailedCloudReadLoadsTheLocalSave()
+        {
+            var device = Device(Progress(d => d.goldQuantity = 10));
+            SaveFromOtherDevice(device, SaveString(Progress(d => d.goldQuantity = 20)));
+            PlayGamesPlatform.FailNextReadForTest();
+            Launch(device);
+            Assert.Equal(10, GameState.saveData.goldQuantity);
+        }
+
         #endregion
 
         #region J32 Account

@@ -220,6 +220,7 @@ namespace MelteVan
             else
             {
                 Log.Error("Error reading game: {0}", status);
+                LoadLocal();
             }
         }
 
