@@ -181,6 +181,7 @@ namespace MelteVan
             {
                 Log.Warning("Error opening game: {0}", status);
                 if (!isSaving) LoadLocal();
+                else CallEventPrefsSaved();
             }
         }
 
@@ -250,6 +251,8 @@ namespace MelteVan
                 }
 
                 GameState.saveData = JsonUtility.FromJson<SaveData>(splitString[2]);
+                float.TryParse(splitString[1], out PlaytimeSinceSave);
+                LastSave = Time.time;
                 CallEventPrefsLoaded();
             }
             catch (Exception e)
