@@ -15,10 +15,11 @@ namespace MelteVan
         static string jsonString;
         static List<Item> database;
         static bool isInitializing;
+        static IEnumerator initialization;
 
         protected void Awake()
         {
-            StartCoroutine(InitializeDataBase());
+            StartCoroutine(initialization = InitializeDataBase());
         }
 
         IEnumerator InitializeDataBase()
@@ -33,8 +34,14 @@ namespace MelteVan
 
             if (path.Contains("://") || path.Contains(":///"))
             {
-                UnityWebRequest www = UnityWebRequest.Get(path);
+                using UnityWebRequest www = UnityWebRequest.Get(path);
                 yield return www.SendWebRequest();
+                if (www.isNetworkError || www.isHttpError)
+                {
+                    Log.Error($"Items database can't be loaded: {www.error}");
+                    isInitializing = false;
+                    yield break;
+                }
                 jsonString = www.downloadHandler.text;
             }
             else
@@ -112,6 +119,9 @@ namespace MelteVan
                 InitializeDataBaseDebug();
             }
             
+            if (!CheckDataBaseInitialization())
+                return null;
+            
             if (database != null)
                 return database.Where(item => itemTypes.Contains(item.itemType)).Select(item => item).ToArray();
             return new Item[] { };
@@ -177,7 +187,7 @@ namespace MelteVan
         
         static bool CheckDataBaseInitialization()
         {
-            float endTime = 0f;
+            float endTime = Time.realtimeSinceStartup + 180f;
             var status = true;
             if (!isInitializing) 
                 return true;
@@ -185,9 +195,11 @@ namespace MelteVan
             Log.Warning($"Wait for database initialization finished.");
             while (isInitializing)
             {
-                endTime += Time.deltaTime;
+                // the loading coroutine cannot go on while this thread waits: its rest runs here once its request is done
+                var operation = initialization.Current as UnityWebRequestAsyncOperation;
+                var loading = operation != null && (!operation.webRequest.isDone || initialization.MoveNext());
                 
-                if (endTime > 180)
+                if (isInitializing && (!loading || Time.realtimeSinceStartup > endTime))
                 {
                     Log.Error($"database initialization failed.");
                     status = false;
