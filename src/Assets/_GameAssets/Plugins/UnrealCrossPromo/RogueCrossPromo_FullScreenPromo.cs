@@ -47,7 +47,7 @@ namespace RCP {
 
         public void HideFullscreenPromo(float transitionDuration) {
             this.transitionDuration = transitionTimer = transitionDuration;
-            gameObject.SetActive(false);
+            if (transitionDuration <= 0.0f) { gameObject.SetActive(false); }
             isActive = false;
         }
 

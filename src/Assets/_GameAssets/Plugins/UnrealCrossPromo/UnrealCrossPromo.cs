@@ -351,6 +351,7 @@ namespace RCP {
             yield return www.SendWebRequest();
             if (www.isNetworkError || www.isHttpError) {
                 Debug.Log(www.error);
+                callback(null, game, globalGame, "");
             } else {
                 Texture2D mytext = ((DownloadHandlerTexture)www.downloadHandler).texture;
                 callback(mytext, game, globalGame, textureId);
@@ -364,10 +365,11 @@ namespace RCP {
             yield return www.SendWebRequest();
             if (www.isNetworkError || www.isHttpError) {
                 Debug.Log(www.error);
+                callback(null, game, globalGame, "");
             } else {
                 Texture2D mytext = ((DownloadHandlerTexture)www.downloadHandler).texture;
                 if (mytext) {
-                    Sprite mySprite = Sprite.Create(mytext, new Rect(0.0f, 0.0f, mytext.width, mytext.height), new Vector2(mytext.width / 2, mytext.height / 2));
+                    Sprite mySprite = Sprite.Create(mytext, new Rect(0.0f, 0.0f, mytext.width, mytext.height), new Vector2(0.5f, 0.5f));
                     callback(mySprite, game, globalGame, spriteId);
                 } else {
                     callback(null, game, globalGame, "");

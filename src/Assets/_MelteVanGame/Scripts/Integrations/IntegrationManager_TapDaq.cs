@@ -146,8 +146,13 @@ namespace MelteVan
         }
         private void InitTapjoy()
         {
+#if UNITY_IOS
+            Debug.Log("Tapjoy.Connect(tapjoyAppIDiOS)");
+            Tapjoy.Connect(tapjoyAppIDiOS);
+#else
             Debug.Log("Tapjoy.Connect(tapjoyAppIDAndroid)");
             Tapjoy.Connect(tapjoyAppIDAndroid);
+#endif
             Tapjoy.SetDebugEnabled(false);
         }
 
@@ -273,12 +278,12 @@ namespace MelteVan
                 return;
             }
             
-            LockAds();
             rewardedVideoSuccessCallBack = null;
             Debug.Log($"ShowRewardedVideo  IsRewardedVideoReady = {AdManager.IsRewardedVideoReady(rewardedVideoTag)}");
     
             if (AdManager.IsRewardedVideoReady(rewardedVideoTag))
             {
+                LockAds();
                 rewardedVideoSuccessCallBack = successCallback;
                 AdManager.ShowRewardVideo(rewardedVideoTag);
             }

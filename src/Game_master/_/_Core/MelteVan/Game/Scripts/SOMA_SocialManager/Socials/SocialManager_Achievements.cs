@@ -39,7 +39,6 @@ namespace MelteVan
                         else
                         {
                             Log.Error("Error while reporting progress to GPG.");
-                            throw new Exception();
                         }
                     });
                 }
@@ -57,7 +56,6 @@ namespace MelteVan
                     else
                     {
                         Log.Error("Error while reporting progress to GPG.");
-                        throw new Exception();
                     }
                 });
             }
