@@ -289,7 +289,7 @@ namespace Game.Tests
             Level.EventChestOpened += () => opened = true;
             var chest = Ahead<Interactable_Chest>();
             int gold = GameState.saveData.goldQuantity;
-            HoldStopAt(chest.transform.position.x, 1f);
+            HoldStopAt(chest.transform.position.x - 0.5f, 1f);
             int partGold = GameState.saveData.goldQuantity;
             Assert.True(partGold > gold, "gold while searching");
             Assert.True(Knight.GetComponent<Player_Controller>().search);
@@ -297,6 +297,10 @@ namespace Game.Tests
             Assert.False(opened);
             Assert.False(Knight.GetComponent<Player_Controller>().search, "letting go ends the search");
             Assert.Equal(partGold, GameState.saveData.goldQuantity);
+            Host.Wait(0.05f); // still at the chest (stopped short of its middle), taken up again while the broken-off search's circle fades out
+            HoldStopAt(KnightX, 2.6f);
+            Assert.True(opened, "the search taken up again is completed");
+            opened = false;
 
             var next = Ahead<Interactable_Chest>();
             gold = GameState.saveData.goldQuantity;

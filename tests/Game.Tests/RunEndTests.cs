@@ -432,10 +432,8 @@ namespace Game.Tests
 
         // ---------------------------------------------------------------- the tutorial level
 
-        /// <summary>TL1 (episode 0) counts as level 1: the knight picks up its key on the way and the crossing (it reads the
-        /// keys of level RealLevelIndex) ends the run with the level complete and the tutorial finished.</summary>
-        [Fact]
-        public void TL1_EndsAtTheCrossingWithTheKeyOnTheWayAndFinishesTheTutorial()
+        /// <summary>The first launch after the intro: TL1's run starts. Returns the data folder.</summary>
+        static string StartTutorial()
         {
             EngineHost.Reset();
             string dir = Session.Folder();
@@ -445,7 +443,15 @@ namespace Game.Tests
             Session.Start(dir);
             Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().name == "TL1" && Level != null, 20), "the first launch goes to TL1");
             Assert.True(Host.WaitUntil(() => !GameManager_Pause.gamePaused && Time.timeScale >= 1f, 10), "the run starts");
+            return dir;
+        }
 
+        /// <summary>TL1 (episode 0) counts as level 1: the knight picks up its key on the way and the crossing (it reads the
+        /// keys of level RealLevelIndex) ends the run with the level complete and the tutorial finished.</summary>
+        [Fact]
+        public void TL1_EndsAtTheCrossingWithTheKeyOnTheWayAndFinishesTheTutorial()
+        {
+            string dir = StartTutorial();
             var crossing = UnityEngine.Object.FindObjectOfType<Interactable_Crossing>();
             Assert.True(RunUntil(() => KnightX > crossing.transform.position.x - 0.5f, 40), $"the knight reaches the crossing (at {KnightX})");
             Assert.Equal(1, Inventory.GetItemAmount(Key1));
@@ -461,6 +467,24 @@ namespace Game.Tests
             Host.Quit();
             Session.Start(dir);
             Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 20), "the next launch goes to the tavern");
+        }
+
+        [Fact]
+        public void TL1_CrossingTriedWithoutTheKeyStaysUsable()
+        {
+            StartTutorial();
+            Assert.True(RunUntil(() => KnightX > 96.5f, 20), $"before the key (at {KnightX})");
+            Tap("Space"); // over the key
+            var crossing = UnityEngine.Object.FindObjectOfType<Interactable_Crossing>();
+            Assert.True(RunUntil(() => KnightX > crossing.transform.position.x - 0.5f, 30), $"the knight reaches the crossing (at {KnightX})");
+            Assert.Equal(0, Inventory.GetItemAmount(Key1));
+            HoldStop(0.5f);
+            Host.Wait(0.1f);
+            Assert.False(WindowShown(PlayWindow));
+            Host.Press("S");
+            Host.Wait(0.1f);
+            Assert.True(crossing.GetComponentInChildren<ProgressCircleRefs>() != null, "tried again, the crossing's progress shows");
+            Host.Release("S");
         }
     }
 }

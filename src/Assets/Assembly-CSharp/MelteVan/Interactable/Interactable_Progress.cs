@@ -136,8 +136,8 @@ namespace MelteVan
 
         private void FadeProgressImages(float hideDuration)
         {
-            progressCircleRefs.ProgressCircle.DOFade(0, hideDuration);
-            progressCircleRefs.ProgressIcon.DOFade(0, hideDuration).OnComplete(RecycleProgressCircle);
+            flashProgressTweener = progressCircleRefs.ProgressCircle.DOFade(0, hideDuration);
+            flashIconTweener = progressCircleRefs.ProgressIcon.DOFade(0, hideDuration).OnComplete(RecycleProgressCircle);
         }
 
         private void RecycleProgressCircle()

@@ -111,11 +111,11 @@ namespace MelteVan
             StartCoroutine(PlaySound(0.15f));
             ActivateAnimation();
             BreakActivate();
-            activated = true;
             if (!RemoveKeysFromInventory())
             {
                 return;
             }
+            activated = true;
             UnlockNextLevel();
             LevelManager_Master.Instance.CallEventLevelComplete();
         }
