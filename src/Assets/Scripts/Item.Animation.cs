@@ -112,11 +112,11 @@ namespace MelteVan {
 
 			if (transform.localPosition.y > originValue.y)
             {
-				moveBy = new Vector3(0, -animationPower, 0);
+				moveBy = new Vector3(0, -animationPower * 2, 0);
 			}
 			else if (transform.localPosition.y < originValue.y)
             {
-				moveBy = new Vector3(0, animationPower, 0);
+				moveBy = new Vector3(0, animationPower * 2, 0);
 			}
 			else
 			{
@@ -137,11 +137,11 @@ namespace MelteVan {
 
 			if (transform.localScale.y > originValue.y)
 			{
-				moveBy = new Vector3(0, -animationPower, 0);
+				moveBy = new Vector3(0, -animationPower * 2, 0);
 			}
 			else if (transform.localScale.y < originValue.y)
 			{
-				moveBy = new Vector3(0, animationPower, 0);
+				moveBy = new Vector3(0, animationPower * 2, 0);
 			}
 			else
 			{

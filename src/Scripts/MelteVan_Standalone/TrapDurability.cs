@@ -16,6 +16,7 @@ namespace MelteVan
 
 		private Ferr2DT_PathTerrain[] ferrTerrains;
 		private int originDurability;
+		private int maxDurability;
 		private ParticleSystem[] shatters;
 
 		private Rigidbody2D[] rigidBodies;
@@ -113,7 +114,7 @@ namespace MelteVan
 
 		private void ReplaceBrokenParts(Ferr2DT_PathTerrain terrain)
 		{
-			float healthPercentage = (1 - ((float)durability / (float)originDurability));
+			float healthPercentage = (1 - ((float)durability / (float)maxDurability));
 			float part = 1f / (brokenMaterials.Length + 1);
 			int index = Mathf.FloorToInt(healthPercentage / part) - 1;
 			if (index >= 0)
@@ -135,7 +136,7 @@ namespace MelteVan
 				TearOffLeaf(leafRigidbody);
 				return;
 			}
-			float durabilityPercent = (1 - ((float)durability / (float)originDurability)) * 100f;
+			float durabilityPercent = (1 - ((float)durability / (float)maxDurability)) * 100f;
 			if (durabilityPercent > 10f && UnityEngine.Random.Range(0f, 100f) < 40f)
 			{
 				StartCoroutine(TearOffLeafCoor(leafRigidbody));
@@ -179,6 +180,7 @@ namespace MelteVan
 			float diffPart = 1f + (trapPositionX / Settings.difficultySettings.DiffIncreaseDistance) * Settings.difficultySettings.Traps.durabilityIncreaseProc / 100f;
 
 			durability = Mathf.RoundToInt(originDurability * diffPart);
+			maxDurability = durability;
 		}
 
 		private void FillChilds()

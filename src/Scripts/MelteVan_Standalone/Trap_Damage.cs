@@ -26,6 +26,7 @@ namespace MelteVan
 
 		private void OnEnable()
 		{
+			canDamage = true;
 			trapMaster.EventDoDamage += DoDamage;
 		}
 

@@ -78,7 +78,7 @@ namespace MelteVan
             if (animator != null)
                 animator.SetInteger(AnimatorStateTrapType, 1);
 
-            if (trapParticle != null && topSprite.gameObject.activeInHierarchy)
+            if (trapParticle != null && topSprite != null && topSprite.gameObject.activeInHierarchy)
                 StartCoroutine(PlayParticles());
 
             if (pushDirection == PushDirection.Backward || pushDirection == PushDirection.Up)
@@ -131,7 +131,8 @@ namespace MelteVan
 
             if (topSprite != null)
                 topSprite.gameObject.SetActive(false);
-            animator.SetInteger(AnimatorStateTrapType, 2);
+            if (animator != null)
+                animator.SetInteger(AnimatorStateTrapType, 2);
             yield return new WaitForSeconds(0.5f);
 
             isReady = true;
@@ -144,7 +145,8 @@ namespace MelteVan
             if (topSprite != null)
                 topSprite.gameObject.SetActive(true);
 
-            animator.SetInteger(AnimatorStateTrapType, 2);
+            if (animator != null)
+                animator.SetInteger(AnimatorStateTrapType, 2);
             isReady = true;
         }
     }

@@ -108,8 +108,8 @@ namespace MelteVan
 
         void GenerateChestContent()
         {
-            ResetChest();
             UpdateGoldAmount();
+            ResetChest();
             StartCoroutine(CallInteractableSpawnedAfterDelay());
         }
 
