@@ -59,6 +59,7 @@ namespace MelteVan
 		private void ActivateTrap()
 		{
 			currentEffectIndex = UnityEngine.Random.Range(0, colorShroomEffects.Length);
+			SetShroomColor();
 			StartCoroutine(ChangeEffect(timeToNextEffect));
 		}
 		

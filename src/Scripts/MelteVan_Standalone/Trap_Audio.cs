@@ -112,6 +112,7 @@ namespace MelteVan
 
 		private void Play3DSound(AudioSource audioSource, TrapSound trapSound)
 		{
+			audioSource.DOKill();
 			audioSource.Stop();
 
 			lastTrapSound = trapSound;
@@ -129,7 +130,7 @@ namespace MelteVan
 			{
 				if (trapAudioSource.clip != null)
 				{
-					trapAudioSource.DOFade(0f, lastTrapSound.stopFadeDuration).OnComplete(() =>
+					trapAudioSource.DOFade(0f, sounds[trapAudioSources.IndexOf(trapAudioSource)].stopFadeDuration).OnComplete(() =>
 					{
 						if (this == false)
 						{

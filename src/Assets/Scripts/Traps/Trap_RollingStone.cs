@@ -133,6 +133,7 @@ namespace MelteVan
         private void ResetStone()
         {
             trapTriggered = false;
+            moveStarted = false;
 
             collider2d.isTrigger = false;
             collider2d.enabled = true;

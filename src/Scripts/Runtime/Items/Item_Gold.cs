@@ -57,7 +57,7 @@ namespace MelteVan
 
         private void UpdateGoldSprite()
         {
-            var index = Array.IndexOf(minAmountForSprite, minAmountForSprite.OrderBy(x => x <= goldAmount).Last());
+            var index = Array.IndexOf(minAmountForSprite, minAmountForSprite.Where(x => x <= goldAmount).DefaultIfEmpty(minAmountForSprite.Min()).Max());
             spriteRenderer.sprite = goldSprites[index];
         }
 

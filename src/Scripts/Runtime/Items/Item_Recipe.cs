@@ -35,7 +35,7 @@ namespace MelteVan
             var recipeID = GetRecipeID();
             var recipeCraftData = new RecipeCraftData(recipeID);
 
-            if (GameState.saveData.openedAlchemyRecipes.All(r => r.recipeID != recipeID))
+            if (recipeID != -1 && GameState.saveData.openedAlchemyRecipes.All(r => r.recipeID != recipeID))
             {
                 GameState.saveData.openedAlchemyRecipes.Add(recipeCraftData);
                 Singleton<SocialManager_Master>.Instance.CallEventSaveData();

@@ -44,6 +44,7 @@ namespace MelteVan
 			if (Settings.gameSettings.disableStalactites)
 			{
 				gameObject.SetActive(false);
+				return;
 			}
 
 			ResetTrap();

@@ -89,6 +89,7 @@ namespace MelteVan
 
         private void EnableStoneAnimation()
         {
+            glow.DOKill();
             glow.gameObject.SetActive(true);
             glow.DOColor(Colors.GetChangedAlpha(glow.color, 1), animationDuration);
             for (var a = 0; a < flyingStones.Length; a++)

@@ -63,6 +63,8 @@ namespace MelteVan
         private void OnBecameVisible()
         {
             isVisible = true;
+            foreach (var tween in glowTweener)
+                tween.Kill();
             StartGlowSymbol();
         }
 

@@ -158,10 +158,10 @@ namespace MelteVan
 
             var newPercent = (int) (progressCircleRefs.ProgressCircle.fillAmount * 100 / maxProgressValue);
 
-            if (newPercent >= progressPercent + progressStep)
+            if (newPercent >= progressPercent + progressStep || newPercent >= 100)
             {
                 progressPercent = newPercent;
-                if (newPercent + progressStep > 100)
+                if (newPercent > 100)
                     progressPercent = 100;
 
                 interactableMaster.CallEventProgress(progressPercent);

@@ -93,6 +93,7 @@ namespace MelteVan
         {
             if (doorOpened) return;
 
+            doorOpened = true;
             StartCoroutine(OpenTrapdoorCoor());
         }
         private void PlaySound()

@@ -182,7 +182,7 @@ namespace MelteVan
             chestIsEmpty = false;
             itemFounded = false;
             int spriteIndex = Array.IndexOf(minAmountForSprite,
-                                             minAmountForSprite.OrderBy(x => x <= goldAmount).Last());
+                                             minAmountForSprite.Where(x => x <= goldAmount).DefaultIfEmpty(minAmountForSprite.Min()).Max());
             openChestSprite = openChestSprites[spriteIndex];
             closedChestSprite = closedChestSprites[spriteIndex];
             chestSpriteRenderer.sprite = closedChestSprite;

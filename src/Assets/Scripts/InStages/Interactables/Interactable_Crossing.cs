@@ -46,6 +46,10 @@ namespace MelteVan
         void OnBecameVisible()
         {
             isVisible = true;
+            foreach (var glow in glowTweener)
+            {
+                glow.Kill();
+            }
             StartGlowSymbol();
         }
 
