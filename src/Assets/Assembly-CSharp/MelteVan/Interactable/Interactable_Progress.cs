@@ -136,8 +136,8 @@ namespace MelteVan
 
         private void FadeProgressImages(float hideDuration)
         {
-            progressCircleRefs.ProgressCircle.DOFade(0, hideDuration);
-            progressCircleRefs.ProgressIcon.DOFade(0, hideDuration).OnComplete(RecycleProgressCircle);
+            flashProgressTweener = progressCircleRefs.ProgressCircle.DOFade(0, hideDuration);
+            flashIconTweener = progressCircleRefs.ProgressIcon.DOFade(0, hideDuration).OnComplete(RecycleProgressCircle);
         }
 
         private void RecycleProgressCircle()
@@ -158,10 +158,10 @@ namespace MelteVan
 
             var newPercent = (int) (progressCircleRefs.ProgressCircle.fillAmount * 100 / maxProgressValue);
 
-            if (newPercent >= progressPercent + progressStep)
+            if (newPercent >= progressPercent + progressStep || newPercent >= 100)
             {
                 progressPercent = newPercent;
-                if (newPercent + progressStep > 100)
+                if (newPercent > 100)
                     progressPercent = 100;
 
                 interactableMaster.CallEventProgress(progressPercent);

@@ -46,6 +46,10 @@ namespace MelteVan
         void OnBecameVisible()
         {
             isVisible = true;
+            foreach (var glow in glowTweener)
+            {
+                glow.Kill();
+            }
             StartGlowSymbol();
         }
 
@@ -111,11 +115,11 @@ namespace MelteVan
             StartCoroutine(PlaySound(0.15f));
             ActivateAnimation();
             BreakActivate();
-            activated = true;
             if (!RemoveKeysFromInventory())
             {
                 return;
             }
+            activated = true;
             UnlockNextLevel();
             LevelManager_Master.Instance.CallEventLevelComplete();
         }
