@@ -85,9 +85,9 @@ namespace MelteVan {
         {
 			if (sprites != null)
             {
-				foreach (SpriteRenderer image in sprites)
+				foreach (SpriteRenderer sprite in sprites)
                 {
-					image.enabled = value;
+					sprite.enabled = value;
                 }
             }
 

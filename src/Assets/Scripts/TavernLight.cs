@@ -38,11 +38,11 @@ namespace MelteVan
             {
                 return;
             }
-            float posOrNeg = light.intensity > lightsDict[light]
+            float targetIntensity = light.intensity > lightsDict[light]
                 ? lightsDict[light] - lightIntensitySpread
                 : lightsDict[light] + lightIntensitySpread;
             float duration = Random.Range(durationMin, durationMax);
-            light.DOIntensity(posOrNeg, duration).OnComplete(() => ChangeLightIntensity(light));
+            light.DOIntensity(targetIntensity, duration).OnComplete(() => ChangeLightIntensity(light));
         }
     }
 }

@@ -86,8 +86,8 @@ namespace MelteVan
 			var tutorialNames = FindObjectsOfType<Tutorial_Name>();
 			if (tutorialNames == null) return;
 
-			var scrolllTutorialName = tutorialNames.FirstOrDefault(t => t.tutorialName == "ScrollTutorial");
-			if (scrolllTutorialName != null) scrollTutorial = scrolllTutorialName.GetComponent<Tutorial_Master>();
+			var scrollTutorialName = tutorialNames.FirstOrDefault(t => t.tutorialName == "ScrollTutorial");
+			if (scrollTutorialName != null) scrollTutorial = scrollTutorialName.GetComponent<Tutorial_Master>();
 
 			var potionTutorialName = tutorialNames.FirstOrDefault(t => t.tutorialName == "PotionTutorial");
 			if (potionTutorialName != null) potionTutorial = potionTutorialName.GetComponent<Tutorial_Master>();
@@ -189,7 +189,7 @@ namespace MelteVan
 			Debug.Log("StartLevel 1");
 			Colors.SetAlpha(infoPanel.activeScroll.GetComponentInChildren<Image>(), 0);
 			
-			var texts = slots
+			var itemIDs = slots
 				.Where(t => t.item != null)
 				.Select(t => t.item.id)
 				.ToArray();
@@ -201,7 +201,7 @@ namespace MelteVan
 
 			Debug.Log("StartLevel 2");
 			MasterSingleton<LevelManager_Master>.Instance.CallEventLevelStarted();
-			MasterSingleton<GameManager_Master>.Instance.CallEventFillPotionBar(texts, amounts);
+			MasterSingleton<GameManager_Master>.Instance.CallEventFillPotionBar(itemIDs, amounts);
 			Debug.Log("StartLevel 3");
 			StartCoroutine(HideWindow());
 		}
@@ -247,29 +247,29 @@ namespace MelteVan
 				var slotButtonGameObject = slotButtonPrefab.Spawn(objectivesWindow.itemsLayoutGroup.transform);
 				slotButtonGameObject.transform.localScale = Vector3.one;
 
-				var recipeButtonScript = slotButtonGameObject.GetComponent<SlotButton>();
-				recipeButtonScript.item = item;
-				slotButtons.Add(recipeButtonScript);
+				var slotButton = slotButtonGameObject.GetComponent<SlotButton>();
+				slotButton.item = item;
+				slotButtons.Add(slotButton);
 
 				var actionItem = item;
 				UnityAction onButtonClickAction = null;
 
 				if (item.itemType == ItemTypes.Potion)
 				{
-					onButtonClickAction = () => OnPotionButtonClick(recipeButtonScript, actionItem);
+					onButtonClickAction = () => OnPotionButtonClick(slotButton, actionItem);
 
 					if (firstPotionTransform == null)
-						firstPotionTransform = recipeButtonScript.transform;
+						firstPotionTransform = slotButton.transform;
 				}
 				else if (item.itemType == ItemTypes.Scroll)
 				{
-					onButtonClickAction = () => OnScrollButtonClick(recipeButtonScript, actionItem);
+					onButtonClickAction = () => OnScrollButtonClick(slotButton, actionItem);
 
 					if (firstScrollTransform == null)
-						firstScrollTransform = recipeButtonScript.transform;
+						firstScrollTransform = slotButton.transform;
 				}
 
-				recipeButtonScript.UpdateUI(item, onButtonClickAction);
+				slotButton.UpdateUI(item, onButtonClickAction);
 			}
 		}
 

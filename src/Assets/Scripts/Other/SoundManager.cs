@@ -169,7 +169,7 @@ namespace MelteVan
             return MuteSound ? new AudioSource() : PlaySingle(clip, additionalVolume);
         }
 
-        public AudioSource PlaySingle(AudioClip clip, int additionalVolumeProc = 0)
+        public AudioSource PlaySingle(AudioClip clip, int additionalVolume = 0)
         {
             if (MuteSound) return new AudioSource();
             DeletePlayedAudioSources();
@@ -177,7 +177,7 @@ namespace MelteVan
             source.mute = MuteSound;
             audioSources.Add(source);
             source.clip = clip;
-            source.volume = SoundVolume + additionalVolumeProc * SoundVolume / 100;
+            source.volume = SoundVolume + additionalVolume * SoundVolume / 100;
             source.pitch = GetPitch();
             source.Play();
             return source;

@@ -28,13 +28,13 @@ namespace MelteVan
             if (!enabled)
                 return;
 
-            var rnd = UnityEngine.Random.Range(minScale, maxScale);
-            Debug.Log($"Stalactite scale = {rnd}");
-            transform.localScale = new Vector3(rnd, rnd, 1f);
+            var scale = UnityEngine.Random.Range(minScale, maxScale);
+            Debug.Log($"Stalactite scale = {scale}");
+            transform.localScale = new Vector3(scale, scale, 1f);
 
             foreach (var child in childs)
             {
-                child.localScale = new Vector3(rnd, rnd, 1f);
+                child.localScale = new Vector3(scale, scale, 1f);
             }
         }
 

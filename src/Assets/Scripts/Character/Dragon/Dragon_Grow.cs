@@ -123,13 +123,13 @@ namespace MelteVan
 
         private float GetDistanceMultiplier()
         {
-            float distangeMultiplier = StaticFunctions.Linear(Vector2.Distance(MasterSingleton<Player_Master>.Instance.transform.position, MasterSingleton<Dragon_Master>.Instance.transform.position),
+            float distanceMultiplier = StaticFunctions.Linear(Vector2.Distance(MasterSingleton<Player_Master>.Instance.transform.position, MasterSingleton<Dragon_Master>.Instance.transform.position),
                                                     10, 70,
                                                     1, 0);
-            if (distangeMultiplier > 1) distangeMultiplier = 1;
-            if (distangeMultiplier < 0) distangeMultiplier = 0;
+            if (distanceMultiplier > 1) distanceMultiplier = 1;
+            if (distanceMultiplier < 0) distanceMultiplier = 0;
 
-            return distangeMultiplier;
+            return distanceMultiplier;
         }
 
         private IEnumerator PlayGrowSound()

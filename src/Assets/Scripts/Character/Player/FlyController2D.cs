@@ -127,11 +127,11 @@ namespace MelteVan
         private void ClimbSlope(ref Vector2 moveAmount, float slopeAngle, Vector2 slopeNormal)
         {
             float moveDistanceX = Mathf.Abs(moveAmount.x);
-            float climbmoveAmountY = Mathf.Sin(slopeAngle * Mathf.Deg2Rad) * moveDistanceX;
+            float climbAmountY = Mathf.Sin(slopeAngle * Mathf.Deg2Rad) * moveDistanceX;
 
-            if (moveAmount.y <= climbmoveAmountY)
+            if (moveAmount.y <= climbAmountY)
             {
-                moveAmount.y = climbmoveAmountY;
+                moveAmount.y = climbAmountY;
                 moveAmount.x = Mathf.Cos(slopeAngle * Mathf.Deg2Rad) * moveDistanceX * Mathf.Sign(moveAmount.x);
                 collisions.below = true;
                 collisions.climbingSlope = true;
@@ -167,9 +167,9 @@ namespace MelteVan
                             if (hit.distance - skinWidth - currentFlyHeight <= Mathf.Tan(slopeAngle * Mathf.Deg2Rad) * Mathf.Abs(moveAmount.x))
                             {
                                 float moveDistanceX = Mathf.Abs(moveAmount.x);
-                                float descendmoveAmountY = Mathf.Sin(slopeAngle * Mathf.Deg2Rad) * moveDistanceX;
+                                float descendAmountY = Mathf.Sin(slopeAngle * Mathf.Deg2Rad) * moveDistanceX;
                                 moveAmount.x = Mathf.Cos(slopeAngle * Mathf.Deg2Rad) * moveDistanceX * Mathf.Sign(moveAmount.x);
-                                moveAmount.y -= descendmoveAmountY;
+                                moveAmount.y -= descendAmountY;
 
                                 collisions.slopeAngle = slopeAngle;
                                 collisions.descendingSlope = true;
