@@ -74,7 +74,7 @@ namespace MelteVan
             MasterSingleton<Dragon_Master>.Instance.CallEventStopMove();
             StartCoroutine(StartMove());
 
-            if (MasterSingleton<Dragon_Master>.Instance.DistanceToPLayer > maxAttackDistance) return;
+            if (MasterSingleton<Dragon_Master>.Instance.DistanceToPlayer > maxAttackDistance) return;
             
             StartCoroutine(DoDamage());
         }

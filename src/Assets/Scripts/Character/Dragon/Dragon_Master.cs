@@ -25,7 +25,7 @@ namespace MelteVan
 
         private Dragon_FollowPath dragonFollowPath;
 
-        public float DistanceToPLayer => dragonFollowPath.GetDistanceToPlayer();
+        public float DistanceToPlayer => dragonFollowPath.GetDistanceToPlayer();
 
         protected override void OnEnable()
         {

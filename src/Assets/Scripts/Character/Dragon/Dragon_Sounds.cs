@@ -20,7 +20,7 @@ namespace MelteVan
 
         private void OnEnable()
         {
-            MasterSingleton<Dragon_Master>.Instance.EventPlaySound += EventPlaySound;
+            MasterSingleton<Dragon_Master>.Instance.EventPlaySound += PlaySound;
             MasterSingleton<Dragon_Master>.Instance.EventPlayStepSound += PlayStepSound;
         }
 
@@ -28,7 +28,7 @@ namespace MelteVan
         {
             if (MasterSingleton<Dragon_Master>.Instance == null) return;
 
-            MasterSingleton<Dragon_Master>.Instance.EventPlaySound -= EventPlaySound;
+            MasterSingleton<Dragon_Master>.Instance.EventPlaySound -= PlaySound;
             MasterSingleton<Dragon_Master>.Instance.EventPlayStepSound -= PlayStepSound;
         }
 
@@ -37,7 +37,7 @@ namespace MelteVan
             CreateAudioSources();
         }
 
-        private void EventPlaySound(int soundIndex)
+        private void PlaySound(int soundIndex)
         {
             Play3DSound(audioSources[soundIndex], dragonSounds[soundIndex]);
         }

@@ -8,7 +8,7 @@ namespace MelteVan
         Interactable_Master interactableMaster;
         bool interactStarted;
         Player_Controller playerController;
-        Controller2D Controller2d;
+        Controller2D controller2D;
         Interactable_Chest interactableChest;
         Interactable_Obelisk interactableObelisk;
         bool interactDisabled;
@@ -42,7 +42,7 @@ namespace MelteVan
             interactableChest = GetComponent<Interactable_Chest>();
             interactableObelisk = GetComponent<Interactable_Obelisk>();
             playerController = Player_Master.Instance.GetComponent<Player_Controller>();
-            Controller2d = Player_Master.Instance.GetComponent<Controller2D>();
+            controller2D = Player_Master.Instance.GetComponent<Controller2D>();
         }
 
         void OnCollisionStay2D(Collision2D collision)
@@ -55,7 +55,7 @@ namespace MelteVan
             {
                 return;
             }
-            if (Player_Master.Instance.AlmostDead || playerController.stunned || !Controller2d.collisions.above)
+            if (Player_Master.Instance.AlmostDead || playerController.stunned || !controller2D.collisions.above)
             {
                 return;
             }
@@ -88,7 +88,7 @@ namespace MelteVan
             {
                 return;
             }
-            if (Player_Master.Instance.AlmostDead || playerController.stunned || !Controller2d.collisions.below)
+            if (Player_Master.Instance.AlmostDead || playerController.stunned || !controller2D.collisions.below)
             {
                 return;
             }
