@@ -19,7 +19,7 @@ namespace MelteVan {
 		public bool useOnPickup;
 		public float usingTime;
 		public bool realTime;
-		public global::Currencies currency;
+		public Currencies currency;
 		public int price;
 		public int score;
 		public string pickUpSound;
@@ -240,9 +240,9 @@ namespace MelteVan {
 			{
 				switch (currency)
 				{
-					case global::Currencies.Gold:
+					case Currencies.Gold:
 						return Settings.spriteLibrary.coinImage;
-                    case global::Currencies.Crystal:
+                    case Currencies.Crystal:
                         return Settings.spriteLibrary.crystalImage;
 					default:
 						return null;

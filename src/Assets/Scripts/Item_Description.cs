@@ -86,11 +86,11 @@ namespace MelteVan {
             var itemSlot = itemData.gameObject.transform.parent.GetComponent<Inventory_Slot>();
             if (itemSlot != null)
             {
-                if (itemData.itemStack.item.currency == global::Currencies.Gold)
+                if (itemData.itemStack.item.currency == Currencies.Gold)
                 {
                     Inventory_Master.Instance.CallEventIncreaseGold(itemData.itemStack.item.price/2);
                 }
-                else if (itemData.itemStack.item.currency == global::Currencies.Crystal)
+                else if (itemData.itemStack.item.currency == Currencies.Crystal)
                 {
                     Inventory_Master.Instance.CallEventIncreaseCrystals(itemData.itemStack.item.price / 2);
                 }
