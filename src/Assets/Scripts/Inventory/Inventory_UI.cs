@@ -89,12 +89,12 @@ namespace MelteVan
         void SpawnSlots() //When start. create slots visually.
         {
             slots = new List<Inventory_Slot>();
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < Inventory_Items.CharacterSlotCount; i++)
             {
                 slots.Add(inventoryWindowRefs.slots[i]);
             }
         
-            for (int i = 5; i < inventoryItems.slots.Count; i++)
+            for (int i = Inventory_Items.CharacterSlotCount; i < inventoryItems.slots.Count; i++)
             {
                 SpawnSlot(i);
             }
@@ -116,7 +116,7 @@ namespace MelteVan
         private void AddItemIntoSlot(ItemStack itemStack, int slotIndex)
         {
             var inventoryItem = MasterSingleton<PrefabContainer>.Instance.GetPrefab(PrefabNames.InventoryItem);
-            GameObject itemObj = inventoryItem.Spawn(slots[slotIndex].transform, Vector2.zero) as GameObject;
+            GameObject itemObj = inventoryItem.Spawn(slots[slotIndex].transform, Vector2.zero);
             itemObj.transform.localScale = inventoryItem.transform.localScale;
             itemObj.GetComponent<RectTransform>().sizeDelta = inventoryItem.GetComponent<RectTransform>().sizeDelta;
             var inventoryItemRefs = itemObj.GetComponent<InventoryItemRefs>();

@@ -116,7 +116,7 @@ namespace MelteVan
 			}
 			Singleton<SocialManager_Master>.Instance.CallEventSaveData();
 
-			if (GameState.currentLevelIndex == 3)
+			if (GameState.currentLevelIndex == GameState.LevelsPerEpisode)
 			{
 				ShowFinalScreen();
 				return;
@@ -155,7 +155,7 @@ namespace MelteVan
 
 		private void EarnAchievements()
 		{
-			if (GameState.currentLevelIndex >= 3 || GameState.currentEpisodeIndex > 1)
+			if (GameState.currentLevelIndex >= GameState.LevelsPerEpisode || GameState.currentEpisodeIndex > 1)
 				MasterSingleton<Achievements_Master>.Instance.CallEventEarnAchievement("Invulnerable");
 		}
 

@@ -139,7 +139,7 @@ namespace MelteVan
 
         void UnlockNextLevel()
         {
-            if (GameState.currentLevelIndex == 3)
+            if (GameState.currentLevelIndex == GameState.LevelsPerEpisode)
             {
                 return;
             }
