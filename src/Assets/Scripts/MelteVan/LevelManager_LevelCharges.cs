@@ -290,10 +290,8 @@ namespace MelteVan
 
 		private SlotButton GetSlotButtonByItem(Item item)
 		{
-			var slotButton = slotButtons.Where(t => t.item == item)
+			return slotButtons.Where(t => t.item == item)
 				.FirstOrDefault();
-
-			return slotButton;
 		}
 
 		private void UpdateBuySlotButtonVisibility()

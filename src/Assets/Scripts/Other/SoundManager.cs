@@ -102,9 +102,8 @@ namespace MelteVan
         private void FillStandAloneAudioSources(Scene scene, LoadSceneMode mode)
         {
             standAloneAudioSources.Clear();
-            var sources = FindObjectsOfType<AudioSource>().Where(source => source.gameObject != gameObject)
+            standAloneAudioSources = FindObjectsOfType<AudioSource>().Where(source => source.gameObject != gameObject)
                 .ToList();
-            standAloneAudioSources = sources;
             UpdateStandAloneAudioSources();
         }
 

@@ -100,13 +100,12 @@ namespace MelteVan
 		GameObject GetButtonImage (ShopItem shopItem)
 		{
 
-			GameObject itemImage = shopWindowRefs.shopContentGrid.transform
+			return shopWindowRefs.shopContentGrid.transform
 				.Cast<Transform> ()
 				.Select (child => child.GetComponent<ShopButton> ())
 				.Where (shopButton => shopButton.shopItem == shopItem)
 				.Select (shopButton => shopButton.gameObject.transform.Find ("Item Images").gameObject)
 				.FirstOrDefault ();
-			return itemImage;
 		}
 	}
 }
