@@ -88,7 +88,7 @@ namespace MelteVan
         /// <summary>
         /// Fetch all items by itemType and/or maxRarity
         /// </summary>
-        public static Item[] FetchItems(ItemTypes[] itemType, int maxRarity)
+        public static Item[] FetchItems(ItemTypes[] itemTypes, int maxRarity)
         {
             if (database == null && !isInitializing)
             {
@@ -99,7 +99,7 @@ namespace MelteVan
                 return null;
             
             if (database != null)
-                return database.Where(item => item.rarity <= maxRarity && itemType.Contains(item.itemType)).OrderBy(item => item.level)
+                return database.Where(item => item.rarity <= maxRarity && itemTypes.Contains(item.itemType)).OrderBy(item => item.level)
                                .ThenBy(item => item.slug).Select(item => item).ToArray();
             return new Item[] { };
         }
