@@ -171,7 +171,7 @@ namespace MelteVan {
         
         /////////////////////////////////////  Show/Hide: handling   ///////////////////////////////////// 
         
-        private void HideRogueElements(int arg1, float arg2) {
+        private void HideRogueElements(int sceneIndex, float loadDelay) {
             HideRogueBarDrawer();
             HideRogueBarSingle();
         }

@@ -11,7 +11,7 @@ namespace MelteVan {
         
         private void OnEnable() {
             MasterSingleton<GameManager_Master>.Instance.EventRateUs += RateUs;
-            MasterSingleton<GameManager_Master>.Instance.EventShareText += OтTextSharingClick;
+            MasterSingleton<GameManager_Master>.Instance.EventShareText += OnTextSharingClick;
         }
 
         private void OnDisable() {
@@ -19,10 +19,10 @@ namespace MelteVan {
                 return;
             }
             MasterSingleton<GameManager_Master>.Instance.EventRateUs -= RateUs;
-            MasterSingleton<GameManager_Master>.Instance.EventShareText -= OтTextSharingClick;
+            MasterSingleton<GameManager_Master>.Instance.EventShareText -= OnTextSharingClick;
         }
 
-        public void OтTextSharingClick(string subject, string body, bool captureScreenshoot) {
+        public void OnTextSharingClick(string subject, string body, bool captureScreenshoot) {
             StartCoroutine(ShareAndroidText(subject, body));
         }
 
@@ -83,19 +83,19 @@ namespace MelteVan {
                 return false;
             }
 
-            float alchemyMix = GameState.saveData.highMiles.Count > 0 ? GameState.saveData.highMiles[0] : 0;
+            float highestMiles = GameState.saveData.highMiles.Count > 0 ? GameState.saveData.highMiles[0] : 0;
             int completedDailyQuests = GameState.saveData.dailyQuests.Count(q => q.isCompleted);
             return GameState.saveData.rewardedDays > 2
-                   || alchemyMix > 1000f
+                   || highestMiles > 1000f
                    || GameState.saveData.openedAlchemyRecipes.Count > 2
                    || completedDailyQuests > 0;
         }
 
         private int GetDaysFromStartingPoint() {
-            System.DateTime s = new System.DateTime(2017, 01, 01);
-            System.DateTime n = System.DateTime.Now;
-            System.TimeSpan i = n - s;
-            return (int) i.TotalDays;
+            System.DateTime startingPoint = new System.DateTime(2017, 01, 01);
+            System.DateTime now = System.DateTime.Now;
+            System.TimeSpan elapsed = now - startingPoint;
+            return (int) elapsed.TotalDays;
         }
     }
 }
