@@ -24,14 +24,14 @@ namespace MelteVan
             dustPrefab = MasterSingleton<PrefabContainer>.Instance.GetPrefab(PrefabNames.Dust);
         }
 
-        public void SpawnDustUnderLeftFoot(float a)
+        public void SpawnDustUnderLeftFoot(float angle)
         {
-            dustPrefab.Spawn(levelElementsRefs.tempParent.transform, leftFoot.position, Quaternion.Euler(0, 0, a)).Recycle(destroyTime);
+            dustPrefab.Spawn(levelElementsRefs.tempParent.transform, leftFoot.position, Quaternion.Euler(0, 0, angle)).Recycle(destroyTime);
         }
 
-        public void SpawnDustUnderRightFoot(float a)
+        public void SpawnDustUnderRightFoot(float angle)
         {
-            dustPrefab.Spawn(levelElementsRefs.tempParent.transform, rightFoot.position, Quaternion.Euler(0, 0, a)).Recycle(destroyTime);
+            dustPrefab.Spawn(levelElementsRefs.tempParent.transform, rightFoot.position, Quaternion.Euler(0, 0, angle)).Recycle(destroyTime);
         }
     }
 }

@@ -37,13 +37,13 @@ namespace MelteVan
         {
             torchTransform.position = fireAnchor.position + zOffset;
             float horizontalStrike = -playerController.velocity.x / 15f;
-            float vertivalStrike = -playerController.velocity.y / 15f;
+            float verticalStrike = -playerController.velocity.y / 15f;
             var velocityModule = torch.velocityOverLifetime;
             velocityModule.x = horizontalStrike;
-            velocityModule.y = vertivalStrike;
+            velocityModule.y = verticalStrike;
             var forceModule = torch.forceOverLifetime;
             forceModule.x = horizontalStrike;
-            forceModule.y = vertivalStrike == 0 ? 1.3f : vertivalStrike;
+            forceModule.y = verticalStrike == 0 ? 1.3f : verticalStrike;
         }
     }
 }

@@ -10,7 +10,7 @@ namespace MelteVan
         private const float baseDamage = 10f;
         [HideInInspector] public float dynamicDamage;
 
-        private const float critMiltiplier = 1.5f;
+        private const float critDamageMultiplier = 1.5f;
         private const float baseCritChance = 1f;
         [HideInInspector] public float dynamicCritChance;
 
@@ -94,7 +94,7 @@ namespace MelteVan
             var critMultiplier = 1f;
             if (UnityEngine.Random.Range(1f, 2f) < dynamicCritChance)
             {
-                critMultiplier = critMiltiplier;
+                critMultiplier = critDamageMultiplier;
             }
 
             int damage = Mathf.FloorToInt(dynamicDamage * critMultiplier);

@@ -12,7 +12,7 @@ namespace MelteVan
 
         private List<PlayerBuff> buffs;
         private float lastGameTimeScale;
-        private Controller2D playerController;
+        private Controller2D controller;
         private Dictionary<PrefabNames, GameObject> spawnedEffects;
 
         void OnEnable()
@@ -37,7 +37,7 @@ namespace MelteVan
             this.buffs = new List<PlayerBuff>();
             this.bonuses = new List<PlayerBuff>();
             this.spawnedEffects = new Dictionary<PrefabNames, GameObject>();
-            this.playerController = GetComponent<Controller2D>();
+            this.controller = GetComponent<Controller2D>();
         }
 
         void AddPlayerBuff(PlayerBuff playerBuff)
@@ -99,7 +99,7 @@ namespace MelteVan
             switch (effectType)
             {
                 case BuffTypes.Gecko:
-                    this.playerController.collisionMask |= 1 << 24;
+                    this.controller.collisionMask |= 1 << 24;
                     break;
                 case BuffTypes.Time:
                     if (buffs.Count(b => b.buffType == BuffTypes.Time) == 1)
@@ -116,7 +116,7 @@ namespace MelteVan
             {
                 case BuffTypes.Gecko:
                     if (!buffs.Any(b => b.buffType == BuffTypes.Gecko))
-                        playerController.collisionMask ^= 1 << 24;
+                        controller.collisionMask ^= 1 << 24;
                     break;
                 case BuffTypes.Time:
                     MasterSingleton<GameManager_Master>.Instance.CallEventSetTimeScale(lastGameTimeScale);
