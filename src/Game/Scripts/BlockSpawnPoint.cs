@@ -114,8 +114,8 @@ namespace MelteVan
         {
             UpdateNoobModeState(blockPosition.x);
 
-            var spawnSettings = spawnPointSlots.Where(s => s.minMile <= blockPosition.x).ToArray().Shuffle();
-            foreach (var slot in spawnSettings)
+            var slots = spawnPointSlots.Where(s => s.minMile <= blockPosition.x).ToArray().Shuffle();
+            foreach (var slot in slots)
             {
                 if (GetSlotWeight(slot) <= elementsWeights[spawnPointType])
                 {

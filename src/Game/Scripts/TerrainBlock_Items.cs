@@ -35,13 +35,13 @@ namespace MelteVan
 
         void SpawnItems(Vector3 blockPosition)
         {
-            var point = spawnPoints.Shuffle();
+            var points = spawnPoints.Shuffle();
 
             // if no enabled point zero items will be created
-            foreach (var p in point)
+            foreach (var p in points)
                 p.gameObject.SetActive(false);
 
-            foreach (var place in point)
+            foreach (var place in points)
             {
                 if (blockPosition.x < herbsSpawnSettings.itemSpawnMinMiles) continue;
 
