@@ -24,7 +24,7 @@ namespace MelteVan
         private float originScaleX;
         private float originScaleY;
         private float playerDistance;
-        public global::RaycastController.RaycastOrigins raycastOrigins; //For shadow balance on ramp to not to fall down
+        public RaycastController.RaycastOrigins raycastOrigins; //For shadow balance on ramp to not to fall down
 
         private void Start()
         {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace MelteVan
 {
@@ -144,7 +143,6 @@ namespace MelteVan
 
         private void CheckAsserts()
         {
-            int scene = SceneManager.GetActiveScene().buildIndex;
         }
 
         private float GetDistanceAdjustment()

@@ -104,7 +104,7 @@ namespace MelteVan
         /// </summary>
         private IEnumerator WaitStunEnd()
         {
-            float reduction = (float)(stunDuration * (stunDurationReduction - 1));
+            float reduction = stunDuration * (stunDurationReduction - 1);
             yield return new WaitForSeconds(stunDuration - reduction);
             playerController.stunned = false;
             stunParticle.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);

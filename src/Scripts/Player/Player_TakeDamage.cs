@@ -58,7 +58,7 @@ namespace MelteVan
             
             UpdateAchievements();
 
-            float reduction = (float)(damageAmount * (damageReduction - 1));
+            float reduction = damageAmount * (damageReduction - 1);
             MasterSingleton<Player_Master>.Instance.CallEventHealthDeduction(damageAmount - Mathf.RoundToInt(reduction));
 
             PlaySound();

@@ -95,8 +95,7 @@ namespace MelteVan
 
         void ApplyBuffEffect(PlayerBuff playerBuff)
         {
-            var effectType = playerBuff.buffType;
-            switch (effectType)
+            switch (playerBuff.buffType)
             {
                 case BuffTypes.Gecko:
                     this.controller.collisionMask |= 1 << 24;
