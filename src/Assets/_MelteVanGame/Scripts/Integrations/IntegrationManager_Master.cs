@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using EasyMobile;
 using Firebase;
-using Talvafen.Utils;
 using UnityEngine;
 
 namespace MelteVan

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Firebase;
 using Firebase.Analytics;
-using Talvafen.Utils;
 using com.adjust.sdk;
 using Facebook.Unity;
 using Tapdaq;
