@@ -5,13 +5,13 @@ namespace MelteVan
     public class LevelManager_Master : MasterSingleton<LevelManager_Master>
     {
         // Linked components
-        private LevelManager_Score gameManagerScore;
-        private LevelManager_Mileage gameManagerMileage;
+        private LevelManager_Score levelManagerScore;
+        private LevelManager_Mileage levelManagerMileage;
 
         [HideInInspector]
         public bool levelFailed;
 
-        public int Miles => gameManagerMileage.miles;
+        public int Miles => levelManagerMileage.miles;
 
         // Events
         public event System.Action<int> EventIncreaseScore;
@@ -52,8 +52,8 @@ namespace MelteVan
 
         void SetInitialReferences()
         {
-            gameManagerScore = GetComponent<LevelManager_Score>();
-            gameManagerMileage = GetComponent<LevelManager_Mileage>();
+            levelManagerScore = GetComponent<LevelManager_Score>();
+            levelManagerMileage = GetComponent<LevelManager_Mileage>();
         }
 
         // ----------------------------------------
