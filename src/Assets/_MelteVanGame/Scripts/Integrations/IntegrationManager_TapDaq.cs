@@ -57,7 +57,7 @@ namespace MelteVan
             TDCallbacks.CustomEvent += OnCustomEvent;
             TDCallbacks.AdClosed += OnAdClosed;
 
-            Singleton<IntegrationManager_Master>.Instance.EventShowRewardedVideo += EventShowRewardedVideo;
+            Singleton<IntegrationManager_Master>.Instance.EventShowRewardedVideo += ShowRewardedVideo;
             Singleton<IntegrationManager_Master>.Instance.EventShowInterstitialVideo += OnShowInterstitialVideo;
             Singleton<IntegrationManager_Master>.Instance.EventShowOfferwall += ShowOfferwall;
 
@@ -88,7 +88,7 @@ namespace MelteVan
 
             if (Singleton<IntegrationManager_Master>.Instance != null)
             {
-                Singleton<IntegrationManager_Master>.Instance.EventShowRewardedVideo -= EventShowRewardedVideo;
+                Singleton<IntegrationManager_Master>.Instance.EventShowRewardedVideo -= ShowRewardedVideo;
                 Singleton<IntegrationManager_Master>.Instance.EventShowInterstitialVideo -= OnShowInterstitialVideo;
                 Singleton<IntegrationManager_Master>.Instance.EventShowOfferwall -= ShowOfferwall;
             }
@@ -269,7 +269,7 @@ namespace MelteVan
             MasterSingleton<Analytics_Master>.Instance.CallEventSendAnalyticsEvent(eventName, parameters);
         }
 
-        private void EventShowRewardedVideo(Action<int> successCallback)
+        private void ShowRewardedVideo(Action<int> successCallback)
         {
             if (!connected)
             {
