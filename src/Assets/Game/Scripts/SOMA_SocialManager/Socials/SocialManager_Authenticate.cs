@@ -108,7 +108,7 @@ namespace MelteVan
             return !PlayerPrefsHelper.GetBool(GamePrefs.SocialConnected, true);
         }
 
-        void HandleUpdateAccountWindow(Scene arg0, LoadSceneMode arg1)
+        void HandleUpdateAccountWindow(Scene scene, LoadSceneMode mode)
         {
             accountWindowRefs = SceneReferences.GetReference<AccountWindowRefs>();
             UpdateAccountWindow();
