@@ -91,11 +91,11 @@ namespace MelteVan
 
         private void SpawnProgress()
         {
-            var item = PrefabContainer.Instance.GetPrefab(PrefabNames.InteractableProgress).Spawn();
-            item.transform.position = Player_Master.Instance.transform.position + progressOffset;
-            item.transform.localScale = Vector3.one;
-            item.transform.parent = transform;
-            progressCircleRefs = item.GetComponent<ProgressCircleRefs>();
+            var progressObject = PrefabContainer.Instance.GetPrefab(PrefabNames.InteractableProgress).Spawn();
+            progressObject.transform.position = Player_Master.Instance.transform.position + progressOffset;
+            progressObject.transform.localScale = Vector3.one;
+            progressObject.transform.parent = transform;
+            progressCircleRefs = progressObject.GetComponent<ProgressCircleRefs>();
             progressCircleRefs.ProgressCircle.fillAmount = 0;
             progressCircleRefs.ProgressCircle.color = progressCircleRefs.originColor;
             Colors.SetAlpha(progressCircleRefs.ProgressCircle, 1);
