@@ -14,10 +14,10 @@ namespace MelteVan
 
     private void Awake()
     {
-      FillSpawnPointsDictionary();
+      FillSpawnPoints();
     }
 
-    private void FillSpawnPointsDictionary()
+    private void FillSpawnPoints()
     {
       var points = GetComponentsInChildren<BlockSpawnPoint>();
 

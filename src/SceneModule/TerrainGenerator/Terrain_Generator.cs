@@ -60,7 +60,7 @@ namespace MelteVan
     {
       MasterSingleton<Terrain_Master>.Instance.EventRightHookPositionChanged += ReconnectRightBlocks;
 
-      MasterSingleton<LevelManager_Master>.Instance.EventShowLevelResults += LogBlockSpawnStatictics;
+      MasterSingleton<LevelManager_Master>.Instance.EventShowLevelResults += LogBlockSpawnStatistics;
     }
 
     private void OnDisable()
@@ -68,7 +68,7 @@ namespace MelteVan
       MasterSingleton<Terrain_Master>.Instance.EventRightHookPositionChanged -= ReconnectRightBlocks;
 
       if (MasterSingleton<LevelManager_Master>.Instance != null)
-        MasterSingleton<LevelManager_Master>.Instance.EventShowLevelResults -= LogBlockSpawnStatictics;
+        MasterSingleton<LevelManager_Master>.Instance.EventShowLevelResults -= LogBlockSpawnStatistics;
     }
 
     private void Start()
@@ -119,7 +119,7 @@ namespace MelteVan
       if (!debugTerrainInfoRefs.gameObject.activeSelf)
         debugTerrainInfoRefs.gameObject.SetActive(true);
 
-      var info = GetBlockIndexUnderPlayer();
+      var info = GetBlockInfoUnderPlayer();
 
       debugTerrainInfoRefs.terrainNameText.text = $"Current Block Name: <b>{info.BlockName}</b> on {info.spawnPositionX} miles";
       debugTerrainInfoRefs.trapWeightInfoText.text = $"Traps weight spawned/max: <b>{info.TrapWeightSpawned}/{info.TrapWeight}</b>";
@@ -147,7 +147,7 @@ namespace MelteVan
       return fullText;
     }
 
-    private void LogBlockSpawnStatictics()
+    private void LogBlockSpawnStatistics()
     {
       if (Settings.gameSettings == null || !Settings.gameSettings.showDebugTerrainInfo)
         return;
@@ -177,7 +177,7 @@ namespace MelteVan
       MasterSingleton<Terrain_Master>.Instance.blocksDebugInfo.Add(info);
     }
 
-    private BlockDebugInfo GetBlockIndexUnderPlayer()
+    private BlockDebugInfo GetBlockInfoUnderPlayer()
     {
       var playerPositionX = Player_Master.Instance.transform.position.x;
 
@@ -354,12 +354,12 @@ namespace MelteVan
         hasFreeInstance = value.Any(b => !b.gameObject.activeInHierarchy);
       }
 
-      var isLeastBlock = GetLowUsedBocks().Contains(blockSlot.terrainBlockMaster.blockNumber);
+      var isLeastBlock = GetLowUsedBlocks().Contains(blockSlot.terrainBlockMaster.blockNumber);
 
       return isChance && hasFreeInstance && isLeastBlock;
     }
 
-    private List<string> GetLowUsedBocks()
+    private List<string> GetLowUsedBlocks()
     {
       return blockSpawnStatistics.OrderBy(entry => entry.Value).Select(entry => entry.Key).Take(3).ToList();
     }
