@@ -175,10 +175,10 @@ namespace MelteVan
             }
 
             MasterSingleton<GameManager_Master>.Instance.CallEventAddReward(rewards[winnerIndex]);
-            MasterSingleton<GameManager_Master>.Instance.CallEventShowReward(rewards[winnerIndex], CloseDailyRewardWindow);
+            MasterSingleton<GameManager_Master>.Instance.CallEventShowReward(rewards[winnerIndex], CloseFortuneWheelWindow);
             Singleton<SocialManager_Master>.Instance.CallEventSaveData();
         }
-        void CloseDailyRewardWindow()
+        void CloseFortuneWheelWindow()
         {
             DoozyUI.UIManager.HideUiElement(fortuneWheelElement.elementName, fortuneWheelElement.elementCategory);
         }

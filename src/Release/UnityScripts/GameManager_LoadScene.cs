@@ -112,16 +112,16 @@ namespace MelteVan
                 yield return null;
             }
 
-            if (SceneManager.GetActiveScene().buildIndex == 3)
+            if (SceneManager.GetActiveScene().buildIndex == (int)SceneIndex.Menu)
             {
-                StartCoroutine(LogAppOpenEvent(operation));
+                StartCoroutine(ActivateSceneAfterDelay(operation));
             }
             else
             {
                 operation.allowSceneActivation = true;
             }
         }
-        IEnumerator<WaitForSeconds> LogAppOpenEvent(AsyncOperation operation)
+        IEnumerator<WaitForSeconds> ActivateSceneAfterDelay(AsyncOperation operation)
         {
             yield return new WaitForSeconds(0.5f);
 

@@ -6,7 +6,7 @@ namespace MelteVan
     {
         void OnEnable()
         {
-            MasterSingleton<GameManager_Master>.Instance.EventSendLocalNotification += SendNotififcation;
+            MasterSingleton<GameManager_Master>.Instance.EventSendLocalNotification += SendNotification;
         }
         void OnDisable()
         {
@@ -15,14 +15,14 @@ namespace MelteVan
                 return;
             }
 
-            MasterSingleton<GameManager_Master>.Instance.EventSendLocalNotification -= SendNotififcation;
+            MasterSingleton<GameManager_Master>.Instance.EventSendLocalNotification -= SendNotification;
         }
         void Awake()
         {
             global::LocalNotification.ClearNotifications();
         }
 
-        public  void SendNotififcation(Notification notification)
+        public  void SendNotification(Notification notification)
         {
             if (!GameState.saveData.notifications)
             {

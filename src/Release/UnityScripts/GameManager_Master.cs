@@ -11,7 +11,7 @@ namespace MelteVan
         public delegate void GameManagerArrayEventHandler(int[] items, int[] amount);
         public delegate void GameManagerBoolEventHandler(bool value);
         public delegate void GameManagerFloatEventHandler(float value);
-        public delegate void GameManagerStringDoubleEventHandler(Achievement achievement, int doubleValue);
+        public delegate void GameManagerAchievementProgressEventHandler(Achievement achievement, int progress);
         public delegate void GameManagerSceneEventHandler(int sceneIndex, float loadDelay);
         public delegate void GameManagerNotificationWithTitleEventHandler(string titleTerm, string notificationTerm, Color color, float lifeTime);
         public delegate void GameManagerNotificationEventHandler(string notificationTerm, Color color, float lifeTime);
@@ -44,8 +44,8 @@ namespace MelteVan
         public event System.Action EventHideShopNotification;
         public event System.Action EventShowAlchemyNotification;
         public event GameManagerButtonEventHandler EventUIButtonClicked;
-        public event GameManagerStringDoubleEventHandler EventReportProgress;
-        public event GameManagerStringDoubleEventHandler EventIncrementProgress;
+        public event GameManagerAchievementProgressEventHandler EventReportProgress;
+        public event GameManagerAchievementProgressEventHandler EventIncrementProgress;
         public event System.Action<int> EventSelectEpisode;
         public event System.Action<int> EventAddExtraCourage;
         public event System.Action<int> EventIncreaseCourage;
