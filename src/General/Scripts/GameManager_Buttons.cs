@@ -95,11 +95,10 @@ namespace MelteVan
             if (navigateFromLevel)
             {
                 SoundManager.Instance.StopPlayAllSfx();
-                MasterSingleton<GameManager_Master>.Instance.CallEventLoadSceneWithoutSplash(3, -1f);
+                MasterSingleton<GameManager_Master>.Instance.CallEventLoadSceneWithoutSplash((int)SceneIndex.Menu, -1f);
                 return;
             }
-            var levelModifier = 1f;
-            MasterSingleton<GameManager_Master>.Instance.CallEventLoadSceneWithoutSplash(GameState.saveData.tutorialFinished ? 3 : 4, levelModifier);
+            MasterSingleton<GameManager_Master>.Instance.CallEventLoadSceneWithoutSplash(GameState.saveData.tutorialFinished ? (int)SceneIndex.Menu : 4, 1f);
         }
     }
 }

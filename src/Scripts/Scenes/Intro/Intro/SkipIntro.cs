@@ -48,7 +48,7 @@ namespace MelteVan
         {
             if (GameState.showIntroFromTavern)
             {
-                SceneManager.LoadScene(3);
+                SceneManager.LoadScene((int)SceneIndex.Menu);
             }
             else if (!introSkipped)
             {
@@ -78,7 +78,7 @@ namespace MelteVan
         {
             PlayerPrefsHelper.Save(GamePrefs.IntroShowed, true);
 
-            LoadingScreenManager.LoadScene(GameState.saveData.tutorialFinished ? 3 : 4);
+            LoadingScreenManager.LoadScene(GameState.saveData.tutorialFinished ? (int)SceneIndex.Menu : 4);
         }
 
         private IEnumerator ShowSkipButtonAfterDelay()
