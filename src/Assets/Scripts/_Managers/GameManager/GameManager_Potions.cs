@@ -50,7 +50,7 @@ namespace MelteVan {
             potionBarRefs.potionBarCanvasGroup.gameObject.SetActive(true);
             try {
                 if (GameState.saveData.potionBarLength == 0) {
-                    GameState.saveData.potionBarLength = 4;
+                    GameState.saveData.potionBarLength = SaveData.StartPotionBarLength;
                 }
 
                 SpawnPotionSlots();
@@ -81,17 +81,17 @@ namespace MelteVan {
         }
 
         private void UpdatePotionBarPosition() {
-            float paralax = 0.5f;
-            float warrior = 0.3f;
+            float sideAnchorY = 0.5f;
+            float bottomAnchorX = 0.3f;
 
             RectTransform positionPanel = potionBarRefs.potionBar;
             GridLayoutGroup barLayoutGroup = potionBarRefs.GetComponent<GridLayoutGroup>();
             switch (GameState.saveData.potionBarPosition) {
                 case 0:
                     //Left side
-                    positionPanel.anchorMin = new Vector2(0, paralax);
-                    positionPanel.anchorMax = new Vector2(0, paralax);
-                    positionPanel.pivot = new Vector2(0, paralax);
+                    positionPanel.anchorMin = new Vector2(0, sideAnchorY);
+                    positionPanel.anchorMax = new Vector2(0, sideAnchorY);
+                    positionPanel.pivot = new Vector2(0, sideAnchorY);
                     positionPanel.sizeDelta = new Vector2(barLayoutGroup.cellSize.x, (barLayoutGroup.cellSize.y + barLayoutGroup.spacing.y) * slots.Count);
                     positionPanel.anchoredPosition = new Vector2(80, 0);
                     barLayoutGroup.startAxis = GridLayoutGroup.Axis.Vertical;
@@ -99,9 +99,9 @@ namespace MelteVan {
                     break;
                 case 1:
                     //Right side
-                    positionPanel.anchorMin = new Vector2(1, paralax);
-                    positionPanel.anchorMax = new Vector2(1, paralax);
-                    positionPanel.pivot = new Vector2(1, paralax);
+                    positionPanel.anchorMin = new Vector2(1, sideAnchorY);
+                    positionPanel.anchorMax = new Vector2(1, sideAnchorY);
+                    positionPanel.pivot = new Vector2(1, sideAnchorY);
                     positionPanel.sizeDelta = new Vector2(barLayoutGroup.cellSize.x, (barLayoutGroup.cellSize.y + barLayoutGroup.spacing.y) * slots.Count);
                     positionPanel.anchoredPosition = new Vector2(-20, 0);
                     barLayoutGroup.startAxis = GridLayoutGroup.Axis.Vertical;
@@ -109,9 +109,9 @@ namespace MelteVan {
                     break;
                 case 2:
                     //Bottom
-                    positionPanel.anchorMin = new Vector2(warrior, 0);
-                    positionPanel.anchorMax = new Vector2(warrior, 0);
-                    positionPanel.pivot = new Vector2(warrior, 0);
+                    positionPanel.anchorMin = new Vector2(bottomAnchorX, 0);
+                    positionPanel.anchorMax = new Vector2(bottomAnchorX, 0);
+                    positionPanel.pivot = new Vector2(bottomAnchorX, 0);
                     positionPanel.sizeDelta = new Vector2((barLayoutGroup.cellSize.x + barLayoutGroup.spacing.x) * slots.Count, barLayoutGroup.cellSize.y);
                     positionPanel.anchoredPosition = new Vector2(0, 30);
                     barLayoutGroup.startAxis = GridLayoutGroup.Axis.Horizontal;

@@ -41,10 +41,10 @@ namespace MelteVan {
 
             ResetInventory();
             MasterSingleton<GameManager_Master>.Instance.CallEventSaveCurrentAudioStates();
-            StartCoroutine(ShowNotification());
+            StartCoroutine(ShowWelcomeReward());
         }
 
-        private IEnumerator ShowNotification() {
+        private IEnumerator ShowWelcomeReward() {
             yield return new WaitForSeconds(0.1f);
             MasterSingleton<GameManager_Master>.Instance.CallEventShowWelcomeReward();
         }
