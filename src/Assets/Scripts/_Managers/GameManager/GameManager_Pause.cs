@@ -130,9 +130,7 @@ namespace MelteVan {
                 countdownSequence.Append(countdown.transform.DOScale(0, timeToHide));
                 countdownSequence.Insert(0, countdown.DOFade(0, timeToHide));
                 countdownSequence.SetUpdate(true).OnComplete(() => {
-                    var newValue = value - 1;
-                    value = newValue;
-                    ShowCountdown(newValue);
+                    ShowCountdown(--value);
                 });
             } else if (value == 0) {
                 countdown.text = ScriptLocalization.Unsorted.Go;
@@ -140,9 +138,7 @@ namespace MelteVan {
                 countdownSequence.Append(countdown.transform.DOScale(1.1f, timeToHide));
                 countdownSequence.Insert(0.2f, countdown.DOFade(0, timeToHide));
                 countdownSequence.SetUpdate(true).OnComplete(() => {
-                    var newValue = value - 1;
-                    value = newValue;
-                    ShowCountdown(newValue);
+                    ShowCountdown(--value);
                 });
                 gamePaused = false;
                 timeScaleTweener = DOTween.To(x => Time.timeScale = x, 0, GameManager_TimeScale.storedTimeScale, 0.8f).Play().SetUpdate(true).SetDelay(timeToHide).OnComplete(() => pauseUIButton.enabled = true);
