@@ -67,9 +67,9 @@ namespace MelteVan
 			trapMaster.CallEventPlayTrapSound(0);
 		}
 
-		private void TrapTriggered(GameObject obj)
+		private void TrapTriggered(GameObject collisionObject)
 		{
-			if (!obj.CompareTag(MasterSingleton<Player_Master>.Instance.gameObject.tag))
+			if (!collisionObject.CompareTag(MasterSingleton<Player_Master>.Instance.gameObject.tag))
 			{
 				return;
 			}

@@ -102,15 +102,15 @@ namespace MelteVan
 			float currentFallDelayRange = GetCurrentFallDelayRange();
 			switch(trapActivator.activationMethod)
 			{
-				case global::TrapActivationMethod.DragonGrow:
+				case TrapActivationMethod.DragonGrow:
 					realFallDelay = 1;
 					fallDelay = UnityEngine.Random.Range(realFallDelay, currentFallDelayRange / 2);
 					break;
-				case global::TrapActivationMethod.RemoteActivator:
+				case TrapActivationMethod.RemoteActivator:
 					realFallDelay = currentFallDelayRange / 2;
 					fallDelay = scaleStrength;
 					break;
-				case global::TrapActivationMethod.BecameVisible:
+				case TrapActivationMethod.BecameVisible:
 					float dist = Mathf.Abs(transform.position.x - MasterSingleton<Player_Master>.Instance.transform.position.x);
 					float speed = MasterSingleton<Player_Master>.Instance.Speed > 0 ? MasterSingleton<Player_Master>.Instance.Speed : 8f;
 					realFallDelay = dist / speed;
@@ -212,7 +212,7 @@ namespace MelteVan
 		{
 			StartCoroutine(StopDustParticle());
 			PlayDestroyAnimation();
-			PlayDestroParticle();
+			PlayDestroyParticle();
 		}
 
 		private IEnumerator StopDustParticle()
@@ -230,7 +230,7 @@ namespace MelteVan
 			animator.SetTrigger(AnimConstants.Game.Destroy);
 		}
 
-		private void PlayDestroParticle()
+		private void PlayDestroyParticle()
 		{
 			if (!transform.IsObjectInsideCameraView())
 			{
