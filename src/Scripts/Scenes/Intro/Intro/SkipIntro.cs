@@ -87,7 +87,7 @@ namespace MelteVan
             buttonElement.Show();
         }
 
-        private void HandleIntroFinished(PlayableDirector obj)
+        private void HandleIntroFinished(PlayableDirector director)
         {
             introSkipped = true;
             buttonElement.Show();
