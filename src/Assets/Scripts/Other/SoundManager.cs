@@ -165,7 +165,7 @@ namespace MelteVan
 
         public AudioSource PlaySingle(string clipName, int additionalVolume = 0)
         {
-            AudioClip clip = Settings.soundLibrary.GetSxfAudioClip(clipName);
+            AudioClip clip = Settings.soundLibrary.GetSfxAudioClip(clipName);
             return MuteSound ? new AudioSource() : PlaySingle(clip, additionalVolume);
         }
 

@@ -118,11 +118,11 @@ namespace MelteVan {
 
         private bool TryResurrectPlayerFromScroll() {
             var healthRestore = infoPanel.activeScroll.CallEventGetScrollResurrectionValue();
-            var tryRessurect = healthRestore > 0;
+            var tryResurrect = healthRestore > 0;
             if (healthRestore > 0) {
                 ResurrectPlayerWithHealth(healthRestore);
             }
-            return tryRessurect;
+            return tryResurrect;
         }
 
         private void ResurrectButtonOnClick() {

@@ -11,7 +11,7 @@ namespace MelteVan
     {
         public Sound[] sfxs = new Sound[0];
 
-        public AudioClip GetSxfAudioClip(string clipName)
+        public AudioClip GetSfxAudioClip(string clipName)
         {
             if (string.IsNullOrEmpty(clipName))
             {
