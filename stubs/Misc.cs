@@ -1,6 +1,6 @@
 // Stand-ins for small outside scripts: BoxBlur (a camera blur effect, switched on and off only),
 // UnityStandardAssets.Utility.FPSCounter (a bare component: nothing reads a frame count), and namespaces the
-// game names in usings without using their types (EasyMobile, Talvafen.Utils, KeyValueStorage, BayatGames.SaveGameFree).
+// game names in usings without using their types (EasyMobile, Talvafen.Utils, BayatGames.SaveGameFree).
 using UnityEngine;
 
 public class BoxBlur : MonoBehaviour { }
@@ -12,5 +12,4 @@ namespace UnityStandardAssets.Utility
 
 namespace EasyMobile { internal static class Placeholder { } }
 namespace Talvafen.Utils { internal static class Placeholder { } }
-namespace KeyValueStorage { internal static class Placeholder { } }
 namespace BayatGames.SaveGameFree { internal static class Placeholder { } }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using KeyValueStorage;
 using DoozyUI;
 using UnityEngine.UI;
 
