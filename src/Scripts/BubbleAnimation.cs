@@ -8,7 +8,7 @@ namespace MelteVan
         public Vector3 originScale;
         public Ease animationEase = Ease.OutBack;
         private readonly float animationDuration = .3f;
-        private Tweener tweenwer;
+        private Tweener tweener;
 
         private void OnEnable()
         {
@@ -17,7 +17,7 @@ namespace MelteVan
 
         private void OnDisable()
         {
-            tweenwer.Kill();
+            tweener.Kill();
 
             if (originScale == Vector3.zero) 
             {
@@ -32,7 +32,7 @@ namespace MelteVan
             {
                 originScale = transform.localScale;
             }
-            tweenwer = transform.DOScale(originScale, animationDuration).SetEase(animationEase);
+            tweener = transform.DOScale(originScale, animationDuration).SetEase(animationEase);
         }
 
     }

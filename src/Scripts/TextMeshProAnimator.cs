@@ -8,7 +8,7 @@ namespace MelteVan
     {
         private TMP_Text m_TextComponent;
         private bool hasTextChanged;
-        private RectTransform rectTrasform;
+        private RectTransform rectTransform;
 
         [SerializeField] public AnimationCurve VertexCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.25f, 2.0f), new Keyframe(0.5f, 0), new Keyframe(0.75f, 2f), new Keyframe(1, 0));
         [SerializeField] public float AngleMultiplier = 1.0f;
@@ -24,7 +24,7 @@ namespace MelteVan
         void Awake()
         {
             m_TextComponent = GetComponent<TMP_Text>();
-            rectTrasform = GetComponent<RectTransform>();
+            rectTransform = GetComponent<RectTransform>();
         }
 
         void OnEnable()
@@ -150,11 +150,11 @@ namespace MelteVan
             m_TextComponent.havePropertiesChanged = true;
             float CurveScale_old = CurveScale;
             AnimationCurve VertexCurve_old = CopyAnimationCurve(VertexCurve);
-            Vector3 oldScale = rectTrasform.localScale;
+            Vector3 oldScale = rectTransform.localScale;
 
             while (true)
             {
-                if (!m_TextComponent.havePropertiesChanged && CurveScale_old == CurveScale && VertexCurve_old.keys[1].value == VertexCurve.keys[1].value && oldScale == rectTrasform.localScale)
+                if (!m_TextComponent.havePropertiesChanged && CurveScale_old == CurveScale && VertexCurve_old.keys[1].value == VertexCurve.keys[1].value && oldScale == rectTransform.localScale)
                 {
                     yield return null;
                     continue;
@@ -162,7 +162,7 @@ namespace MelteVan
 
                 CurveScale_old = CurveScale;
                 VertexCurve_old = CopyAnimationCurve(VertexCurve);
-                oldScale = rectTrasform.localScale;
+                oldScale = rectTransform.localScale;
 
                 m_TextComponent.ForceMeshUpdate();
 

@@ -60,8 +60,8 @@ namespace MelteVan
 				scalePart = Mathf.Abs(transform.localScale.x);
 			}
 
-			int trapPozition = Mathf.FloorToInt(transform.position.x);
-			diffPart = 1f + trapPozition / Settings.difficultySettings.DiffIncreaseDistance * Settings.difficultySettings.Main.damageIncreaseProc / 100f;
+			int trapPosition = Mathf.FloorToInt(transform.position.x);
+			diffPart = 1f + trapPosition / Settings.difficultySettings.DiffIncreaseDistance * Settings.difficultySettings.Main.damageIncreaseProc / 100f;
 
 			damageAmount = Mathf.FloorToInt(originDamageAmount * scalePart * diffPart);
 		}

@@ -15,7 +15,7 @@ namespace MelteVan
         private readonly Vector3 punchScale = new Vector3(0.2f, 0.2f, 0.2f);
 
         public TextMeshProUGUI[] crystalText { get; set; }
-        public ParticleSystem[] crystalPatricle { get; set; }
+        public ParticleSystem[] crystalParticles { get; set; }
 
         private Tweener lastTweener;
 
@@ -139,38 +139,38 @@ namespace MelteVan
 
         private void ShowCrystalsParticle(float duration, bool isIncrease)
         {
-            var patricle = crystalPatricle.OrderByDescending(p => p.GetComponent<Renderer>().sortingOrder).FirstOrDefault(t => t.gameObject.activeInHierarchy);
+            var particle = crystalParticles.OrderByDescending(p => p.GetComponent<Renderer>().sortingOrder).FirstOrDefault(t => t.gameObject.activeInHierarchy);
 
-            if (patricle == null)
+            if (particle == null)
             {
                 return;
             }
 
             if (isIncrease)
             {
-                var main = patricle.main;
+                var main = particle.main;
                 main.startSpeed = new ParticleSystem.MinMaxCurve(-2f, -4f);
 
-                var shape = patricle.shape;
+                var shape = particle.shape;
                 shape.radiusThickness = 0f;
             }
             else
             {
-                var main = patricle.main;
+                var main = particle.main;
                 main.startSpeed = new ParticleSystem.MinMaxCurve(2f, 4f);
 
-                var shape = patricle.shape;
+                var shape = particle.shape;
                 shape.radiusThickness = 1f;
             }
 
-            var mainModule = patricle.main;
+            var mainModule = particle.main;
 
             if (duration > 0)
             {
                 mainModule.duration = duration;
             }
 
-            patricle.Play();
+            particle.Play();
         }
 
         private void ShowPunchEffect(TextMeshProUGUI crystalsText)

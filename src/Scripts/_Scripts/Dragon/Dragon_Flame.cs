@@ -14,7 +14,7 @@ namespace MelteVan
         ParticleSystem fireParticle;
 
         bool firing;
-        bool isPlayerIsNear;
+        bool isPlayerNear;
 
         Dragon_Attack dragonAttack;
 
@@ -45,14 +45,14 @@ namespace MelteVan
 
         void LateUpdate()
         {
-            if (firing && isPlayerIsNear)
+            if (firing && isPlayerNear)
                     fireParticle.transform.DOLookAt(MasterSingleton<Player_Master>.Instance.gameObject.transform.position, 1f);
         }
 
         void BreatheFire()
         {
-            isPlayerIsNear = Vector3.Distance(Player_Master.Instance.transform.position, transform.position) <= Dragon_Attack.maxAttackDistance;
-            if (isPlayerIsNear)
+            isPlayerNear = Vector3.Distance(Player_Master.Instance.transform.position, transform.position) <= Dragon_Attack.maxAttackDistance;
+            if (isPlayerNear)
                 fireParticle.transform.LookAt(Player_Master.Instance.gameObject.transform.position);
 
             firing = true;

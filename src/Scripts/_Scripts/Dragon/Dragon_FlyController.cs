@@ -65,8 +65,8 @@ namespace MelteVan
 
         void SetInitialReferences()
         {
-            var dragopnFireParticle = GetComponentInChildren<ParticleSystem>();
-            dragonHead = dragopnFireParticle.transform;
+            var dragonFireParticle = GetComponentInChildren<ParticleSystem>();
+            dragonHead = dragonFireParticle.transform;
 
             playerCollider = Player_Master.Instance.GetComponent<BoxCollider2D>();
             playerDie = Player_Master.Instance.GetComponent<Player_Die>();
