@@ -39,18 +39,18 @@ namespace MelteVan
 
         private void ShowFloatingText(FloatingText floatingText)
         {
-            var textObject = SpawnBattleText(floatingText);
-            FloatingTextRefs textRefs = SetupBattleText(textObject, floatingText);
+            var textObject = SpawnFloatingText(floatingText);
+            FloatingTextRefs textRefs = SetupFloatingText(textObject, floatingText);
 
             textRefs.floatingText = floatingText;
 
             floatingTexts.Add(textRefs);
 
-            SpeedUpPreviousBattleText(textRefs);
-            AnimateBattleText(textRefs, floatingText);
+            SpeedUpPreviousFloatingText(textRefs);
+            AnimateFloatingText(textRefs, floatingText);
         }
 
-        private GameObject SpawnBattleText(FloatingText floatingText)
+        private GameObject SpawnFloatingText(FloatingText floatingText)
         {
             GameObject prefab = MasterSingleton<PrefabContainer>.Instance.GetPrefab(PrefabNames.FloatingText);
 
@@ -60,9 +60,9 @@ namespace MelteVan
             return spawnedObject;
         }
 
-        private FloatingTextRefs SetupBattleText(GameObject battleTextObject, FloatingText floatingText)
+        private FloatingTextRefs SetupFloatingText(GameObject textObject, FloatingText floatingText)
         {
-            FloatingTextRefs floatingTextRefs = battleTextObject.GetComponent<FloatingTextRefs>();
+            FloatingTextRefs floatingTextRefs = textObject.GetComponent<FloatingTextRefs>();
 
             floatingTextRefs.text.color = floatingText.color;
 
@@ -74,45 +74,45 @@ namespace MelteVan
             return floatingTextRefs;
         }
 
-        private void AnimateBattleText(FloatingTextRefs floatingTextRefs, FloatingText floatingText)
+        private void AnimateFloatingText(FloatingTextRefs floatingTextRefs, FloatingText floatingText)
         {
             float duration = floatingText.duration;
             float moveDistance = floatingText.moveDistance;
 
-            var battleTextObject = floatingTextRefs.gameObject;
+            var textObject = floatingTextRefs.gameObject;
 
             if (floatingText.moveDirection == FloatingText.Direction.Bottom)
                 moveDistance = -moveDistance;
 
 
-            floatingTextRefs.textScale = battleTextObject.transform.localScale.x;
-            battleTextObject.transform.localScale *= 2;
+            floatingTextRefs.textScale = textObject.transform.localScale.x;
+            textObject.transform.localScale *= 2;
 
-            battleTextObject.transform
+            textObject.transform
                 .DOPunchScale(new Vector3(0.2f, 0.2f, 0.2f), floatingText.hideDelay / 2, 10, 1).SetUpdate(true)
                 .SetEase(Ease.InExpo)
                 .OnComplete(() =>
                 {
-                    battleTextObject.transform.DOScale(0, duration - 0.4f).SetDelay(floatingText.hideDelay);
+                    textObject.transform.DOScale(0, duration - 0.4f).SetDelay(floatingText.hideDelay);
                 });
             
             DOTween.Sequence()
-                .Insert(0, battleTextObject.transform.DOBlendableLocalMoveBy(new Vector3(0, moveDistance, 0),
+                .Insert(0, textObject.transform.DOBlendableLocalMoveBy(new Vector3(0, moveDistance, 0),
                     duration)).SetUpdate(true).SetEase(Ease.InExpo).SetDelay(floatingText.hideDelay).SetRelative();
 
-            battleTextObject.transform
+            textObject.transform
                 .DOLocalMoveX(-5, duration)
                 .SetUpdate(true)
                 .SetEase(Ease.OutCubic)
                 .SetDelay(floatingText.hideDelay)
-                .OnComplete(() => { battleTextObject.Recycle(); }).SetRelative();
+                .OnComplete(() => { textObject.Recycle(); }).SetRelative();
             
             floatingTextRefs.text.DOFade(0, duration / 3.0f)
                 .SetDelay(floatingText.hideDelay + duration / 2.0f);
         }
 
 
-        private void SpeedUpPreviousBattleText(FloatingTextRefs floatingTextRefs)
+        private void SpeedUpPreviousFloatingText(FloatingTextRefs floatingTextRefs)
         {
             floatingTexts.RemoveAll(t => !t.gameObject.activeInHierarchy);
 
