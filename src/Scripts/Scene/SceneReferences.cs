@@ -40,19 +40,19 @@ namespace MelteVan
         }
         public static T[] GetReferences<T>()
         {
-            List<T> r = new List<T>();
+            List<T> found = new List<T>();
             if (references == null)
             {
-                return r.ToArray();
+                return found.ToArray();
             }
             foreach (var reference in references)
             {
                 if (reference.GetType() == typeof(T))
                 {
-                    r.Add((T)(object)reference);
+                    found.Add((T)(object)reference);
                 }
             }
-            return r.ToArray();
+            return found.ToArray();
         }
     }
 }

@@ -368,10 +368,10 @@ namespace MelteVan
                     break;
 
                 double secondsOver = -timeLeft.TotalSeconds;
-                int timesCase = 1 + (int) (secondsOver / (30 * 60));
+                int periodsPassed = 1 + (int) (secondsOver / (30 * 60));
                 
-                IncreaseCourage(timesCase);
-                maxTime = courageStartTime.AddMinutes(timesCase * courageTimerMinutes);
+                IncreaseCourage(periodsPassed);
+                maxTime = courageStartTime.AddMinutes(periodsPassed * courageTimerMinutes);
                 DateTime newTime = maxTime;
 
                 if (courageCount == 5)

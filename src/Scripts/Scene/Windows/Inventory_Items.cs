@@ -67,7 +67,7 @@ namespace MelteVan
             MasterSingleton<Inventory_Master>.Instance.EventInitializeInventory -= InitializeInventory;
         }
 
-        private void InitializeInventoryAfterLoadScene(Scene arg0, LoadSceneMode arg1)
+        private void InitializeInventoryAfterLoadScene(Scene scene, LoadSceneMode mode)
         {
             if (SocialManager_Master.saveLoaded)
             {
@@ -236,11 +236,11 @@ namespace MelteVan
             // Handle stackable items
             if (itemToAdd.stackable && CheckIfItemIsInInventory(itemToAdd))
             {
-                var wineWithItem = slots.FirstOrDefault(s => s.slotIndex >= CharacterSlotCount && s.itemStack != null && s.itemStack.item.id == itemToAdd.id);
+                var slotWithItem = slots.FirstOrDefault(s => s.slotIndex >= CharacterSlotCount && s.itemStack != null && s.itemStack.item.id == itemToAdd.id);
 
-                if (wineWithItem != null)
+                if (slotWithItem != null)
                 {
-                    wineWithItem.itemStack.amount += amount;
+                    slotWithItem.itemStack.amount += amount;
                     SaveInventoryData();
                     MasterSingleton<Inventory_Master>.Instance.CallEventUpdateInventoryUI();
                     return itemToAdd;
