@@ -106,7 +106,7 @@ namespace MelteVan
 
             if (Settings.gameSettings.playWithoutCourage)
             {
-                IncreaseCourage(5);
+                IncreaseCourage(maxCourageCount);
                 FinishCourageTimer();
             }
         }
@@ -163,19 +163,19 @@ namespace MelteVan
             if (courageCount > maxCourageCount)
                 courageCount = maxCourageCount;
 
-            PlayerPrefsHelper.Save(GamePrefs.CourageCount, (object) courageCount);
+            PlayerPrefsHelper.Save(GamePrefs.CourageCount, courageCount);
           
             UpdateCourageUI(true);
         }
 
         private void AddExtraCourage(int count)
         {
-            if (courageCount < 5)
-                courageCount = 5;
+            if (courageCount < maxCourageCount)
+                courageCount = maxCourageCount;
 
             courageCount += count;
 
-            PlayerPrefsHelper.Save(GamePrefs.CourageCount, (object) courageCount);
+            PlayerPrefsHelper.Save(GamePrefs.CourageCount, courageCount);
             UpdateCourageUI(true);
         }
 
@@ -191,7 +191,7 @@ namespace MelteVan
 
             StartCourageTimer();
 
-            PlayerPrefsHelper.Save(GamePrefs.CourageCount, (object) courageCount);
+            PlayerPrefsHelper.Save(GamePrefs.CourageCount, courageCount);
             UpdateCourageUI(false);
             SendLocalNotification();
         }
@@ -252,7 +252,7 @@ namespace MelteVan
             Debug.Log("Try Show ads for courage");
             Singleton<IntegrationManager_Master>.Instance.CallEventShowRewardedVideo(rewardAmount =>
             {
-                IncreaseCourage(5);
+                IncreaseCourage(maxCourageCount);
                 FinishCourageTimer();
             });
         }
@@ -326,7 +326,7 @@ namespace MelteVan
             {
                 FinishCourageTimer();
 
-                if (courageCount < 5)
+                if (courageCount < maxCourageCount)
                 {
                     StartCourageTimer();
                 }
@@ -368,13 +368,13 @@ namespace MelteVan
                     break;
 
                 double secondsOver = -timeLeft.TotalSeconds;
-                int periodsPassed = 1 + (int) (secondsOver / (30 * 60));
+                int periodsPassed = 1 + (int) (secondsOver / (courageTimerMinutes * 60));
                 
                 IncreaseCourage(periodsPassed);
                 maxTime = courageStartTime.AddMinutes(periodsPassed * courageTimerMinutes);
                 DateTime newTime = maxTime;
 
-                if (courageCount == 5)
+                if (courageCount == maxCourageCount)
                 {
                     newTime = new DateTime(0);
                     secondsLeft = 0;
