@@ -78,7 +78,7 @@ namespace MelteVan
             {
                 return 2;
             }
-            return GameState.saveData.tutorialFinished == false ? 4 : 3;
+            return GameState.saveData.tutorialFinished == false ? 4 : (int)SceneIndex.Menu;
         }
 
 

@@ -42,7 +42,7 @@ namespace MelteVan
 
         private void RestoreSleepTimeout(int sceneIndex, float loadDelay)
         {
-            if (sceneIndex != 3)
+            if (sceneIndex != (int)SceneIndex.Menu)
                 return;
 
             Screen.sleepTimeout = sleepTimeout;
