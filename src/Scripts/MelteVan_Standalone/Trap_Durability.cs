@@ -114,7 +114,7 @@ namespace MelteVan
 
 		private void ReplaceBrokenParts(Ferr2DT_PathTerrain terrain)
 		{
-			float healthPercentage = (1 - ((float)durability / (float)maxDurability));
+			float healthPercentage = (1 - ((float)durability / maxDurability));
 			float part = 1f / (brokenMaterials.Length + 1);
 			int index = Mathf.FloorToInt(healthPercentage / part) - 1;
 			if (index >= 0)
@@ -136,7 +136,7 @@ namespace MelteVan
 				TearOffLeaf(leafRigidbody);
 				return;
 			}
-			float durabilityPercent = (1 - ((float)durability / (float)maxDurability)) * 100f;
+			float durabilityPercent = (1 - ((float)durability / maxDurability)) * 100f;
 			if (durabilityPercent > 10f && UnityEngine.Random.Range(0f, 100f) < 40f)
 			{
 				StartCoroutine(TearOffLeafCoor(leafRigidbody));

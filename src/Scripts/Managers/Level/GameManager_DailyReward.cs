@@ -77,10 +77,7 @@ namespace MelteVan
 
             int days = GameState.saveData.rewardedDays;
             dailyRewardWindow.todayGoldText.text = (baseGold * days).ToString();
-            {
-                int days1 = days;
-                dailyRewardWindow.todayCrystalText.text = days1.ToString();
-            }
+            dailyRewardWindow.todayCrystalText.text = days.ToString();
 
             var tomorrow = days < maxDays ? days + 1 : 0;
 
@@ -91,10 +88,7 @@ namespace MelteVan
                 dailyRewardWindow.daysLeftText.text = string.Format(ScriptLocalization.Rewards.DaysLeft,
                     maxDays - GameState.saveData.rewardedDays);
                 dailyRewardWindow.tomorrowGoldText.text = (baseGold * tomorrow).ToString();
-                {
-                    int tomorrow1 = tomorrow;
-                    dailyRewardWindow.tomorrowCrystalText.text = tomorrow1.ToString();
-                }
+                dailyRewardWindow.tomorrowCrystalText.text = tomorrow.ToString();
             }
             else
             {

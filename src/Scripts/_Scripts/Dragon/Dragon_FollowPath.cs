@@ -262,8 +262,7 @@ namespace MelteVan
                 {
                     runY = groundHit.point.y + 1.7f;
                     groundDistance = groundHit.distance - 1.7f;
-                    var value = 0;
-                    currentFlyHeight = Mathf.SmoothDamp(currentFlyHeight, value, ref flyHeightSmoothing, accelerationTime);
+                    currentFlyHeight = Mathf.SmoothDamp(currentFlyHeight, 0, ref flyHeightSmoothing, accelerationTime);
                     currentFlyHeight = 0;
                 }
             }
