@@ -44,7 +44,7 @@ namespace MelteVan
 
         public void StartTextAnimation()
         {
-            StartCoroutine(AnimateVertexColors());
+            StartCoroutine(AnimateVertices());
         }
 
         AnimationCurve CopyAnimationCurve(AnimationCurve curve)
@@ -58,7 +58,7 @@ namespace MelteVan
                 hasTextChanged = true;
         }
 
-        IEnumerator AnimateVertexColors()
+        IEnumerator AnimateVertices()
         {
             m_TextComponent.ForceMeshUpdate();
 
