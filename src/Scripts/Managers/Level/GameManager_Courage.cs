@@ -106,7 +106,7 @@ namespace MelteVan
 
             if (Settings.gameSettings.playWithoutCourage)
             {
-                IncreaseCourage(maxCourageCount);
+                IncreaseCourage(5);
                 FinishCourageTimer();
             }
         }
