@@ -51,7 +51,15 @@ namespace Game.Tests
             Session.Start(dir);
             Assert.True(Host.WaitUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 20), "the tavern is reached");
             Host.WaitUntil(() => MasterSingleton<GameManager_Master>.Instance != null, 2);
-            UnityEngine.Random.InitState(Host.Seed); // the tavern's fortune wheel seeds it with the clock: the level's chances repeat
+            // the tavern's fortune wheel seeds Random with the clock and its lights draw from it until the tavern goes:
+            // seeded again then, the level's chances repeat
+            UnityEngine.Events.UnityAction<Scene> reseed = null;
+            reseed = _ =>
+            {
+                SceneManager.sceneUnloaded -= reseed;
+                UnityEngine.Random.InitState(Host.Seed);
+            };
+            SceneManager.sceneUnloaded += reseed;
             GameState.SetCurrentEpisode(1);
             GameState.SetCurrentLevel(level);
             MasterSingleton<GameManager_Master>.Instance.CallEventLoadScene(5);
